@@ -1,0 +1,179 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Stores;
+using System;
+using System.Text;
+
+/// <summary>
+/// Debug info overlay showing versions, account and timing details.
+/// </summary>
+public class MinInfoController : DialogController
+{
+	public Text LeftLabel;
+	public Text CenterLabel;
+	public Text RightLabel;
+	public Text RightShadow;
+	public Text LeftShadow;
+	public Text TopLeftShadow;
+	public Text TopLeftLabel;
+	public Text TopRightShadow;
+	public Text TopRightLabel;
+	public Text InitLog;
+	public GameObject InitPanel;
+ 	public Image RefreshButton;
+	public Image Indicator;
+
+	private bool mInitDone = false;
+	private bool mAltOn = false;
+
+	public float ticker = 0.0f;
+
+	public override bool Initialize(string name)
+	{
+		base.Initialize(name);
+		mInitDone = false;
+		return true;
+	}
+
+	/// <summary>
+	/// Terminate the dialog.
+	/// </summary>
+	public override void Terminate()
+	{
+		base.Terminate();
+	}
+
+	/// <summary>
+	/// Enter this dialog.
+	/// </summary>
+	public override void Enter()
+	{
+		base.Enter();
+		Entered();
+	}
+
+	/// <summary>
+	/// Exit this dialog.
+	/// </summary>
+	/// <param name="terminate">Terminate.</param>
+	public override void Exit(bool terminate)
+	{
+		Exited();
+	}
+
+    public void Refresh()
+    {
+        SetRightBottom();
+        SetLeftBottom();
+    }
+
+	private void Update()
+	{
+		if (!GameControl.Instance.Init.Initialized) {
+			UpdateInit();
+		} else {
+            ticker+=Time.unscaledDeltaTime;
+            if (ticker >= 1.0f) {
+                ticker--;
+                UpdateTime();
+                SetRightBottom();
+			}
+			if (!mInitDone) {
+				InitPanel.SetActive(false);
+				mInitDone = true;
+                SetLeftBottom();
+			}
+            
+		}
+	}
+
+    void UpdateTime()
+    {
+        SetLeftTop();
+        SetRightTop();
+    }
+
+    void SetLeftBottom()
+    {
+        StringBuilder builder3 = new StringBuilder();
+        builder3.AppendLine("  -  V " + 1 + "." + 19);
+        builder3.Append("LD: " + Game.Instance.FullLevelsData.Version.ToString());
+        LeftLabel.text = builder3.ToString();
+        LeftShadow.text = builder3.ToString();
+    }
+
+    void SetRightBottom()
+    {
+        StringBuilder builder4 = new StringBuilder();
+        builder4.AppendLine("FBID: " + Facebook.Unity.FacebookSettings.AppIds[Facebook.Unity.FacebookSettings.SelectedAppIndex].ToString());
+        builder4.AppendLine("Version: " + GameUtils.VersionString());
+        builder4.AppendLine("ID: " + GameUtils.AccountString() + (Globals.BadDeviceAccountFlag?" !BAD!":string.Empty));
+        if (Globals.BadDeviceAccountFlag) {
+            RightLabel.color = Color.red;
+        }
+        RightLabel.text = builder4.ToString();
+        RightShadow.text = builder4.ToString();
+
+        if (Globals.RefreshDataOnLogin)
+        {
+            RefreshButton.color = new Color(1.0f, 0.75f, 0.0f, 1.0f);
+        }
+        else
+        {
+            RefreshButton.color = new Color(1.0f, 1.0f, 1.0f, 0.4f);
+        }
+    }
+
+    void SetLeftTop()
+    {
+        var builder5 = new System.Text.StringBuilder();
+        builder5.AppendLine("UTC Time: " + TimeKeeper.SafeUtcTime.ToString("G"));
+        builder5.AppendLine("Local Time: " + TimeKeeper.SafeLocalTime.ToString("G"));
+        if (TimeKeeper.IsTimeOffset) {
+            var timeDebug = string.Format("{0:D} : {1:D} : {2:D}", TimeKeeper.DebugOffset.Days, TimeKeeper.DebugOffset.Hours, TimeKeeper.DebugOffset.Minutes);
+            builder5.AppendLine("Debug Offset = " + timeDebug);
+        }
+        builder5.Append("OfflineOffset: " + TimeKeeper.OfflineOffset.ToString());
+
+        if (!TimeKeeper.AreYouSure) {
+            TopLeftLabel.color = Color.red;
+        } else {
+            TopLeftLabel.color = Color.white;
+        }
+        TopLeftLabel.text = builder5.ToString();
+        TopLeftShadow.text = builder5.ToString();
+    }
+
+    void SetRightTop()
+    {
+        var builder6 = new System.Text.StringBuilder();
+        builder6.AppendLine("Last Login: " + TimeKeeper.LastLogin.ToString("G") + " - Day: " + TimeKeeper.LastLoginDay);
+        builder6.AppendLine("Session: " + TimeKeeper.SessionSeconds.ToString("N1") + " - Game: " + TimeKeeper.GameSeconds.ToString("N1") + " - Total: " + TimeKeeper.TotalTime.ToString());
+        TopRightLabel.text = builder6.ToString();
+        TopRightShadow.text = builder6.ToString();
+
+    }
+
+	private void UpdateInit()
+	{
+		InitLog.text = GameControl.Instance.Init.GetLog();
+	}
+
+	public void SetManifestRefresh()
+	{
+		Globals.RefreshDataOnLogin = true;
+	}
+
+	public void SetAlt()
+	{
+		if (mAltOn) {
+			mAltOn = false;
+			Globals.AltAction = false;
+			Indicator.color = new Color(0f, 0f, 0f, 0f);
+		} else {
+			mAltOn = true;
+			Globals.AltAction = true;
+			Indicator.color = Color.red;
+		}
+	}
+}
