@@ -1,0 +1,76 @@
+// Stand-in of the Unity engine: UnityEvent and UnityAction. Listeners added in a prefab (the
+// inspector's persistent calls) are copied with the object; those added from code are not.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object target;
+		public string methodName;
+	}
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+
+		internal void AddPersistentListener(KeyValuePair<Component, string> call)
+		{
+			m_PersistentCalls.Add(new PersistentCall { target = call.Key, methodName = call.Value });
+		}
+
+		protected void InvokePersistent(object[] args)
+		{
+			foreach (PersistentCall call in m_PersistentCalls.ToArray())
+				if (call.target is Component c && call.target != null)
+					Messages.Invoke(c, call.methodName, args);
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		[NonSerialized] List<UnityAction> mListeners = new List<UnityAction>();
+
+		List<UnityAction> Listeners { get { return mListeners ?? (mListeners = new List<UnityAction>()); } }
+
+		public void AddListener(UnityAction call) { Listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { Listeners.Remove(call); }
+		public void RemoveAllListeners() { Listeners.Clear(); }
+
+		public void Invoke()
+		{
+			InvokePersistent(new object[0]);
+			foreach (UnityAction a in Listeners.ToArray())
+				a();
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		[NonSerialized] List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
+
+		List<UnityAction<T0>> Listeners { get { return mListeners ?? (mListeners = new List<UnityAction<T0>>()); } }
+
+		public void AddListener(UnityAction<T0> call) { Listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { Listeners.Remove(call); }
+		public void RemoveAllListeners() { Listeners.Clear(); }
+
+		public void Invoke(T0 arg0)
+		{
+			InvokePersistent(new object[] { arg0 });
+			foreach (UnityAction<T0> a in Listeners.ToArray())
+				a(arg0);
+		}
+	}
+}
