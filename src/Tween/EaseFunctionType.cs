@@ -1,0 +1,6 @@
+/// The curve family an AnimationExtensions animation eases with.
+public enum EaseFunctionType
+{
+	Quintic,
+	Exponential
+}
