@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace BoldMoves.Tests
 {
-	/// Gives each test an empty scene and its own persistent-data folder.
+	/// Gives each test an empty scene, a fresh DialogManager and its own persistent-data folder.
 	public abstract class EngineTest : IDisposable
 	{
 		protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "boldmoves-tests", Guid.NewGuid().ToString("N"));
@@ -16,8 +17,24 @@ namespace BoldMoves.Tests
 		protected EngineTest()
 		{
 			FrameLoop.Reset();
+			typeof(DialogManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Directory.CreateDirectory(DataFolder);
 			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, DataFolder);
+		}
+
+		/// The canvases the game's Main object holds: "UI" (main dialogs) and "Tutorial".
+		protected static Transform MakeCanvases()
+		{
+			var main = new GameObject("Main");
+			main.AddComponent<UIBindings>();
+			var ui = new GameObject("UI");
+			ui.AddComponent<RectTransform>();
+			ui.AddComponent<Canvas>();
+			ui.AddComponent<CanvasBeacon>().Type = DialogType.Main;
+			var tutorial = new GameObject("Tutorial");
+			tutorial.AddComponent<Canvas>();
+			tutorial.AddComponent<CanvasBeacon>().Type = DialogType.Tutorial;
+			return ui.transform;
 		}
 
 		public virtual void Dispose()
