@@ -1,0 +1,40 @@
+using System.IO;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	public class SaveTests : EngineTest
+	{
+		// S3/E1: what is saved is read back from disk after a restart; clearing the player's save
+		// leaves the static (device) save, where the inventory and retention live.
+		[Fact]
+		public void SavesSurviveAReloadAndClearSaveKeepsTheStaticSave()
+		{
+			SaveLoadManager.Instance.Initialize();
+			SaveUtils.SaveLevelResults(12, 450, 2);
+			SaveUtils.SetRetStrikes(2);
+
+			SaveLoadManager.Instance.Initialize();
+			Assert.True(SaveUtils.GetAlreadyBeat(12));
+			Assert.Equal(1, SaveUtils.GetAttempts(12));
+			Assert.Equal(2, SaveUtils.GetRetStrikes());
+
+			SaveLoadManager.Instance.ClearSave();
+			SaveLoadManager.Instance.Initialize();
+			Assert.False(SaveUtils.GetAlreadyBeat(12));
+			Assert.Equal(2, SaveUtils.GetRetStrikes());
+		}
+
+		// An unreadable save starts empty and is kept aside, not written over.
+		[Fact]
+		public void AnUnreadableSaveStartsEmptyAndIsKeptAside()
+		{
+			string save = Path.Combine(DataFolder, SaveLoadManager.kSaveFile);
+			File.WriteAllText(save, "{ broken");
+
+			Assert.True(SaveLoadManager.Instance.Initialize());
+			Assert.Equal(0, SaveUtils.GetAttempts(12));
+			Assert.Equal("{ broken", File.ReadAllText(save + ".bad"));
+		}
+	}
+}
