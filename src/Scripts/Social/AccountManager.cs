@@ -634,7 +634,7 @@ public class AccountManager
 
     private void QueueRequest(ServerRequest request)
     {
-        if(mCurrentRequest.Type == request.Type && request.Type != Restful.eRequestType.PURCHASE)
+        if(mCurrentRequest != request && mCurrentRequest.Type == request.Type && request.Type != Restful.eRequestType.PURCHASE)
         {
             Logger.Log("The current Request is of the same type.", Logger.Level.RELEASE, LogTag.Server);
             mCurrentRequest.AddCallbacks(request);
@@ -732,7 +732,7 @@ public class AccountManager
         if (null != mCurrentRequest)
         {
             Logger.Log("END " + mCurrentRequest.Type.ToString() + " REQUEST.", Logger.Level.ERROR, LogTag.Server);
-            if(!skipCallbacks)  { mCurrentRequest.RunCallbacks(success);  }
+            if(!skipCallbacks && !RequestQueue.Contains(mCurrentRequest))  { mCurrentRequest.RunCallbacks(success);  } // a request queued again (retry after a re-login) keeps its callbacks
             mCurrentRequest = null;
         }
         else
