@@ -221,7 +221,8 @@ public class Downloader : MonoBehaviour
         else
             EndRequest(false, null, details);
 
-        ActiveDownloads.Remove(details);
+        if (details.Client == null) // a cancelled client completes later; Update then reports the failure
+            ActiveDownloads.Remove(details);
     }
 
     void EndRequest( bool success, Byte[] data, DownloadDetails request )
