@@ -6,6 +6,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Collections.Concurrent;
 
 namespace UnityEngine
 {
@@ -17,10 +19,16 @@ namespace UnityEngine
 		static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> sDestroyQueue = new List<KeyValuePair<Object, float>>();
 
-		/// Runs one frame of dt seconds.
+		static readonly MainThreadContext sContext = new MainThreadContext();
+
+		/// Runs one frame of dt seconds. As in Unity, work posted to the main thread's
+		/// synchronization context (async completions, WebClient events) runs at the frame's start.
 		public static void Step(float dt)
 		{
+			if (SynchronizationContext.Current != sContext)
+				SynchronizationContext.SetSynchronizationContext(sContext);
 			Time.Advance(dt);
+			sContext.Pump();
 			foreach (Component c in LiveBehaviours())
 				if (!c.mStarted && c.mEnableCalled && ((Behaviour)c).isActiveAndEnabled)
 				{
@@ -210,6 +218,33 @@ namespace UnityEngine
 			foreach (Coroutine co in sCoroutines)
 				if (co.mOwner == owner)
 					co.mDone = true;
+		}
+	}
+
+	/// The main thread's synchronization context: posted work waits for the next frame.
+	sealed class MainThreadContext : SynchronizationContext
+	{
+		readonly ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>> mQueue = new ConcurrentQueue<KeyValuePair<SendOrPostCallback, object>>();
+
+		public override void Post(SendOrPostCallback d, object state)
+		{
+			mQueue.Enqueue(new KeyValuePair<SendOrPostCallback, object>(d, state));
+		}
+
+		internal void Pump()
+		{
+			int count = mQueue.Count;
+			for (int i = 0; i < count && mQueue.TryDequeue(out var work); i++)
+			{
+				try
+				{
+					work.Key(work.Value);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
 		}
 	}
 
