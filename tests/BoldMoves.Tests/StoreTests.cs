@@ -1,0 +1,70 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	public class StoreTests : EngineTest
+	{
+		static StoreItem GemPack()
+		{
+			var item = new StoreItem { UniqueID = 26, UniqueName = "GemPack100", NameKey = "ui_free", ProductID = "gems_100", DisplayPrice = "$1.99" };
+			item.Rewards.Add(new RCR(RCRID.Gem, 100));
+			return item;
+		}
+
+		// E2: a gem pack sold for money goes to the app store, which declines: the buyer hears so,
+		// the wait dialog is gone and no purchase is on record.
+		[Fact]
+		public void PurchaseTheAppStoreDeclinesFailsAndGivesNothing()
+		{
+			MakeCanvases();
+			StoreItem item = GemPack();
+			StoreItem heardItem = null;
+			PurchaseRequestResult? heard = null;
+
+			PurchaseManager.Instance.RequestPurchase(item, SpendPath.PlainGemStore, (i, r) => { heardItem = i; heard = r; });
+
+			Assert.Same(item, heardItem);
+			Assert.Equal(PurchaseRequestResult.PaymentDeclined, heard);
+			Assert.False(DialogManager.Instance.IsActiveUI("PurchaseWaitDialog"));
+			Assert.Equal(int.MaxValue, StoreManager.Instance.TimeSincePurchase.TotalSeconds);
+		}
+
+		// E2: no item, or one with neither a gem cost nor an app-store product, cannot be bought.
+		[Fact]
+		public void PurchaseOfNoItemOrAnUnpricedItemIsRefusedBeforeAsking()
+		{
+			MakeCanvases();
+			PurchaseRequestResult? heard = null;
+
+			PurchaseManager.Instance.RequestPurchase(null, SpendPath.Debug, (i, r) => heard = r);
+			Assert.Equal(PurchaseRequestResult.InvalidStoreItemID, heard);
+
+			heard = null;
+			var unpriced = new StoreItem { UniqueID = 3, UniqueName = "Nothing" };
+			unpriced.Rewards.Add(new RCR(RCRID.Life, 1));
+			PurchaseManager.Instance.RequestPurchase(unpriced, SpendPath.Debug, (i, r) => heard = r);
+			Assert.Equal(PurchaseRequestResult.InvalidStoreItemID, heard);
+			Assert.False(DialogManager.Instance.IsActiveUI("PurchaseWaitDialog"));
+		}
+
+		// E2: the shop's special-offer module counts down to the end of its deal.
+		[Fact]
+		public void ShopSpecialOfferModuleCountsDownItsDeal()
+		{
+			MakeCanvases();
+			DialogController shop = DialogManager.Instance.Show("DarkenDialog");
+			var module = (SHOP_ModuleController)DialogManager.Instance.AddModuleOld("SHOP_Item", shop, shop.gameObject);
+
+			module.LoadData(new StoreDisplay { ItemID = 26, PrefabName = "SHOP_Item" }, DateTime.UtcNow.AddMinutes(90), "spring");
+			Assert.StartsWith("01:29:", module.Timer.text);
+			Assert.True(module.Wide);
+			Assert.Same(shop, module.ModuleParent);
+
+			module.Timer.text = string.Empty;
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.StartsWith("01:29:", module.Timer.text);
+		}
+	}
+}
