@@ -1,0 +1,7 @@
+/// <summary>
+/// The kind of hit that damages an obstacle. No caller names a value yet (FireFlyCollectAction only
+/// declares a field of it).
+/// </summary>
+public enum DamageType
+{
+}
