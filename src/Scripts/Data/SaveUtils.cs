@@ -119,6 +119,29 @@ public static class SaveUtils
 		SaveLoadManager.Instance.RequestSave();
 	}
 
+	public static LevelSaveData GetLevelSaveData(long levelId)
+	{
+		return new LevelSaveData { Score = GetInt(Save, "Level" + levelId, "Score"), StarCount = GetInt(Save, "Level" + levelId, "StarCount") };
+	}
+
+	/// <summary>
+	/// The letters held in reserve for a level's quote, kept until the level is beaten.
+	/// </summary>
+	public static List<LetterType> GetQuoteReserves(long levelId)
+	{
+		string saved = GetString(Save, "QuoteReserves", levelId.ToString());
+		List<LetterType> letters = new List<LetterType>();
+		if (!string.IsNullOrEmpty(saved))
+			foreach (string letter in saved.Split(','))
+				letters.Add(Utils.ParseEnum<LetterType>(letter, false));
+		return letters;
+	}
+
+	public static void SaveQuoteReserves(long levelId, List<LetterType> letters)
+	{
+		SetString(Save, "QuoteReserves", levelId.ToString(), string.Join(",", letters));
+	}
+
 	public static int GetAttempts(long levelId) { return GetInt(Save, "Level" + levelId, "Attempts"); }
 
 	/// <summary>
@@ -203,6 +226,13 @@ public static class SaveUtils
 	/// Counts one more broken streak; returns how many there have been.
 	/// </summary>
 	public static int IncrementRetBreakCount() { return Increase(Static, "Retention", "BreakCount"); }
+
+	/// <summary>
+	/// The login event saved for a day (an empty one for a day with none).
+	/// </summary>
+	public static LoginEvent GetLoginDay(int day) { return new LoginEvent(GetInt(Static, "LoginDays", day.ToString())); }
+
+	public static void SetLoginDay(int day, LoginEvent login) { SetInt(Static, "LoginDays", day.ToString(), login.DataInt); }
 
 	/// <summary>
 	/// Whether the login days already hold the streak (a day has been saved in that form).

@@ -14,6 +14,8 @@ public class Chapter
 
 	public int LevelCount;
 
+	public AreaData Data;
+
 	// Whether the player has been shown the chapter's special offer.
 	public bool SeenSpecialOffer;
 
