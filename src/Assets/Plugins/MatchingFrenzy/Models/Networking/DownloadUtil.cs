@@ -18,6 +18,8 @@ public class DownloadUtil : MonoBehaviour
 
 	public void Download<T>(DataType type, string name, DownloadRequestCallback callback, bool urlIncluded = false, bool hottest = false) where T : DataFile
 	{
+        if (ActiveDownloads.Count == 0)
+            CancelAll = false; // the canceled downloads have wound up
         if (CancelAll)
         {
             Logger.Log("Downloads have been canceled. cannot download: " + name, 2, LogTag.Data);

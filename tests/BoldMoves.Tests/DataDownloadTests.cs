@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	/// The data layer against the stand-in server, started in this process.
+	public class DataDownloadTests : EngineTest
+	{
+		readonly int mPort = FreePort();
+		readonly GameServer.Server mServer;
+
+		/// Does what GameControl does each frame for the data layer.
+		class JobPump : MonoBehaviour
+		{
+			void Update() { JobQueue.Instance.Update(); }
+		}
+
+		public DataDownloadTests()
+		{
+			mServer = new GameServer.Server(mPort, Path.Combine(DataFolder, "server"), Resources.Root);
+			Globals.URL = "http://127.0.0.1:" + mPort + "/";
+			new GameObject("GameControl").AddComponent<JobPump>();
+			JobQueue.Instance.Initialize();
+			DataManager.Instance.Initialize();
+			ManifestManager.Instance.Initialize();
+		}
+
+		public override void Dispose()
+		{
+			mServer.Dispose();
+			base.Dispose();
+		}
+
+		// S3: the manifest and a data file come from the CDN; the file is kept in the persistent-data folder.
+		[Fact]
+		public void DownloadsADataFileToThePersistentDataFolder()
+		{
+			Assert.True(DownloadManifest());
+			Assert.Equal(DataSource.Internet, ManifestManager.Instance.ManifestSource);
+
+			Assert.True(Download<LikesData>(DataType.Likes));
+
+			Assert.True(File.Exists(Path.Combine(DataFolder, "Data", "Likes.json")));
+			LikesData likes = DataManager.Instance.GetData<LikesData>(DataType.Likes, AccessLevel.StartAtServer);
+			Assert.Equal(DataSource.Internet, likes.Source);
+			Assert.Equal(256, likes.Likes["3"]);
+		}
+
+		// S3: with the server down the game uses its local copies: the one downloaded before, else its own.
+		[Fact]
+		public void FallsBackToLocalDataWithTheServerDown()
+		{
+			Assert.True(DownloadManifest());
+			Assert.True(Download<LikesData>(DataType.Likes));
+			Globals.URL = "http://127.0.0.1:" + FreePort() + "/";
+			DataManager.Instance.Initialize();
+			ManifestManager.Instance.Initialize();
+
+			Assert.False(DownloadManifest());
+			Assert.Equal(DataSource.Resources, ManifestManager.Instance.ManifestSource);
+			Assert.False(Download<LikesData>(DataType.Likes));
+			Assert.False(DataManager.Instance.HasData(DataType.Likes));
+
+			Assert.True(DataManager.Instance.LoadLocalData<LikesData>(DataType.Likes));
+			Assert.True(DataManager.Instance.LoadLocalData<TuningData>(DataType.Tuning));
+			Assert.Equal(DataSource.Internet, DataManager.Instance.GetDataSource(DataType.Likes));
+			Assert.Equal(DataSource.Resources, DataManager.Instance.GetDataSource(DataType.Tuning));
+			Assert.Equal(30, DataManager.Instance.GetData<TuningData>(DataType.Tuning, AccessLevel.StartAtServer).Lives.MinutesToGainLife);
+		}
+
+		// S3: killing the downloads under way does not stop later ones.
+		[Fact]
+		public void DownloadsAgainAfterKillingDownloads()
+		{
+			Assert.True(DownloadManifest());
+			bool? first = null;
+			DataManager.Instance.DownloadData<TuningData>(DataType.Tuning, (success, type) => first = success);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			DataManager.Instance.KillDataDownloads();
+			Assert.True(RunUntil(() => first != null));
+
+			Assert.True(Download<TuningData>(DataType.Tuning));
+		}
+
+		// S3: a CDN that takes the request and never answers: the manifest download gives up in time.
+		[Fact]
+		public void GivesUpOnAManifestTheServerNeverSends()
+		{
+			var silent = new TcpListener(IPAddress.Loopback, 0);
+			silent.Start();
+			Globals.URL = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/";
+			try
+			{
+				Assert.False(DownloadManifest());
+				Assert.Equal(DataSource.Resources, ManifestManager.Instance.ManifestSource);
+			}
+			finally
+			{
+				silent.Stop();
+			}
+		}
+
+		bool DownloadManifest()
+		{
+			bool? result = null;
+			ManifestManager.Instance.DownloadManifest(success => result = success);
+			Assert.True(RunUntil(() => result != null));
+			return result.Value;
+		}
+
+		bool Download<T>(DataType type) where T : DataFile
+		{
+			bool? result = null;
+			DataManager.Instance.DownloadData<T>(type, (success, t) => result = success);
+			Assert.True(RunUntil(() => result != null));
+			return result.Value;
+		}
+
+		/// Runs frames at about the device's pace, as the downloads' time-outs count game time.
+		static bool RunUntil(Func<bool> done)
+		{
+			for (int frame = 0; frame < 600; frame++)
+			{
+				if (done())
+					return true;
+				FrameLoop.Step(FrameLoop.kFrameTime);
+				Thread.Sleep(5);
+			}
+			return done();
+		}
+
+		static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+	}
+}
