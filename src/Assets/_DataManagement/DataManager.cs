@@ -158,7 +158,7 @@ public class DataManager
 		lock (mLock)
 		{
 			mIndex.Files[type.ToString()] = name;
-			WriteFile(folder + kIndexFile, mIndex);
+			SaveIndex();
 		}
 		Store(type, data);
 	}
@@ -281,7 +281,7 @@ public class DataManager
 			lock (mLock)
 			{
 				mIndex.Branches[type.ToString()] = branch;
-				WriteFile(PDP_PATH + kDownloadFolder + kIndexFile, mIndex);
+				SaveIndex();
 			}
 			return true;
 		}
@@ -393,6 +393,11 @@ public class DataManager
 	{
 		lock (mLock)
 			mData[type] = data;
+	}
+
+	private void SaveIndex()
+	{
+		WriteFile(PDP_PATH + kDownloadFolder + kIndexFile, mIndex);
 	}
 
 	private string DownloadedFile(DataType type)
