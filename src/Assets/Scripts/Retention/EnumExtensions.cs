@@ -1,0 +1,5 @@
+// RetentionManager.cs imports this namespace and uses nothing from it; this type only makes the namespace resolve.
+namespace EnumExtensions
+{
+	static class EnumExtensionsNamespace { }
+}

@@ -1,0 +1,5 @@
+// TileEditorController.cs imports this namespace and uses nothing from it; this type only makes the namespace resolve.
+namespace Common
+{
+    static class CommonNamespace { }
+}

@@ -1,0 +1,5 @@
+// DebugMenu.cs imports this namespace and uses nothing from it; this type only makes the namespace resolve.
+namespace Tile
+{
+	static class TileNamespace { }
+}

@@ -1,0 +1,5 @@
+// MinInfoController.cs imports this namespace and uses nothing from it; this type only makes the namespace resolve.
+namespace Stores
+{
+    static class StoresNamespace { }
+}

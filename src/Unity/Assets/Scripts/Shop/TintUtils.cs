@@ -1,0 +1,5 @@
+// ShopController.cs imports this namespace and uses nothing from it; this type only makes the namespace resolve.
+namespace TintUtils
+{
+    static class TintUtilsNamespace { }
+}
