@@ -13,7 +13,7 @@ public class IntroLoadingScreen : MonoBehaviour {
 	}
 
 	IEnumerator StartLoadingScene() {
-		AsyncOperation loading = SceneManager.LoadSceneAsync("Main");
+		AsyncOperation loading = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Main");
 		loading.allowSceneActivation = false;
 
 		while (!loading.isDone) {

@@ -4,7 +4,7 @@ using System.Globalization;
 
 /// <summary>
 /// The store's items and the time of the player's last purchase. The items come from the store data
-/// (StoreData, read by StartUp through the DataManager: not here yet).
+/// (StoreData) and what the shop shows from the shop data (ShopData), both read by StartUp.
 /// </summary>
 public class StoreManager
 {
@@ -14,6 +14,11 @@ public class StoreManager
     private static StoreManager sInstance;
 
     private List<StoreItem> mItems = new List<StoreItem>();
+
+    /// <summary>
+    /// What the shop shows.
+    /// </summary>
+    public ShopData Shop { get; private set; }
 
     public static StoreManager Instance
     {
@@ -25,6 +30,41 @@ public class StoreManager
             }
             return sInstance;
         }
+    }
+
+    /// <summary>
+    /// Reads the store's items and the shop's displays.
+    /// </summary>
+    public bool StartUp()
+    {
+        StoreData store = DataManager.Instance.GetData<StoreData>(DataType.Store, AccessLevel.StartAtServer);
+        Shop = DataManager.Instance.GetData<ShopData>(DataType.Shop, AccessLevel.StartAtServer);
+        if (store == null || store.Items == null || Shop == null)
+        {
+            return false;
+        }
+        mItems = new List<StoreItem>(store.Items);
+        return true;
+    }
+
+    /// <summary>
+    /// The special offer shown large on top of the shop, while it lasts (null when there is none);
+    /// when the shop opened for an item, only an offer that gives the gems that item costs.
+    /// </summary>
+    public StoreDisplay GetLargeDisplayItem(out DateTime expires, StoreItem forItem)
+    {
+        expires = DateTime.MaxValue;
+        if (Shop == null || Shop.LargeDisplay == null || Shop.LargeDisplayEndTime <= TimeKeeper.SafeUtcTime)
+        {
+            return null;
+        }
+        StoreItem offer = GetStoreItemByUniqueID(Shop.LargeDisplay.ItemID);
+        if (offer == null || (forItem != null && offer.GetAmountOfRewardType(RCRID.Gem) + Inventory.Instance.CountOf(RCRID.Gem) < forItem.GetAmountOfCostType(RCRID.Gem)))
+        {
+            return null;
+        }
+        expires = Shop.LargeDisplayEndTime;
+        return Shop.LargeDisplay;
     }
 
     public StoreItem GetStoreItemByUniqueID(int id)

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A marker on the map (a level, a theme's progress, a portal …); the map focuses on one at a time.
+/// </summary>
+public class BaseMapMarker : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// The tutorials data file (Data/Tutorials.json). It holds no tutorials yet, only its version.
+/// </summary>
+[Serializable]
+public class TutorialsData : DataFile
+{
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// The quote being solved in a level.
+/// </summary>
+public class Phrase
+{
+	public PhraseData Data;
+
+	public Phrase(PhraseData data)
+	{
+		Data = data;
+	}
+}
