@@ -900,6 +900,7 @@ public class InitManager : MonoBehaviour
         Logger.Log("FAILED INITIALIZATION", LogLevel.Error);
         mFailed = true;
         mInitializePhaseComplete = true;
+        mDownloadDataPhaseComplete = mStartUpPhaseComplete = true; // a later phase's failure ends the wait too
         DialogManager.Instance.Show("InitLogDialog");
         PrintLog();
     }
