@@ -96,5 +96,20 @@ namespace BoldMoves.Tests
 			Assert.Contains("LoadCoreData Failed StartUp - Initialization Cannot continue.", log.Log.text);
 			Assert.NotEqual(GameState.Map, Game.Instance.CurrentState);
 		}
+
+		// S9: the boot scene's loading screen loads the Main scene and lets it in once it is ready.
+		[Fact]
+		public void TheBootSceneLoadsTheMainScene()
+		{
+			var boot = new GameObject("IntroLoading");
+			boot.SetActive(false);
+			IntroLoadingScreen screen = boot.AddComponent<IntroLoadingScreen>();
+			screen.TextLoading = new GameObject("TextLoading").AddComponent<Text>();
+			screen.TextPercent = new GameObject("TextPercent").AddComponent<Text>();
+			boot.SetActive(true);
+
+			Assert.True(RunUntil(() => GameObject.Find("Main") != null, 2f));
+			Assert.NotNull(GameObject.Find("Main").GetComponent<GameControl>());
+		}
 	}
 }

@@ -22,7 +22,7 @@ public class IntroLoadingScreen : MonoBehaviour {
 			if (loading.progress >= .9f) {
 				loading.allowSceneActivation = true;
 			}
-			yield return loading;
+			yield return null;
 		}
 
 		Logger.Log ("Loading scene Main",1,LogTag.Default);
