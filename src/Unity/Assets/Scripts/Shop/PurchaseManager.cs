@@ -85,10 +85,7 @@ public class PurchaseManager
     // The game server spends the gems or checks the receipt, and answers through PurchaseValidator.
     private void PostToServer(string certificate)
     {
-        // To be: AccountManager.Instance.PostPurchase(mItem.UniqueID, certificate, mTransactionID);
-        // AccountManager is not in the build yet, so no server can be asked: the purchase fails.
-        Logger.Log("No game server to take the purchase of " + mItem.UniqueName, 4, LogTag.Store);
-        PurchaseValidator(false, mItem.UniqueID, false, mTransactionID, certificate);
+        AccountManager.Instance.PostPurchase(mItem.UniqueID, certificate, mTransactionID);
     }
 
     /// <summary>
@@ -109,7 +106,7 @@ public class PurchaseManager
             return;
         }
 
-        // To be: Inventory.ProcessSuccess(mItem) (the costs and rewards), once Inventory builds.
+        Inventory.ProcessSuccess(mItem);
         StoreManager.Instance.RecordPurchase();
         Finish(PurchaseRequestResult.UnableToFindProduct, PurchaseRequestFlags.None);
     }
