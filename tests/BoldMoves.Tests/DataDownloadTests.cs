@@ -82,7 +82,7 @@ namespace BoldMoves.Tests
 			DataManager.Instance.DownloadData<TuningData>(DataType.Tuning, (success, type) => first = success);
 			FrameLoop.Step(FrameLoop.kFrameTime);
 			DataManager.Instance.KillDataDownloads();
-			Assert.True(RunUntil(() => first != null));
+			Assert.True(RunRealTime(() => first != null, 20f));
 
 			Assert.True(Download<TuningData>(DataType.Tuning));
 		}
@@ -109,7 +109,7 @@ namespace BoldMoves.Tests
 		{
 			bool? result = null;
 			ManifestManager.Instance.DownloadManifest(success => result = success);
-			Assert.True(RunUntil(() => result != null));
+			Assert.True(RunRealTime(() => result != null, 20f));
 			return result.Value;
 		}
 
@@ -117,21 +117,8 @@ namespace BoldMoves.Tests
 		{
 			bool? result = null;
 			DataManager.Instance.DownloadData<T>(type, (success, t) => result = success);
-			Assert.True(RunUntil(() => result != null));
+			Assert.True(RunRealTime(() => result != null, 20f));
 			return result.Value;
-		}
-
-		/// Runs frames at about the device's pace, as the downloads' time-outs count game time.
-		static bool RunUntil(Func<bool> done)
-		{
-			for (int frame = 0; frame < 600; frame++)
-			{
-				if (done())
-					return true;
-				FrameLoop.Step(FrameLoop.kFrameTime);
-				Thread.Sleep(5);
-			}
-			return done();
 		}
 
 		static int FreePort()

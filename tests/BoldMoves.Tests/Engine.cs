@@ -37,6 +37,24 @@ namespace BoldMoves.Tests
 			return ui.transform;
 		}
 
+		/// Runs frames paced in real time, as the host runs them (time-outs of downloads and requests
+		/// count game time), until the condition holds; false if it did not within the time.
+		protected static bool RunRealTime(Func<bool> done, float seconds)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			double last = 0;
+			while (clock.Elapsed.TotalSeconds < seconds)
+			{
+				if (done())
+					return true;
+				System.Threading.Thread.Sleep(5);
+				double now = clock.Elapsed.TotalSeconds;
+				FrameLoop.Step((float)(now - last));
+				last = now;
+			}
+			return done();
+		}
+
 		public virtual void Dispose()
 		{
 			FrameLoop.Reset();

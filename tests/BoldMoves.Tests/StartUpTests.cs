@@ -39,18 +39,6 @@ namespace BoldMoves.Tests
 			base.Dispose();
 		}
 
-		// Frames paced in real time, as the host runs them: the downloads' time-outs count game time.
-		static bool RunUntil(Func<bool> done, float seconds)
-		{
-			for (float t = 0f; t < seconds; t += FrameLoop.kFrameTime)
-			{
-				if (done())
-					return true;
-				FrameLoop.Step(FrameLoop.kFrameTime);
-				Thread.Sleep(5);
-			}
-			return done();
-		}
 
 		static InitManager StartGame()
 		{
@@ -66,7 +54,7 @@ namespace BoldMoves.Tests
 			IntroScreenController intro = DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog");
 			Assert.NotNull(intro);
 
-			Assert.True(RunUntil(() => init.Initialized, 30f), init.GetLog());
+			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
 			FrameLoop.Step(FrameLoop.kFrameTime);
 
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
@@ -88,8 +76,8 @@ namespace BoldMoves.Tests
 			File.WriteAllText(Path.Combine(mResources, "Data", "Levels.json"), "{ \"Version\": 2 }");
 			InitManager init = StartGame();
 
-			Assert.True(RunUntil(() => DialogManager.Instance.GetActiveDialog("InitLogDialog") != null, 30f), init.GetLog());
-			RunUntil(() => false, 0.5f);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("InitLogDialog") != null, 30f), init.GetLog());
+			RunRealTime(() => false, 0.5f);
 
 			Assert.False(init.Initialized);
 			InitLogController log = DialogManager.Instance.GetActiveDialog<InitLogController>("InitLogDialog");
@@ -108,7 +96,7 @@ namespace BoldMoves.Tests
 			screen.TextPercent = new GameObject("TextPercent").AddComponent<Text>();
 			boot.SetActive(true);
 
-			Assert.True(RunUntil(() => GameObject.Find("Main") != null, 2f));
+			Assert.True(RunRealTime(() => GameObject.Find("Main") != null, 2f));
 			Assert.NotNull(GameObject.Find("Main").GetComponent<GameControl>());
 		}
 	}
