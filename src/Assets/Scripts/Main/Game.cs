@@ -8,7 +8,7 @@ using UnityEngine;
 /// (retention, tutorials, power-ups, star map). InitManager starts it up; FinishInitialization
 /// takes it to the map.
 /// </summary>
-public class Game
+public partial class Game
 {
 	private static Game mInstance;
 

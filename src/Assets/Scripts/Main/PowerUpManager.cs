@@ -2,7 +2,7 @@
 /// Which power-ups the player has unlocked (by reaching a level, or by being given one); kept in
 /// the player's save.
 /// </summary>
-public class PowerUpManager
+public partial class PowerUpManager
 {
 	private const string kRecord = "PowerUps";
 

@@ -8,7 +8,7 @@ using REST;
 /// on the map's pies of six slices (pack k = pie k / 6, slice k % 6). Results are saved on the
 /// device and synced with the server profile (level scores, and the packs' themes).
 /// </summary>
-public class ProgressManager
+public partial class ProgressManager
 {
 	private const int kSlicesPerPie = 6;
 	private const string kThemesRecord = "ThemeProgress";

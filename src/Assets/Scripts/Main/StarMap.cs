@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The star goals of the levels: the scores that earn one, two and three stars.
 /// </summary>
-public class StarMap
+public partial class StarMap
 {
 	private readonly Dictionary<long, List<int>> mGoals = new Dictionary<long, List<int>>();
 

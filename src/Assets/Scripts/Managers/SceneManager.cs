@@ -6,7 +6,7 @@ using UnityEngine;
 /// (CanvasBeacon Main) and the alert canvas above it (CanvasBeacon Tutorial). A scene is a root
 /// object by name ("Game", "Map" …) that whole groups of objects are moved into and cleared with.
 /// </summary>
-public class SceneManager
+public partial class SceneManager
 {
 	private static SceneManager mInstance;
 

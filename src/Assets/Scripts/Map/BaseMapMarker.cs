@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// A marker on the map (a level, a theme's progress, a portal …); the map focuses on one at a time.
 /// </summary>
-public class BaseMapMarker : MonoBehaviour
+public partial class BaseMapMarker : MonoBehaviour
 {
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// player's touches, and the marker it shows off. A dialog over the map locks it and resumes it
 /// when it leaves; modal dialogs stack their locks.
 /// </summary>
-public class MapManager : MonoBehaviour
+public partial class MapManager : MonoBehaviour
 {
 	private int mModalLocks;
 	private bool mLocked;

@@ -1,7 +1,7 @@
 /// <summary>
 /// The game's tutorials, from the tutorials data (Data/Tutorials.json).
 /// </summary>
-public class TutorialManager
+public partial class TutorialManager
 {
 	public TutorialsData Data { get; private set; }
 

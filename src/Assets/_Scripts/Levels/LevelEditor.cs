@@ -1,7 +1,7 @@
 /// <summary>
 /// The level editor: the level being edited.
 /// </summary>
-public class LevelEditor
+public partial class LevelEditor
 {
 	private static LevelEditor mInstance;
 

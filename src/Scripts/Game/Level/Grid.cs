@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The board's squares, numbered row by row from the top left, and the tile on each.
 /// </summary>
-public class Grid
+public partial class Grid
 {
 	public int Width;
 	public int Height;

@@ -1,7 +1,7 @@
 /// <summary>
 /// A level's board: the grid of squares and how large its squares are drawn.
 /// </summary>
-public class Layout
+public partial class Layout
 {
 	public Grid Grid;
 

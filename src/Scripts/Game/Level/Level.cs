@@ -3,7 +3,7 @@
 /// the player's score and continues so far. (Level play fills in the rest; this is what the
 /// systems outside the board read.)
 /// </summary>
-public class Level
+public partial class Level
 {
 	public LevelData Data;
 	public LevelSource Source;
@@ -35,7 +35,7 @@ public class Level
 /// <summary>
 /// What is left of a level's limits: moves, or seconds in a speed level.
 /// </summary>
-public class LevelGoals
+public partial class LevelGoals
 {
 	public int MovesRemaining;
 	public int SecondsLeft;

@@ -1,7 +1,7 @@
 /// <summary>
 /// The quote being solved in a level.
 /// </summary>
-public class Phrase
+public partial class Phrase
 {
 	public PhraseData Data;
 

@@ -2,7 +2,7 @@
 /// An episode on the calendar: its schedule and its levels (the level pack of the event, tagged
 /// "Episode<ID>"). The event's levels have the indices LevelIndexOffset + 1 on.
 /// </summary>
-public class Episode
+public partial class Episode
 {
 	public EpisodeSchedule Schedule { get; private set; }
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// level (level indices from 10001 on). StartUp finds the episode running today and archives the
 /// ones that ran before, with the quotes the player collected in them.
 /// </summary>
-public class EpisodeManager
+public partial class EpisodeManager
 {
 	private static EpisodeManager mInstance;
 

@@ -5,7 +5,7 @@ using System.Globalization;
 /// Infinite lives: bought or won as hours or minutes, they run on the safe clock until their end
 /// time, which is kept in the static save (it stays with the device, as the lives do).
 /// </summary>
-public class LifeManager
+public partial class LifeManager
 {
 	private const string kRecord = "Lives";
 	private const string kInfiniteEndField = "InfiniteEnd";

@@ -6,7 +6,7 @@ using System.Globalization;
 /// The store's items and the time of the player's last purchase. The items come from the store data
 /// (StoreData) and what the shop shows from the shop data (ShopData), both read by StartUp.
 /// </summary>
-public class StoreManager
+public partial class StoreManager
 {
     private const string kRecord = "Shop";
     private const string kLastPurchase = "LastPurchaseTime";
