@@ -3,6 +3,7 @@
 // screen as text whenever it changes and takes typed lines as the player's touches:
 //   click <object path>        touch a button (path from the canvas, e.g. IntroScreenDialog/PlayButton)
 //   type <object path> <text>  type into an input field
+//   touch <fingers>            put that many fingers on the screen for a frame (4: the debug menu)
 //   wait <seconds>             let the game run
 //   screen                     print the screen now
 //   quit                       leave (so does the end of the input)
@@ -53,6 +54,11 @@ static class Program
 			double now = sClock.Elapsed.TotalSeconds;
 			FrameLoop.Step((float)Math.Min(now - last, 0.25));
 			last = now;
+			if (sLiftFingers)
+			{
+				TouchScreen.Release();
+				sLiftFingers = false;
+			}
 			if (now - sLastPrint >= 0.5)
 				PrintScreen(false);
 
@@ -67,6 +73,7 @@ static class Program
 	}
 
 	static double sWaitUntil;
+	static bool sLiftFingers;
 
 	static void ReadInput()
 	{
@@ -107,10 +114,25 @@ static class Program
 				if (field == null)
 					Console.WriteLine("[host] no input field " + (words.Length > 1 ? words[1] : ""));
 				else
+				{
+					// The player types, then leaves the field.
 					field.text = words.Length > 2 ? words[2] : "";
+					field.onEndEdit.Invoke(field.text);
+				}
+				return true;
+			case "touch":
+				int fingers;
+				if (words.Length < 2 || !int.TryParse(words[1], out fingers) || fingers < 1)
+				{
+					Console.WriteLine("[host] touch <fingers>");
+					return true;
+				}
+				var centre = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+				TouchScreen.Press(Enumerable.Range(0, fingers).Select(i => centre + new Vector2(60f * i, 0f)).ToArray());
+				sLiftFingers = true;
 				return true;
 			default:
-				Console.WriteLine("[host] commands: click <path>, type <path> <text>, wait <seconds>, screen, quit");
+				Console.WriteLine("[host] commands: click <path>, type <path> <text>, touch <fingers>, wait <seconds>, screen, quit");
 				return true;
 		}
 	}

@@ -78,7 +78,7 @@ namespace UnityEngine
 				Messages.Send(c, "OnApplicationPause", paused);
 		}
 
-		/// Destroys every scene object and clears time: a fresh start for the next run.
+		/// Destroys every scene object, clears time and the touches: a fresh start for the next run.
 		public static void Reset()
 		{
 			foreach (GameObject go in GameObject.sSceneObjects.ToArray())
@@ -88,6 +88,7 @@ namespace UnityEngine
 			sCoroutines.Clear();
 			sDestroyQueue.Clear();
 			Time.Reset();
+			TouchScreen.Release();
 		}
 
 		static List<Component> LiveBehaviours()

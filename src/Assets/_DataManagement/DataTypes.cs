@@ -24,6 +24,7 @@ public enum DataType
 	Facebook,
 	AmazonUpload,
 	GameResources,
+	AutoPlayerHistory,
 }
 
 /// <summary>

@@ -67,7 +67,7 @@ public class DebugTimeController : DialogController
 
         Fade(Darken.gameObject, 0, 0, .3f);
         EpisodeManager.Instance.ParseCurrentAndUpcoming();
-        if (Game.Instance.CurrentState == State.InMap)
+        if (Game.Instance.CurrentState == GameState.Map)
         {
             DialogManager.Instance.Show("MapHUD");
         }

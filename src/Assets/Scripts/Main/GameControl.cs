@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The game's start: sits on the "Main" object beside the InitManager. Its Start begins the
 /// initialization; each frame it pumps what no other object drives (the account server's requests,
-/// the job queue's main-thread jobs); pausing and resuming the app reach the notifications.
+/// the job queue's main-thread jobs, the touches); pausing and resuming the app reach the notifications.
 /// </summary>
 public class GameControl : MonoBehaviour
 {
@@ -53,6 +53,7 @@ public class GameControl : MonoBehaviour
 	{
 		AccountManager.Instance.Update();
 		JobQueue.Instance.Update();
+		InputManager.Instance.Update();
 		if (!mSessionStarted && Init.Initialized)
 		{
 			// The session begins unpaused: the come-back notifications count from now.

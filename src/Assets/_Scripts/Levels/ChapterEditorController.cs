@@ -228,7 +228,7 @@ public class ChapterEditorController : DialogController
 		{
 			for(int j = 0; j < mAreas[i].MarkerThumbnails.Count; j++)
 			{
-				if(mAreas[i].MarkerThumbnails[j].Data.ID == CurrentSelectedLevel.Data.ID)
+				if(mAreas[i].MarkerThumbnails[j].Id == CurrentSelectedLevel.Data.ID)
 				{
 					current = mAreas[i];
 					thumbnailIndex = j;
@@ -269,7 +269,7 @@ public class ChapterEditorController : DialogController
 		{
 			for(int j = 0; j < mAreas[i].MarkerThumbnails.Count; j++)
 			{
-				if(mAreas[i].MarkerThumbnails[j].Data.ID == level.Data.ID)
+				if(mAreas[i].MarkerThumbnails[j].Id == level.Data.ID)
 				{
 					current = mAreas[i];
 					index = j;
@@ -305,7 +305,7 @@ public class ChapterEditorController : DialogController
 		{
 			for(int j = 0; j < mAreas[i].MarkerThumbnails.Count; j++)
 			{
-				if(mAreas[i].MarkerThumbnails[j].Data.ID == level.Data.ID)
+				if(mAreas[i].MarkerThumbnails[j].Id == level.Data.ID)
 				{
 					current = mAreas[i];
 					thumbnailIndex = j;
@@ -368,12 +368,12 @@ public class ChapterEditorController : DialogController
 		{
 			for(int j = 0; j < mAreas[i].MarkerThumbnails.Count; j++)
 			{
-				if(mAreas[i].MarkerThumbnails[j].Data.ID == level.Data.ID)
+				if(mAreas[i].MarkerThumbnails[j].Id == level.Data.ID)
 				{
 					current = mAreas[i];
 					thumbnailIndex = j;
 				}
-				else if(mAreas[i].MarkerThumbnails[j].Data.ID == CurrentSelectedLevel.Data.ID)
+				else if(mAreas[i].MarkerThumbnails[j].Id == CurrentSelectedLevel.Data.ID)
 				{
 					other = mAreas[i];
 					otherIndex = j;

@@ -1,0 +1,310 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	/// T1, T3, T4: the developer tools of the debug build, reached as a developer reaches them: the
+	/// game started from its Main prefab against the stand-in server, a four-finger touch, the
+	/// debug menu's buttons.
+	public class ToolsTests : EngineTest
+	{
+		readonly GameServer.Server mServer;
+
+		public ToolsTests()
+		{
+			// The editors keep their state for the session: each test is a new session.
+			typeof(LevelEditor).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(AutoPlayerManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			Globals.LastChapterEditorChapter = "0";
+			Globals.UnsavedLevelEdits = ColorStatus.Transparent;
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			string resources = Path.Combine(DataFolder, "cdn-resources");
+			Directory.CreateDirectory(Path.Combine(resources, "Data"));
+			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))
+				File.Copy(file, Path.Combine(resources, "Data", Path.GetFileName(file)));
+			CompleteTheLevels(Path.Combine(resources, "Data", "Levels.json"));
+			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), resources);
+			string url = "http://127.0.0.1:" + port + "/";
+			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
+			Globals.URL = url;
+			Globals.AssetURL = url + "AssetBundles/android_";
+		}
+
+		public override void Dispose()
+		{
+			TimeKeeper.SetDebugOffsetTime(0, 0, 0);
+			mServer.Dispose();
+			base.Dispose();
+		}
+
+		// The editor draws a level's moves, spawns and goals: the published levels carry them.
+		static void CompleteTheLevels(string file)
+		{
+			JObject data = JObject.Parse(File.ReadAllText(file));
+			foreach (JObject level in data["LevelsList"])
+			{
+				level["Width"] = 9;
+				level["Height"] = 9;
+				level["Grid"] = new JArray();
+				level["Objectives"] = new JArray();
+				level["StarGoals"] = new JArray(0, 1000, 2000, 3000);
+				level["SpawnTiles"] = new JArray(new JObject { ["Type"] = "Red", ["Active"] = true, ["Weight"] = 10 }, new JObject { ["Type"] = "Blue", ["Active"] = true, ["Weight"] = 10 });
+				level["GamePlay"] = new JObject { ["Moves"] = 20 };
+			}
+			File.WriteAllText(file, data.ToString());
+		}
+
+		static void StartGame()
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
+			Assert.True(RunRealTime(() => GameControl.Instance.Init.Initialized, 30f), GameControl.Instance.Init.GetLog());
+		}
+
+		static void FourFingerTouch()
+		{
+			TouchScreen.Press(new Vector2(400, 900), new Vector2(460, 900), new Vector2(520, 900), new Vector2(580, 900));
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Release();
+			FrameLoop.Step(FrameLoop.kFrameTime);
+		}
+
+		static void Press(DialogController dialog, string path)
+		{
+			Transform button = dialog.transform.Find(path);
+			Assert.True(button != null, path);
+			Assert.True(button.GetComponent<Button>().Press(), path);
+			FrameLoop.Run(0.5f);
+		}
+
+		static T Active<T>(string name) where T : DialogController
+		{
+			T dialog = DialogManager.Instance.GetActiveDialog<T>(name);
+			Assert.NotNull(dialog);
+			return dialog;
+		}
+
+		static ChapterEditorController OpenChapterEditor()
+		{
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/ChapterEditorButton");
+			return Active<ChapterEditorController>("ChapterEditorDialog");
+		}
+
+		static ChapterAreaModuleController[] Areas(ChapterEditorController editor)
+		{
+			return editor.ContentArea.GetComponentsInChildren<ChapterAreaModuleController>();
+		}
+
+		static string[] Names(ChapterAreaModuleController area)
+		{
+			return area.MarkerThumbnails.Select(t => t.NameText.text).ToArray();
+		}
+
+		// Touches a level's thumbnail and picks an option of the pop-up it opens.
+		static void ChooseOption(LevelThumbnailController level, string option)
+		{
+			Assert.True(level.NormalButton.GetComponent<Button>().Press());
+			FrameLoop.Run(0.2f);
+			var options = Active<LevelThumbnailOptionsController>("LevelThumbnailOptionsDialog");
+			Button button = options.GetComponentsInChildren<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == option);
+			Assert.True(button != null, option);
+			button.Press();
+			FrameLoop.Run(0.5f);
+		}
+
+		// T3: the four-finger touch opens the debug menu; its debug time dialog moves the game's clock.
+		[Fact]
+		public void FourFingerTouchOpensTheDebugMenuWhoseTimeDialogOffsetsTheClock()
+		{
+			StartGame();
+			FourFingerTouch();
+
+			var menu = Active<DebugMainController>("DebugMainMenu");
+			Assert.Equal(AccountManager.Instance.DeviceID, menu.DeviceID.text);
+			Assert.Equal(new[] { "Clear Save Data", "Invite Friends", "Make Today Last Login", "ShowAchievements", "Reset Achievements", "Test Login Speed" },
+				menu.mActiveButtons.Where(b => b.gameObject.activeSelf).Select(b => b.GetComponentInChildren<Text>().text));
+
+			Press(menu, "MainPanel/ToolButtons/DebugTimeButton");
+			var time = Active<DebugTimeController>("DebugTimeDialog");
+			Assert.Equal("0:0:0:0", time.DebugOffset.text);
+			Press(time, "ContentBackground/DaysScroll/Up");
+			Press(time, "ContentBackground/DaysScroll/Up");
+			Press(time, "ContentBackground/HoursScroll/Up");
+			Press(time, "ContentBackground/SetButton");
+
+			Assert.Equal(new TimeSpan(2, 1, 0, 0), TimeKeeper.DebugOffset);
+			Assert.True((TimeKeeper.SafeUtcTime - DateTime.UtcNow - TimeKeeper.OfflineOffset - new TimeSpan(2, 1, 0, 0)).Duration() < TimeSpan.FromSeconds(1));
+			Assert.Null(DialogManager.Instance.GetActiveDialog("DebugTimeDialog"));
+			Assert.Null(DialogManager.Instance.GetActiveDialog("DebugMainMenu"));
+		}
+
+		// T3: the level jump beats the levels before the one chosen.
+		[Fact]
+		public void LevelJumpBeatsTheLevelsBeforeTheOneChosen()
+		{
+			StartGame();
+			Assert.Equal(1, Game.Instance.Progress.CurrentActiveLevel);
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/LevelJumpButton");
+
+			var jump = Active<DebugLevelJumpController>("DebugLevelJumpDialog");
+			for (int i = 0; i < 4; i++)
+				Press(jump, "ContentBackground/LevelRange/Up");
+			Press(jump, "ContentBackground/SetLevelsButton");
+
+			Assert.Equal(4, Game.Instance.Progress.CurrentActiveLevel);
+			Assert.True(SaveUtils.GetAlreadyBeat(3));
+			Assert.False(SaveUtils.GetAlreadyBeat(4));
+			Assert.Null(DialogManager.Instance.GetActiveDialog("DebugLevelJumpDialog"));
+			Assert.Null(DialogManager.Instance.GetActiveDialog("DebugMainMenu"));
+		}
+
+		// T3: the console (the info overlay) shows the init log during start-up, then the game's
+		// versions and account; the manifest viewer shows the manifest, the build and the init log.
+		[Fact]
+		public void ConsoleShowsTheInitLogThenTheGamesInfoAndTheManifestViewerTheManifest()
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/ConsoleButton");
+			var info = Active<MinInfoController>("MinInfoDialog");
+			Assert.Contains("BOLD MOVES Initialization Log:", info.InitLog.text);
+			Assert.True(info.InitPanel.activeSelf);
+
+			Assert.True(RunRealTime(() => GameControl.Instance.Init.Initialized, 30f));
+			FrameLoop.Run(1.2f);
+			Assert.False(info.InitPanel.activeSelf);
+			Assert.Contains("LD: 1", info.LeftLabel.text);
+			Assert.Contains("ID: " + AccountManager.Instance.DeviceID, info.RightLabel.text);
+			Assert.Contains("UTC Time: ", info.TopLeftLabel.text);
+
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/ManifestButton");
+			var manifest = Active<ManifestViewerController>("ManifestViewerDialog");
+			Assert.Equal("Normal Build", manifest.BuildType.text);
+			Assert.Contains("Data/Levels.json", manifest.ManifestText.text);
+			Assert.Contains("FULL GAME INITIALIZATION COMPLETE", manifest.InitializationLog.text);
+			Press(manifest, "Panel/CloseButton");
+			Assert.Null(DialogManager.Instance.GetActiveDialog("ManifestViewerDialog"));
+		}
+
+		// T1: the chapter editor opens on the chapter last edited, with its levels' thumbnails and the
+		// unassigned levels; the chapter jump takes it to another chapter.
+		[Fact]
+		public void ChapterEditorShowsTheChaptersLevelsAndJumpsToAnotherChapter()
+		{
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+
+			ChapterAreaModuleController[] areas = Areas(editor);
+			Assert.Equal(2, areas.Length);
+			Assert.Equal("Chapter 0: Chapter 1", areas[0].AreaTitle.text);
+			Assert.Equal(new[] { "Level 1", "Level 2", "Level 3", "ProgressMarker" }, Names(areas[0]));
+			Assert.Equal("20", areas[0].MarkerThumbnails[0].Moves.text);
+			Assert.Equal("Unassigned Levels", areas[1].AreaTitle.text);
+			Assert.Empty(areas[1].MarkerThumbnails);
+
+			Press(editor, "ChaptersButton");
+			var jump = Active<ChapterJumpController>("ChapterJumpDialog");
+			Assert.Equal(new[] { "0: Chapter 1", "1: Chapter 2" }, jump.Chapters.Select(c => c.ChapterName.text));
+			Assert.Equal("41A6C2", jump.Chapters[1].ColorString.text);
+			Press(jump.Chapters[1], "SelectButton");
+
+			Assert.Null(DialogManager.Instance.GetActiveDialog("ChapterJumpDialog"));
+			areas = Areas(editor);
+			Assert.Equal("Chapter 1: Chapter 2", areas[0].AreaTitle.text);
+			Assert.Equal(new[] { "Level 4", "Level 5", "Level 6", "ProgressMarker" }, Names(areas[0]));
+			Assert.Equal(ColorStatus.Transparent, editor.SaveStatus);
+		}
+
+		// T1: a level duplicated goes to the unassigned levels with a new ID; picked and swapped with a
+		// chapter's level, the two change places, and the chapter's new order is kept on closing.
+		[Fact]
+		public void DuplicatedLevelSwapsWithAChaptersLevel()
+		{
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			ChapterAreaModuleController[] areas = Areas(editor);
+
+			ChooseOption(areas[0].MarkerThumbnails[0], "Duplicate");
+			Assert.Equal(new[] { "COPY:Level 1" }, Names(areas[1]));
+			Assert.Equal(7, areas[1].MarkerThumbnails[0].Id);
+
+			ChooseOption(areas[1].MarkerThumbnails[0], "Select/Move");
+			Assert.True(editor.LevelSelected);
+			Assert.True(areas[0].MarkerThumbnails[1].NormalButton.GetComponent<Button>().Press());
+			FrameLoop.Run(0.2f);
+
+			Assert.Equal(new[] { "Level 1", "COPY:Level 1", "Level 3", "ProgressMarker" }, Names(areas[0]));
+			Assert.Equal(new[] { "Level 2" }, Names(areas[1]));
+			Assert.Equal(new[] { "u" }, LevelEditor.Instance.DirtyPacks);
+			Assert.Equal(7, Game.Instance.GetLevelDataFromUnorderedList(Game.Instance.GetLevelIndexFromUnorderedList(7)).ID);
+
+			Press(editor, "CloseButton");
+			Assert.Null(DialogManager.Instance.GetActiveDialog("ChapterEditorDialog"));
+			Assert.Equal(new long[] { 1, 7, 3, 4, 5, 6 }, Game.Instance.LevelSequence);
+		}
+
+		// T4: levels touched in the editor's autoplay mode join the batch with the play count set in
+		// the autoplay window; each batch's plays join the level's autoplay history on the device.
+		[Fact]
+		public void AutoplayBatchResultsUpdateTheLevelsHistory()
+		{
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "AutoPlayModeButton");
+			FrameLoop.Run(1f);
+			Assert.True(AutoPlayerManager.Instance.EditorAddMode);
+
+			LevelThumbnailController level1 = Areas(editor)[0].MarkerThumbnails[0];
+			Press(level1, "NormalButton");
+			Assert.True(AutoPlayerManager.Instance.BatchContains(1));
+			Assert.Equal("10", level1.AutoPlayCountScroll.AmountText.text);
+
+			Press(editor, "AutoPlayView/AutoPlayButtons/PlayCountsButton");
+			var window = Active<EditChapterInfoController>("EditChapterInfoDialog");
+			window.NameInput.text = "many";
+			Press(window, "Panel/SaveButton");
+			Assert.NotNull(DialogManager.Instance.GetActiveDialog("EditChapterInfoDialog"));
+			window.NameInput.text = "2";
+			Press(window, "Panel/SaveButton");
+			Assert.Null(DialogManager.Instance.GetActiveDialog("EditChapterInfoDialog"));
+			Assert.Equal(2, AutoPlayerManager.Instance.GetPlayCountForLevel(1));
+			Assert.Equal("2", level1.AutoPlayCountScroll.AmountText.text);
+
+			Press(editor, "AutoPlayView/AutoPlayButtons/PlayBatchButton");
+			Assert.True(Game.Instance.AutoPlayEngaged);
+			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
+			AutoPlayerManager.Instance.LevelPlayed(1, true, 5000, 4);
+			AutoPlayerManager.Instance.LevelPlayed(1, false, 800, 0);
+			Assert.False(Game.Instance.AutoPlayEngaged);
+
+			string saved = Path.Combine(Application.persistentDataPath, "Saved", "AutoPlayerHistory.json");
+			JObject record = (JObject)JObject.Parse(File.ReadAllText(saved))["Data"]["1"];
+			Assert.Equal(2, (int)record["Plays"]);
+			Assert.Equal(50f, (float)record["Percent"]);
+			Assert.Equal(4f, (float)record["Moves"]);
+
+			// The next batch's plays join the same history.
+			AutoPlayerManager.Instance.PlayBatch();
+			AutoPlayerManager.Instance.LevelPlayed(1, true, 6000, 6);
+			AutoPlayerManager.Instance.LevelPlayed(1, true, 6000, 6);
+			record = (JObject)JObject.Parse(File.ReadAllText(saved))["Data"]["1"];
+			Assert.Equal(4, (int)record["Plays"]);
+			Assert.Equal(75f, (float)record["Percent"]);
+			Assert.Equal(5f, (float)record["Moves"]);
+		}
+	}
+}
