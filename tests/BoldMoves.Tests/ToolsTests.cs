@@ -257,12 +257,87 @@ namespace BoldMoves.Tests
 			Assert.Equal(new long[] { 1, 7, 3, 4, 5, 6 }, Game.Instance.LevelSequence);
 		}
 
+		// T1: the levels data is edited only checked out; saved, the changed packs are noted on the
+		// device; uploaded, the CDN's manifest names the new levels data and the pack's new version.
+		[Fact]
+		public void EditsNeedTheLevelsCheckedOutAndAreUploadedToTheCdn()
+		{
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "EditView/EditButtons/AddLevelButton");
+			var error = Active<GenericDialogController>("GenericDialog");
+			Assert.StartsWith("You have not checked out Levels Data.", error.Message.text);
+			Assert.Empty(Areas(editor)[1].MarkerThumbnails);
+			DialogManager.Instance.Remove("GenericDialog");
+
+			Press(editor, "CheckedOut");
+			Assert.True(DataManager.Instance.FileCheckedOut(DataType.Levels));
+			Assert.True(editor.CheckedIn.activeSelf);
+			Press(editor, "EditView/EditButtons/AddLevelButton");
+			Assert.Equal(new[] { "New" }, Names(Areas(editor)[1]));
+			Assert.Equal(7, Areas(editor)[1].MarkerThumbnails[0].Id);
+
+			Press(editor, "SaveButton");
+			Assert.Equal(ColorStatus.Warning, editor.SaveStatus);
+			Assert.Equal(new[] { "u" }, DataManager.Instance.GetData<AmazonUploadData>(DataType.AmazonUpload, AccessLevel.PDPOnly).DirtyLevelPacks);
+
+			Press(editor, "UploadButton");
+			Assert.Equal(ColorStatus.Transparent, editor.SaveStatus);
+			Assert.Empty(LevelEditor.Instance.DirtyPacks);
+			string published = Path.Combine(DataFolder, "server", "cdn");
+			JObject pack = JObject.Parse(File.ReadAllText(Path.Combine(published, "Data", "LevelsPack_u_1.json")));
+			Assert.Equal(7, (long)pack["LevelsList"][0]["ID"]);
+			string levelsPath = (string)JObject.Parse(File.ReadAllText(Path.Combine(published, "Data", "Manifest.json")))["DataPaths"]["Levels"];
+			JObject levels = JObject.Parse(File.ReadAllText(Path.Combine(published, levelsPath)));
+			Assert.Equal(1, (int)levels["PackInfo"]["u"]["Version"]);
+			Assert.Equal(1, (int)levels["PackInfo"]["u"]["LevelCount"]);
+
+			Press(editor, "CheckedIn");
+			Assert.False(DataManager.Instance.FileCheckedOut(DataType.Levels));
+		}
+
+		// T1: a new event pack needs a tag that is neither a number nor taken; made, the editor opens it
+		// and its levels go into it.
+		[Fact]
+		public void NewEventPackNeedsAFreeTagAndTakesItsLevels()
+		{
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "CheckedOut");
+			Press(editor, "EpisodeModeButton");
+			Press(editor, "EpisodeView/EpisodeButtons/AddEpisodeButton");
+			var window = Active<EditChapterInfoController>("EditChapterInfoDialog");
+			Assert.False(window.MapInput.gameObject.activeSelf);
+
+			foreach (string taken in new[] { "3", "u", " " })
+			{
+				window.NameInput.text = taken;
+				Press(window, "Panel/SaveButton");
+				Assert.NotNull(DialogManager.Instance.GetActiveDialog("EditChapterInfoDialog"));
+			}
+			window.NameInput.text = "Spring";
+			Press(window, "Panel/SaveButton");
+
+			Assert.Null(DialogManager.Instance.GetActiveDialog("EditChapterInfoDialog"));
+			Assert.Equal("LevelsPack: Spring", Areas(editor)[0].AreaTitle.text);
+			Press(editor, "EpisodeView/EpisodeButtons/AddEpisodeLevelButton");
+			Assert.Equal(new[] { "New" }, Names(Areas(editor)[0]));
+			Assert.Single(LevelEditor.Instance.PacksInMemory["Spring"].LevelsList);
+			Assert.Equal(new[] { "Spring" }, LevelEditor.Instance.DirtyPacks);
+			Assert.Equal(ColorStatus.Error, editor.SaveStatus);
+			DialogManager.Instance.Remove("ChapterEditorDialog");
+			FrameLoop.Run(0.5f);
+			Assert.Equal("Spring", Globals.LastChapterEditorChapter);
+		}
+
 		// T4: levels touched in the editor's autoplay mode join the batch with the play count set in
 		// the autoplay window; each batch's plays join the level's autoplay history on the device.
 		[Fact]
 		public void AutoplayBatchResultsUpdateTheLevelsHistory()
 		{
 			StartGame();
+			AutoPlayerManager.Instance.PlayBatch();
+			Assert.False(Game.Instance.AutoPlayEngaged);
 			ChapterEditorController editor = OpenChapterEditor();
 			Press(editor, "AutoPlayModeButton");
 			FrameLoop.Run(1f);
