@@ -41,8 +41,8 @@ public class Globals {
 	public static bool ABTestExclude = false;
 	public static DateTime ServerLoginTime;
 	public static string LastChapterEditorChapter = "0";
-	public static string LargeImageName;
-	public static string SmallImageName;
+	public static string LargeImageName = "LG";
+	public static string SmallImageName = "SM";
   public static string LastLoginRequest;
   public static string LastLoginResponse;
 	public static ColorStatus UnsavedLevelEdits = ColorStatus.Transparent;

@@ -75,7 +75,7 @@ public class QB_ThumbnailController : QB_QuoteCardController {
             EmptyHeart.SetActive(true);
         }
 
-        SetLikeCount(true);
+        LikeCountText.text = LikeNumber.ToString("N0");
 
         InfoLevelNumber.text = Translator.Instance.GetCopy("mood_" + QuoteManager.Instance.GetQuoteById(QuoteID).NaturalTheme.ToLower()).ToUpper();
 
