@@ -133,5 +133,59 @@ namespace BoldMoves.Tests
 			Press(journal, "CloseButton");
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("QuoteBrowserDialog") == null, 5f));
 		}
+
+		// Q1: a favourite is saved with the player's progress: it is still a favourite at the next
+		// start, and taking it back is saved too.
+		[Fact]
+		public void FavouriteQuoteStaysFavouriteAtTheNextStart()
+		{
+			BeatLevelsAndRestart(1, 2);
+			Assert.Equal(new long[] { 1, 2 }, QuoteManager.Instance.GetQuoteIds());
+			Assert.Equal(64, QuoteManager.Instance.GetQuoteById(2).Likes);
+			QuoteBrowserController journal = OpenJournal();
+			Press(journal, "ThumbnailView/Scroll/ThumbnailContainer/QB_Thumbnail_1/FavoriteButton");
+			Press(journal, "CloseButton");
+
+			StartGame();
+			Assert.True(QuoteManager.Instance.GetQuoteById(1).Favorite);
+			journal = OpenJournal();
+			Press(journal, "FavoritesButton");
+			Assert.Equal(new[] { "QB_Thumbnail_1" }, Thumbnails(journal));
+			Assert.Equal("129", journal.ThumbnailContainer.GetComponentInChildren<QB_ThumbnailController>().LikeCountText.text);
+
+			Press(journal, "ThumbnailView/Scroll/ThumbnailContainer/QB_Thumbnail_1/FavoriteButton");
+			Assert.False(SaveUtils.GetQuoteFavorite(1));
+		}
+
+		// Before any level is beaten the journal is empty and says how to fill it; it opens no quote
+		// the player has not collected.
+		[Fact]
+		public void JournalWithoutCollectedQuotesIsEmptyAndOpensNoOtherQuote()
+		{
+			StartGame();
+			QuoteBrowserController journal = OpenJournal();
+			Assert.Empty(Thumbnails(journal));
+			Assert.True(journal.EmptyMessage.activeInHierarchy);
+			Assert.Equal(new[] { "QB_Filter_All" }, journal.FilterContainer.GetComponentsInChildren<QB_FilterController>().Select(f => f.gameObject.name).ToArray());
+
+			journal.SetData(3);
+			Assert.Equal(0, journal.CurrentQuote);
+			Assert.False(journal.DetailView.activeSelf);
+		}
+
+		// A quote whose card picture is not in the quote-card pack keeps its loading picture; the
+		// others load.
+		[Fact]
+		public void QuoteWithoutACardPictureKeepsItsLoadingPicture()
+		{
+			BeatLevelsAndRestart(3, 4);
+			QuoteBrowserController journal = OpenJournal();
+			QB_ThumbnailController[] thumbnails = journal.ThumbnailContainer.GetComponentsInChildren<QB_ThumbnailController>();
+			Assert.True(RunRealTime(() => thumbnails[0].Loaded, 10f));
+			RunRealTime(() => false, 0.5f);
+			Assert.Equal(4, thumbnails[1].QuoteID);
+			Assert.False(thumbnails[1].Loaded);
+			Assert.True(thumbnails[1].LoadingImage.activeSelf);
+		}
 	}
 }
