@@ -218,6 +218,9 @@ public partial class ProgressManager
 		mUnsentScores[levelId.ToString()] = SaveUtils.GetLevelSaveData(levelId).Score;
 		if (mLevelMarkers.ContainsKey(levelId))
 			mLevelMarkers[levelId].Complete = score > 0;
+		// A beaten level's quote goes into the journal at once.
+		if (score > 0 && GetLevelPhrase(levelId) != 0)
+			QuoteManager.Instance.GetQuoteById(GetLevelPhrase(levelId)).Complete = true;
 		if (sendNow)
 			UpdateLevelChanges();
 	}
