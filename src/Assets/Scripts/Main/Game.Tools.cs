@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The game's members for the developer tools: the chapter editor's view of the levels data (the
-/// chapters, the unordered list of the normal levels, the last chapter and level open to players,
-/// new level IDs), the debug menu's shortcuts (unlocking levels, the music theme, the four-finger
+/// unordered list of the normal levels, the last chapter and level open to players, new level
+/// IDs), the debug menu's shortcuts (beating the next level, the music theme, the four-finger
 /// touch) and playing a level from the editor.
 /// </summary>
 public partial class Game
