@@ -2,159 +2,232 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
+using System.Net.Http;
+using System.Reflection;
 using System.Text;
-using System.Threading;
-using Pathfinding.Serialization.JsonFx;
 using REST;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace BoldMoves.Tests
 {
-	/// The game's server client (REST.Restful) against the server stand-in, started in-process.
-	public class ServerTests : EngineTest
+	/// A1: the player's account on the game server, through AccountManager as the game uses it.
+	public class ServerTests : OnlineGameTest
 	{
-		readonly string mStateFolder = Path.Combine(Path.GetTempPath(), "boldmoves-tests", Guid.NewGuid().ToString("N"));
-		readonly int mPort = FreePort();
-		readonly GameServer.Server mServer;
-
-		public ServerTests()
+		/// The player's other device logs in to the same account: the session here ends on the server.
+		void OtherDeviceLogsIn()
 		{
-			mServer = new GameServer.Server(mPort, mStateFolder, Path.Combine(mStateFolder, "resources"));
-			Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, mServer.BaseUrl);
-		}
-
-		public override void Dispose()
-		{
-			mServer.Dispose();
-			Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, null);
-			Directory.Delete(mStateFolder, true);
-			base.Dispose();
-		}
-
-		static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
-		/// Pumps Restful every frame, as AccountManager.Update does, until the request ends.
-		static void Finish()
-		{
-			DateTime end = DateTime.UtcNow.AddSeconds(Restful.kTimeoutSeconds + 5);
-			while (!Restful.Instance.Finisihed && DateTime.UtcNow < end)
+			using (var http = new HttpClient())
 			{
-				FrameLoop.Step(FrameLoop.kFrameTime);
-				Restful.Instance.Update(Time.unscaledDeltaTime);
-				Thread.Sleep(2);
+				string body = "{ \"id\": \"" + AccountManager.Instance.Login.AccountId + "\", \"platform\": \"ios\" }";
+				HttpResponseMessage reply = http.PostAsync(Server.BaseUrl + "api/login", new StringContent(body, Encoding.UTF8, "application/json")).Result;
+				Assert.Equal(HttpStatusCode.OK, reply.StatusCode);
 			}
-			Assert.True(Restful.Instance.Finisihed);
 		}
 
-		static LoginDetails LogIn(string id, bool create)
+		/// The player buys a gem-priced store item and reads the outcome (closing the error dialog, if any).
+		static PurchaseRequestResult Buy(int itemId)
 		{
-			Restful.Instance.Login(id, "editor", create, null, null, null);
-			Finish();
-			Assert.Equal("200", Restful.Instance.ResponseCode);
-			var details = JsonReader.Deserialize<LoginDetails>(Restful.Instance.Details);
-			details.SetFriendsProgress(Restful.Instance.Details);
-			return details;
-		}
-
-		// A1: a new device account is logged in to again by its id; a profile put is read back; the
-		// leaderboard ranks the stored scores.
-		[Fact]
-		public void NewAccountLogsInAgainByDeviceIdWithItsProfileAndLeaderboard()
-		{
-			LoginDetails first = LogIn(null, true);
-			Assert.False(string.IsNullOrEmpty(first.AccountId));
-			Assert.False(string.IsNullOrEmpty(first.csrftoken));
-			Assert.False(string.IsNullOrEmpty(first.sessionid));
-
-			var profile = new ProfileDetails();
-			profile.blob = "saved-progress";
-			profile.level_scores["1"] = 1200;
-			profile.level_scores["2"] = 800;
-			Restful.Instance.UpdateCurrentUser(profile, first.CSRFToken, first.SessionId);
-			Finish();
-			Assert.Equal("200", Restful.Instance.ResponseCode);
-
-			LoginDetails again = LogIn(first.AccountId, false);
-			Assert.Equal(first.AccountId, again.AccountId);
-			Assert.NotEqual(first.SessionId, again.SessionId);
-			Assert.Equal("saved-progress", again.profile.blob);
-			Assert.Equal(1200, again.profile.level_scores["1"]);
-
-			Restful.Instance.GetCurrentUser(again.CSRFToken, again.SessionId);
-			Finish();
-			var read = JsonReader.Deserialize<ProfileDetails>(Restful.Instance.Details);
-			Assert.Equal(800, read.level_scores["2"]);
-
-			LoginDetails other = LogIn(null, true);
-			var better = new ProfileDetails();
-			better.level_scores["1"] = 1500;
-			Restful.Instance.UpdateCurrentUser(better, other.CSRFToken, other.SessionId);
-			Finish();
-
-			Restful.Instance.GetLeaderboard(1, 2, again.CSRFToken, again.SessionId);
-			Finish();
-			var boards = new LeaderBoardResponse(1, 2);
-			boards.ConvertFromString(Restful.Instance.Details);
-			Assert.Equal(new[] { other.AccountId, first.AccountId }, boards.LeaderBoards["1"].ConvertAll(l => l.AccountId));
-			Assert.Equal(800, Assert.Single(boards.LeaderBoards["2"]).Score);
-		}
-
-		[Fact]
-		public void UnknownAccountAnswers003AndAnEndedSession001()
-		{
-			Restful.Instance.Login("no-such-device", "editor", false, null, null, null);
-			Finish();
-			Assert.Equal("003", Restful.Instance.ResponseCode);
-
-			LoginDetails login = LogIn(null, true);
-			Restful.Instance.Logout(login.CSRFToken, login.SessionId);
-			Finish();
-			Assert.Equal("200", Restful.Instance.ResponseCode);
-			Restful.Instance.GetInventory(login.CSRFToken, login.SessionId);
-			Finish();
-			Assert.Equal("001", Restful.Instance.ResponseCode);
-		}
-
-		[Fact]
-		public void ServerDownAnswers000()
-		{
-			mServer.Dispose();
-			Restful.Instance.Login(null, "editor", true, null, null, null);
-			Finish();
-			Assert.Equal("000", Restful.Instance.ResponseCode);
-		}
-
-		[Fact]
-		public void ReplyThatIsNotJsonIsNotASuccess()
-		{
-			int port = FreePort();
-			var listener = new HttpListener();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			listener.BeginGetContext(result =>
+			PurchaseRequestResult? heard = null;
+			PurchaseManager.Instance.RequestPurchase(StoreManager.Instance.GetStoreItemByUniqueID(itemId), SpendPath.PlainGemStore, (item, result) => heard = result);
+			Assert.True(RunRealTime(() => heard != null || DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 30f), "the purchase never reported back");
+			if (heard == null)
 			{
-				HttpListenerContext context = listener.EndGetContext(result);
-				byte[] page = Encoding.UTF8.GetBytes("<html>Service Unavailable</html>");
-				context.Response.OutputStream.Write(page, 0, page.Length);
-				context.Response.Close();
-			}, null);
-			Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, "http://127.0.0.1:" + port);
+				DialogManager.Instance.GetActiveDialog("PurchaseErrorDialog").transform.Find("Contents/CloseButton").GetComponent<Button>().Press();
+				Assert.True(RunRealTime(() => heard != null, 5f));
+			}
+			Assert.False(DialogManager.Instance.IsActiveUI("PurchaseWaitDialog"));
+			return heard.Value;
+		}
 
-			Restful.Instance.Login(null, "editor", true, null, null, null);
-			Finish();
-			listener.Close();
+		/// Starts the server again with new accounts getting gems.
+		void GiveNewAccountsGems(int gems)
+		{
+			StopServer();
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", gems.ToString());
+			try { StartServer(); }
+			finally { Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null); }
+		}
 
+		/// The server forgets every account (a new server state).
+		void ServerLosesItsAccounts()
+		{
+			StopServer();
+			Directory.Delete(ServerState, true);
+			StartServer();
+		}
+
+		// A new device account is created at the first start and logged in to again by its device id;
+		// a level result goes up with the profile and comes back down.
+		[Fact]
+		public void NewAccountLogsInAgainByDeviceIdWithItsProfile()
+		{
+			StartGame();
+			string account = AccountManager.Instance.Login.AccountId;
+			Assert.Equal(account, AccountManager.Instance.DeviceID);
+			Game.Instance.Progress.SaveLevelProgress(2, 1200, 3, true);
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+
+			RestartGame();
+			Assert.Equal(LoginType.DEVICE, AccountManager.Instance.AccountType);
+			Assert.Equal(account, AccountManager.Instance.Login.AccountId);
+			Assert.Equal(1200, AccountManager.Instance.Login.profile.level_scores["2"]);
+			Assert.True(Await(cb => AccountManager.Instance.GetProfileData(cb)));
+		}
+
+		// The gems follow the server's ledger: read with the inventory, spent by a purchase.
+		[Fact]
+		public void GemsAreSyncedFromTheLedger()
+		{
+			GiveNewAccountsGems(20);
+			StartGame();
+			Assert.True(Await(cb => AccountManager.Instance.GetInventory(cb)));
+			Assert.Equal(20, Inventory.Instance.CountOf(RCRID.Gem));
+
+			Assert.Equal(PurchaseRequestResult.UnableToFindProduct, Buy(30));
+			Assert.Equal(11, Inventory.Instance.CountOf(RCRID.Gem));
+			Assert.Equal(PurchaseRequestResult.PaymentDeclined, Buy(31));
+			Assert.Equal(11, Inventory.Instance.CountOf(RCRID.Gem));
+		}
+
+		// The leaderboard of a level ranks the players' best scores.
+		[Fact]
+		public void LeaderboardRanksTheScores()
+		{
+			StartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 800, 2, true);
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+			string first = AccountManager.Instance.Login.AccountId;
+			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, Path.Combine(DataFolder, "other-device"));
+			RestartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 1500, 3, true);
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+
+			Assert.True(Await(cb => AccountManager.Instance.GetLeaderboard(1, cb)));
+			var boards = (Dictionary<string, List<Leader>>)typeof(Leaderboard.LeaderboardManager).GetField("sLeaderboards", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Assert.Equal(new[] { AccountManager.Instance.Login.AccountId, first }, boards["1"].ConvertAll(l => l.AccountId));
+			Assert.Equal(new[] { 1500, 800 }, boards["1"].ConvertAll(l => l.Score));
+		}
+
+		// A request refused for an ended session ("001") logs in again and is retried once, its
+		// callbacks called once; so is a purchase.
+		[Fact]
+		public void EndedSessionLogsInAgainAndRetries()
+		{
+			GiveNewAccountsGems(20);
+			StartGame();
+			OtherDeviceLogsIn();
+			var answers = new List<bool>();
+			AccountManager.Instance.GetProfileData(answers.Add);
+			Assert.True(RunRealTime(() => answers.Count > 0 && !AccountManager.Instance.InProgress, 10f));
+			Assert.Equal(new[] { true }, answers);
+
+			OtherDeviceLogsIn();
+			Assert.Equal(PurchaseRequestResult.UnableToFindProduct, Buy(30));
+			Assert.Equal(11, Inventory.Instance.CountOf(RCRID.Gem));
+		}
+
+		// A purchase refused again after the re-login (the server lost the account) reports its failure.
+		[Fact]
+		public void PurchaseRefusedAfterTheReLoginFails()
+		{
+			StartGame();
+			ServerLosesItsAccounts();
+			Assert.Equal(PurchaseRequestResult.PaymentDeclined, Buy(30));
+		}
+
+		// A purchase answered "002" reports its failure.
+		[Fact]
+		public void PurchaseAnswered002Fails()
+		{
+			StartGame();
+			using (var refuser = new Refuser("{ \"code\": \"002\", \"error\": \"refused\" }", 403))
+			{
+				Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, refuser.Url);
+				Assert.Equal(PurchaseRequestResult.PaymentDeclined, Buy(30));
+			}
+		}
+
+		// With the server down the game starts offline, on its own data.
+		[Fact]
+		public void ServerDownStartsOffline()
+		{
+			StopServer();
+			StartGame();
+			Assert.False(AccountManager.Instance.IsLoggedIn);
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+			Assert.Equal(DataSource.Resources, DataManager.Instance.GetDataSource(DataType.Levels));
+			Assert.False(Await(cb => AccountManager.Instance.GetProfileData(cb)));
+		}
+
+		// An account the server does not know ("003"): the game plays offline, and at the next start
+		// makes a new account.
+		[Fact]
+		public void UnknownAccountPlaysOfflineThenGetsANewAccount()
+		{
+			StartGame();
+			string lost = AccountManager.Instance.Login.AccountId;
+			ServerLosesItsAccounts();
+
+			RestartGame();
+			Assert.False(AccountManager.Instance.IsLoggedIn);
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+
+			RestartGame();
+			Assert.True(AccountManager.Instance.IsLoggedIn);
+			Assert.NotEqual(lost, AccountManager.Instance.Login.AccountId);
+			Assert.Equal(AccountManager.Instance.Login.AccountId, AccountManager.Instance.DeviceID);
+		}
+
+		// A server that answers with a page, not JSON: the log-in fails and the game plays offline.
+		[Fact]
+		public void BadReplyPlaysOffline()
+		{
+			using (var refuser = new Refuser("<html>Service Unavailable</html>", 200))
+			{
+				Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, refuser.Url);
+				StartGame();
+			}
+			Assert.False(AccountManager.Instance.IsLoggedIn);
 			Assert.Equal("700", Restful.Instance.ResponseCode);
-			Assert.Contains("Service Unavailable", Restful.Instance.Details);
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+		}
+
+		/// A server that answers every request with the same reply.
+		sealed class Refuser : IDisposable
+		{
+			readonly HttpListener mListener = new HttpListener();
+			readonly byte[] mReply;
+			readonly int mStatus;
+
+			public string Url { get; }
+
+			public Refuser(string reply, int status)
+			{
+				mReply = Encoding.UTF8.GetBytes(reply);
+				mStatus = status;
+				Url = "http://127.0.0.1:" + FreePort() + "/";
+				mListener.Prefixes.Add(Url);
+				mListener.Start();
+				mListener.BeginGetContext(Answer, null);
+			}
+
+			void Answer(IAsyncResult result)
+			{
+				HttpListenerContext context;
+				try { context = mListener.EndGetContext(result); }
+				catch (Exception) { return; }
+				mListener.BeginGetContext(Answer, null);
+				context.Response.StatusCode = mStatus;
+				context.Response.OutputStream.Write(mReply, 0, mReply.Length);
+				context.Response.Close();
+			}
+
+			public void Dispose()
+			{
+				mListener.Close();
+			}
 		}
 	}
 }

@@ -909,12 +909,12 @@ public class AccountManager
         {
             case "001":
                 {
+                    if (request.ProcessAttempts > 1) { goto default; } // denied again after a re-login: the purchase fails
                     // We were denied, because we are not logged in, we should log in, then try again.
                     ServerRequest req = mCurrentRequest;
                     LogInFirst(req);
                     break;
                 }
-            case "002": { break; }
             default:
                 {
                     bool needsRetry = DoesPurchaseNeedRetry(Restful.Instance.ResponseCode);

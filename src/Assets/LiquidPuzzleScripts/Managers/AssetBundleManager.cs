@@ -588,7 +588,7 @@ public class AssetBundleManager : MonoBehaviour
 			return false;
 		}
 
-		return IsPackLoaded(Assets.AssetToPack[asset.ToLower()]);
+		return IsPackLoaded(Assets.PackToPath[Assets.AssetToPack[asset.ToLower()]]);
 	}
 
 	public bool IsPackLoaded(string pack)

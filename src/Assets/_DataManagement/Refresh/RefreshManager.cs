@@ -126,10 +126,12 @@ public class RefreshManager
         Logger.Log("End Refreshing Data", Logger.Level.INFO, LogTag.Data);
         mRefreshingData       = false;
         Globals.RefreshDataOnLogin = false;
-        for (int i            = 0; i < mRefreshCompleteCallback.Count; i++)
+        ServerRequestCallback[] callbacks = mRefreshCompleteCallback.ToArray();
+        mRefreshCompleteCallback.Clear(); // each refresh calls back its own callers once
+        for (int i            = 0; i < callbacks.Length; i++)
         {
-            if (mRefreshCompleteCallback[i] != null)
-                mRefreshCompleteCallback[i](success);
+            if (callbacks[i] != null)
+                callbacks[i](success);
         }
     }
 
@@ -334,7 +336,7 @@ public class RefreshManager
         }
         UpdateDataFile(DataType.Phrases);
 
-        if (QuoteManager.Instance.Restart())
+        if (!QuoteManager.Instance.Restart())
         {
             Logger.Log("Refresh Quotes System Failed.", Logger.Level.WARN,
                 LogTag.Episodes);

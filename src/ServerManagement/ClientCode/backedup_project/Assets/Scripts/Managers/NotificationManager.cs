@@ -109,6 +109,7 @@ public class NotificationManager
     {
         Debug.Log("Initializing Firebase...");
         SetTopicPairs();
+        LoadTopicSubscriptions(); // the topics saved on this device; a new player's first ones
         Firebase.Messaging.FirebaseMessaging.MessageReceived += OnMessageReceived;
         Firebase.Messaging.FirebaseMessaging.TokenReceived += OnTokenReceived;
 
@@ -389,10 +390,10 @@ public class NotificationManager
             return;
         }
 
-        DateTime twoHourWarning = infiniteLifeEndTime.AddHours(-5);
-        DateTime oneHourWarning = infiniteLifeEndTime.AddHours(-2);
-        DateTime thirtyMinuteWarning = infiniteLifeEndTime.AddHours(-1);
-        DateTime fifteenMinWarning = infiniteLifeEndTime.AddMinutes(-30);
+        DateTime twoHourWarning = infiniteLifeEndTime.AddHours(-2);
+        DateTime oneHourWarning = infiniteLifeEndTime.AddHours(-1);
+        DateTime thirtyMinuteWarning = infiniteLifeEndTime.AddMinutes(-30);
+        DateTime fifteenMinWarning = infiniteLifeEndTime.AddMinutes(-15);
         DateTime fiveMinWarning = infiniteLifeEndTime.AddMinutes(-15);
 
         if (twoHourWarning > now)

@@ -1,0 +1,146 @@
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	/// S4-S6: live data refresh, asset packs and pooled prefabs in the running game.
+	public class ContentTests : OnlineGameTest
+	{
+		static string Shipped(string file)
+		{
+			return File.ReadAllText(Path.Combine(Resources.Root, "Data", file));
+		}
+
+		/// The server publishes a file on its CDN.
+		void Publish(string path, string text)
+		{
+			using (var http = new HttpClient())
+				Assert.Equal(HttpStatusCode.OK, http.PutAsync(Server.BaseUrl + path, new StringContent(text, Encoding.UTF8, "application/json")).Result.StatusCode);
+		}
+
+		/// The server publishes a manifest naming newer files (old name -> new name).
+		void PublishManifest(params string[] renames)
+		{
+			string manifest = Shipped("Manifest.json");
+			for (int i = 0; i < renames.Length; i += 2)
+				manifest = manifest.Replace("Data/" + renames[i], "Data/" + renames[i + 1]);
+			Publish("Data/Manifest.json", manifest);
+		}
+
+		static bool Refresh()
+		{
+			bool? result = null;
+			RefreshManager.Instance.DataRefresh(success => result = success);
+			Assert.True(RunRealTime(() => result != null, 20f));
+			return result.Value;
+		}
+
+		// S4: the server publishes newer quotes; the game hears of it at its next log-in, refreshes
+		// the data and then its systems. A later refresh calls back only its own caller; new levels wait
+		// for a chapter transition.
+		[Fact]
+		public void RefreshPicksUpANewerManifest()
+		{
+			StartGame();
+			Publish("Data/Phrases_2.json", Shipped("Phrases.json").Replace("\"Bold moves.\"", "\"Bold moves, daily.\""));
+			PublishManifest("Phrases.json", "Phrases_2.json");
+			AccountManager.Instance.UpdateGamefile(true, "Phrases_2.json");
+			Assert.True(Await(cb => AccountManager.Instance.LogIn(false, cb)));
+			Assert.True(RefreshManager.Instance.NeedsDataRefresh);
+
+			int firstCalls = 0;
+			RefreshManager.Instance.DataRefresh(success => firstCalls++);
+			Assert.True(RunRealTime(() => firstCalls > 0, 20f));
+			Assert.False(RefreshManager.Instance.NeedsDataRefresh);
+			Assert.True(RefreshManager.Instance.NeedsSystemsRefresh);
+			Assert.True(RefreshManager.Instance.FullSystemsRefresh());
+			Assert.False(RefreshManager.Instance.NeedsSystemsRefresh);
+			Assert.Equal("Bold moves, daily.", QuoteManager.Instance.GetQuoteById(0).Data.Full);
+			Assert.True(File.Exists(Path.Combine(DataFolder, "Data", "Phrases_2.json")));
+
+			Publish("Data/Episodes_2.json", Shipped("Episodes.json").Replace("\"NextID\": 1", "\"NextID\": 7"));
+			PublishManifest("Phrases.json", "Phrases_2.json", "Episodes.json", "Episodes_2.json");
+			Assert.True(Refresh());
+			Assert.Equal(1, firstCalls);
+			Assert.True(RefreshManager.Instance.RefreshEpisodesOnly());
+			Assert.Equal(7, EpisodeManager.Instance.Data.NextID);
+
+			Publish("Data/Levels_2.json", Shipped("Levels.json"));
+			PublishManifest("Phrases.json", "Phrases_2.json", "Episodes.json", "Episodes_2.json", "Levels.json", "Levels_2.json");
+			Assert.True(Refresh());
+			Assert.False(RefreshManager.Instance.RefreshLevelsOnly());
+			Assert.True(RefreshManager.Instance.NeedsSystemsRefresh);
+		}
+
+		// S5: a quote card is fetched with its pack, looked up from it, and kept: the pack's other
+		// cards come from memory with the server gone.
+		[Fact]
+		public void QuoteCardIsFetchedFromItsPackAndKept()
+		{
+			StartGame();
+			AssetBundleManager bundles = AssetBundleManager.Instance;
+			Assert.True(bundles.AssetExists("quotecard_lg_1.jpg"));
+			Assert.False(bundles.IsAssetLoaded("quotecard_lg_1.jpg"));
+			Assert.True(Preload("quotecard_lg_1.jpg"));
+			Assert.True(bundles.IsAssetLoaded("quotecard_lg_1.jpg"));
+			Assert.Equal(8, bundles.GetPreloadedAsset<Sprite>("quotecard_lg_1.jpg").texture.width);
+
+			StopServer();
+			Assert.True(Preload("quotecard_sm_2.jpg"));
+			Assert.NotNull(bundles.GetPreloadedAsset<Sprite>("quotecard_sm_2.jpg"));
+			Assert.False(Preload("quotecard_lg_9.jpg"));
+		}
+
+		// S5: a pack published under another path than its name counts as loaded once fetched.
+		[Fact]
+		public void PackPublishedUnderAnotherPathIsLoaded()
+		{
+			string packs = Path.Combine(ServerState, "cdn", "AssetBundles", "quotecards_v2");
+			Directory.CreateDirectory(packs);
+			foreach (string card in Directory.GetFiles(Path.Combine(Resources.Root, "AssetBundles", "quotecards")))
+				File.Copy(card, Path.Combine(packs, Path.GetFileName(card)));
+			Publish("Data/Assets_2.json", Shipped("Assets.json").Replace("\"quotecards\": \"quotecards\"", "\"quotecards\": \"quotecards_v2\""));
+			PublishManifest("Assets.json", "Assets_2.json");
+			StartGame();
+
+			Assert.True(Preload("quotecard_lg_2.jpg"));
+			Assert.True(AssetBundleManager.Instance.IsPackLoaded("quotecards_v2"));
+			Assert.True(AssetBundleManager.Instance.IsAssetLoaded("quotecard_lg_2.jpg"));
+		}
+
+		static bool Preload(string asset)
+		{
+			bool? loaded = null;
+			AssetBundleManager.Instance.PreLoadAsset(asset, () => loaded = true, () => loaded = false);
+			Assert.True(RunRealTime(() => loaded != null, 20f));
+			return loaded.Value;
+		}
+
+		// S6: game tiles come from their pool and go back to it; a prefab without a pool is made and destroyed.
+		[Fact]
+		public void PooledGameTileIsCreatedAndFreed()
+		{
+			StartGame();
+			GameObject first = ResourceManager.Create("GameTile");
+			GameObject second = ResourceManager.Create("GameTile");
+			Assert.NotSame(first, second);
+			Assert.True(first.activeSelf);
+			Assert.Contains(first, ResourceManager.Instance.GetAllPooledObjects("GameTile"));
+
+			ResourceManager.Destroy(first);
+			Assert.False(first.activeSelf);
+			Assert.Equal("ResourcePool", first.transform.parent.name);
+			Assert.Same(first, ResourceManager.Create("GameTile"));
+
+			GameObject loose = ResourceManager.Create("Default");
+			Assert.Equal("Default", loose.name);
+			ResourceManager.Destroy(loose);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.True(loose == null);
+		}
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	/// The game started from its Main prefab, as a player starts it, against the stand-in server
+	/// (account server and CDN) started in this process on a free loopback port.
+	public abstract class OnlineGameTest : EngineTest
+	{
+		protected readonly int Port = FreePort();
+		protected readonly string ServerState;
+		protected GameServer.Server Server;
+
+		protected OnlineGameTest()
+		{
+			ServerState = Path.Combine(DataFolder, "server");
+			StartServer();
+			PointGameAt("http://127.0.0.1:" + Port + "/");
+		}
+
+		public override void Dispose()
+		{
+			Server?.Dispose();
+			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, null);
+			// The device's Facebook log-in, push topics and notifications end with the test.
+			Facebook.Unity.FB.LogOut();
+			foreach (string topic in new System.Collections.Generic.List<string>(Firebase.Messaging.FirebaseMessaging.Topics))
+				Firebase.Messaging.FirebaseMessaging.Unsubscribe(topic);
+			foreach (LocalNotification.Scheduled notification in new System.Collections.Generic.List<LocalNotification.Scheduled>(LocalNotification.Pending))
+				LocalNotification.CancelNotification(notification.Id);
+			base.Dispose();
+			ForgetSingletons();
+		}
+
+		protected static int FreePort()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		protected void StartServer()
+		{
+			Server = new GameServer.Server(Port, ServerState, Resources.Root);
+		}
+
+		protected void StopServer()
+		{
+			Server.Dispose();
+			Server = null;
+		}
+
+		/// Points the account server and the CDN at a URL, as the host does.
+		protected static void PointGameAt(string url)
+		{
+			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
+			Globals.URL = url;
+			Globals.AssetURL = url + "AssetBundles/android_";
+		}
+
+		/// Starts the game, as a new run of the app, and runs it until start-up is over.
+		protected InitManager StartGame()
+		{
+			ForgetSingletons();
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			InitManager init = GameControl.Instance.Init;
+			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			return init;
+		}
+
+		/// Leaves the game and starts it again on the same device (the same persistent-data folder).
+		protected InitManager RestartGame()
+		{
+			FrameLoop.Reset();
+			return StartGame();
+		}
+
+		/// A new run of the app starts without the game's singletons of the last run.
+		static void ForgetSingletons()
+		{
+			foreach (Type type in typeof(InitManager).Assembly.GetTypes())
+			{
+				if (type.IsValueType || type.ContainsGenericParameters)
+					continue;
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
+						field.SetValue(null, null);
+				}
+			}
+		}
+
+		/// Makes a server request through the game and runs the game until its callback reports.
+		protected static bool Await(Action<ServerRequestCallback> request, float seconds = 30f)
+		{
+			bool? result = null;
+			request(success => result = success);
+			Assert.True(RunRealTime(() => result != null, seconds), "no answer from the request");
+			return result.Value;
+		}
+	}
+}
