@@ -184,13 +184,14 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void BadReplyPlaysOffline()
 		{
+			InitManager init;
 			using (var refuser = new Refuser("<html>Service Unavailable</html>", 200))
 			{
 				Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, refuser.Url);
-				StartGame();
+				init = StartGame();
 			}
 			Assert.False(AccountManager.Instance.IsLoggedIn);
-			Assert.Equal("700", Restful.Instance.ResponseCode);
+			Assert.Contains("Log In to RED Server Failed", init.GetLog());
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
 		}
 

@@ -120,6 +120,27 @@ namespace BoldMoves.Tests
 			Assert.DoesNotContain("Facebook", FirebaseMessaging.Topics);
 		}
 
+		// A2: the Facebook log-in brings the friends' progress from the server: Ben, who played level 3
+		// on his device, is a friend at level 3.
+		[Fact]
+		public void FacebookFriendsProgressComesWithTheLogIn()
+		{
+			Environment.SetEnvironmentVariable(FB.kUserSetting, "1002");
+			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, Path.Combine(DataFolder, "ben"));
+			StartGame();
+			ConnectFacebook(OpenSettings());
+			Game.Instance.Progress.SaveLevelProgress(3, 900, 2, true);
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+			FB.LogOut();
+
+			Environment.SetEnvironmentVariable(FB.kUserSetting, "1001");
+			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, Path.Combine(DataFolder, "ana"));
+			RestartGame();
+			ConnectFacebook(OpenSettings());
+			Assert.True(AccountManager.Instance.HasFriendsLevelList);
+			Assert.Equal("Ben", Assert.Single(FacebookManager.Instance.GetFriendsAtHighLevel(3)).Name);
+		}
+
 		// A2: Facebook data saved in the old format (BinaryFormatter) is read, friends and all.
 		[Fact]
 		public void OldFormatFacebookSaveLoads()
