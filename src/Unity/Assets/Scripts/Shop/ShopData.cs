@@ -7,7 +7,7 @@ using System.Globalization;
 /// (after "more"), and the large special offer on top while it lasts.
 /// </summary>
 [Serializable]
-public class ShopData : DataFile
+public partial class ShopData : DataFile
 {
 	public List<StoreDisplay> ShortDisplayList = new List<StoreDisplay>();
 	public List<StoreDisplay> FullDisplayList = new List<StoreDisplay>();
