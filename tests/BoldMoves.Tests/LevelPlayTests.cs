@@ -24,14 +24,18 @@ namespace BoldMoves.Tests
 			Directory.CreateDirectory(Path.Combine(resources, "Data"));
 			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))
 				File.Copy(file, Path.Combine(resources, "Data", Path.GetFileName(file)));
+			// New accounts have gems enough for one more solve.
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", "30");
 			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), resources);
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null);
 			string url = "http://127.0.0.1:" + port + "/";
 			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
 			Globals.URL = url;
 			Globals.AssetURL = url + "AssetBundles/android_";
 			UnityEngine.Random.InitState(7);
-			// The resource pools of a game started before hold objects of its (gone) scene.
+			// The resource pools and lessons of a game started before belong to its (gone) scene.
 			typeof(ResourceManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			typeof(LessonManager).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		public override void Dispose()
@@ -85,6 +89,59 @@ namespace BoldMoves.Tests
 			return t.GetComponent<Button>();
 		}
 
+
+		// A level of the test's own: rows of squares (R Y G B P a colour, F a dormant fire fly,
+		// f a lit one, # a rock, . a hole), added to the levels in play and started.
+		static Level PlayBoard(string[] rows, int moves, params ObjectiveData[] objectives)
+		{
+			var data = new LevelData(900 + Game.Instance.FullLevelsData.LevelsList.Count, "Test", LevelModeType.Normal, rows[0].Length, rows.Length, new List<GameTileData>(), new List<ObjectiveData>(objectives), new List<int> { 100, 200, 300 });
+			data.GamePlay.Moves = moves;
+			foreach (string row in rows)
+				foreach (char c in row)
+				{
+					var square = new GameTileData();
+					switch (c)
+					{
+						case 'F': square.Board = BoardTileType.FireFly; square.ObstacleSettings = 1; break;
+						case 'f': square.Board = BoardTileType.FireFly; square.ObstacleSettings = 2; break;
+						case '#': square.Board = BoardTileType.Block; square.ObstacleSettings = 1; break;
+						case '.': square.Board = BoardTileType.Empty; break;
+						default: square.Tile = Utils.ParseEnum<GameTileType>(ColorName(c), false); break;
+					}
+					data.Grid.Add(square);
+				}
+			Game.Instance.FullLevelsData.LevelsList.Add(data);
+			return PlayLevel(data.ID);
+		}
+
+		static string ColorName(char c)
+		{
+			switch (c)
+			{
+				case 'R': return "Red";
+				case 'Y': return "Yellow";
+				case 'G': return "Green";
+				case 'B': return "Blue";
+				default: return "Purple";
+			}
+		}
+
+		// The player's swipe from a square, as the input sends it (screen up is the board's up).
+		static void Swipe(Level level, int index, Vector2 screenDirection)
+		{
+			Signal.Send(SigType.Swipe, ScreenPoint(level.Board.Grid.GetPositionOf(index)), screenDirection * 40f);
+		}
+
+		// Yellows at 15 and 16; the yellow at 22 swiped up to 17 makes three under the fire flies.
+		static readonly string[] kFireFlyBoard =
+		{
+			"RYGBP",
+			"GBPRY",
+			"PFfGB",
+			"YYBPR",
+			"BPYYG",
+		};
+
 		[Fact]
 		public void ALevelStartedFromTheMapReachesPlay()
 		{
@@ -126,6 +183,208 @@ namespace BoldMoves.Tests
 			Assert.Null(Game.Instance.CurrentLevel);
 			Assert.Null(DialogManager.Instance.GetActiveDialog("GameHUD"));
 			Assert.Equal(2, Game.Instance.Progress.CurrentActiveLevel);
+		}
+
+		[Fact]
+		public void AWrongLetterInTheSolveEndsTheLevelWhenThePlayerQuits()
+		{
+			StartGameToMap();
+			int lives = Inventory.Instance.CountOf(RCRID.Life);
+			Level level = PlayLevel(1);
+			TouchSolveButton(level);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
+
+			Assert.True(PressKey(LetterType.Q));
+			SolveContinueController dialog = DialogManager.Instance.GetActiveDialog<SolveContinueController>("SolveContinueDialog");
+			Assert.NotNull(dialog);
+			Assert.Equal("NO LETTER 'Q'", dialog.TitleText.text);
+			Assert.Equal("25", dialog.CostText.text);
+			Assert.True(level.Locked);
+			Assert.False(FindButton("SolveHUD/Keyboard/Key_Q").interactable);
+
+			Assert.True(RunRealTime(() => dialog.IsEntered, 3f));
+			Assert.True(FindButton("SolveContinueDialog/Content/QuitButton").Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map, 3f));
+			Assert.Null(Game.Instance.CurrentLevel);
+			Assert.Equal(Level.kFailed, level.LevelState);
+			Assert.Equal(1, SaveUtils.GetAttempts(1));
+			Assert.Equal(0, SaveUtils.GetLevelSaveData(1).Score);
+			Assert.Equal(Math.Max(0, lives - 1), Inventory.Instance.CountOf(RCRID.Life));
+			Assert.Equal(1, Game.Instance.Progress.CurrentActiveLevel);
+		}
+
+		[Fact]
+		public void AnotherSolveBoughtWithGemsLetsThePlayerGoOn()
+		{
+			StartGameToMap();
+			Level level = PlayLevel(1);
+			TouchSolveButton(level);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
+			Assert.True(PressKey(LetterType.Z));
+			SolveContinueController dialog = DialogManager.Instance.GetActiveDialog<SolveContinueController>("SolveContinueDialog");
+			Assert.True(RunRealTime(() => dialog.IsEntered, 3f));
+
+			Assert.True(FindButton("SolveContinueDialog/Content/ContinueButton").Press());
+			Assert.True(RunRealTime(() => level.SolveContinueCount == 1, 10f));
+			Assert.False(level.Locked);
+			Assert.True(level.Solving);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveContinueDialog") == null, 3f));
+			Assert.Equal(5, Inventory.Instance.CountOf(RCRID.Gem));
+
+			foreach (LetterType letter in GameUtils.GetUniqueLetters(level.Quote.Data))
+				PressKey(letter);
+			Assert.True(level.Goals.LevelWon);
+		}
+
+		[Fact]
+		public void AMatchNextToTheLastDormantFireFlyLightsAndCollectsThemAll()
+		{
+			StartGameToMap();
+			bool met = false;
+			Callback onMet = () => met = true;
+			Level level = PlayBoard(kFireFlyBoard, 10, new ObjectiveData { Type = ObjectiveType.FireFly, Amount = 2 });
+			Signal.AddListener(SigType.Match3ObjectivesMet, onMet);
+			Assert.Equal(1, level.Goals.Objectives[ObjectiveType.FireFly].Target);
+			Assert.Equal(2, level.FireFlies.TotalCount);
+
+			Swipe(level, 22, Vector2.up);
+
+			Assert.Equal(9, level.Goals.MovesRemaining);
+			Assert.True(level.LevelScore.TotalScore >= 30);
+			Assert.True(RunRealTime(() => met, 5f), "objective not met");
+			Assert.True(level.Goals.Objectives[ObjectiveType.FireFly].Complete);
+			Assert.Null(level.Board.Grid.GetObstacleTileAt(11));
+			Assert.Null(level.Board.Grid.GetObstacleTileAt(12));
+			Assert.True(RunRealTime(() => Game.Instance.BoardSettled, 3f));
+			Assert.NotNull(level.Board.Grid.GetGameTileAt(11));
+			Assert.NotNull(level.Board.Grid.GetGameTileAt(12));
+			Assert.True(level.LevelScore.TotalScore >= 30 + 100, "score " + level.LevelScore.TotalScore);
+			Signal.RemoveListener(SigType.Match3ObjectivesMet, onMet);
+		}
+
+		[Fact]
+		public void ASwapThatMatchesNothingIsNoMove()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(kFireFlyBoard, 10, new ObjectiveData { Type = ObjectiveType.FireFly, Amount = 2 });
+			GameTile red = level.Board.Grid.GetGameTileAt(0);
+
+			Swipe(level, 0, Vector2.right);
+
+			Assert.Equal(10, level.Goals.MovesRemaining);
+			Assert.Same(red, level.Board.Grid.GetGameTileAt(0));
+			Assert.Equal(0, level.LevelScore.TotalScore);
+		}
+
+		[Fact]
+		public void MatchedLetterTilesFillInTheQuote()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(kFireFlyBoard, 10, new ObjectiveData { Type = ObjectiveType.FireFly, Amount = 2 });
+			Assert.Equal("BOLD MOVES", (string)level.Quote);
+			level.Board.Grid.GetGameTileAt(15).SetLetter(LetterType.O);
+			Assert.True(level.Quote.IsAvailable(LetterType.O));
+
+			Swipe(level, 22, Vector2.up);
+
+			Assert.False(level.Quote.IsAvailable(LetterType.O));
+			Assert.False(level.Quote.IsUntried(LetterType.O));
+			Assert.Equal("_O__ _O___", level.Quote.Shown);
+			Assert.True(level.LevelScore.TotalScore >= 30 + 2 * 50, "score " + level.LevelScore.TotalScore);
+		}
+
+		[Fact]
+		public void OutOfMovesWithTheObjectivesUnmetTheLevelIsLost()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(kFireFlyBoard, 1, new ObjectiveData { Type = ObjectiveType.CollectRed, Amount = 30 });
+
+			Swipe(level, 22, Vector2.up);
+
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map, 5f));
+			Assert.Equal(Level.kFailed, level.LevelState);
+			Assert.Equal(1, SaveUtils.GetAttempts(level.Data.ID));
+		}
+
+		[Fact]
+		public void OutOfMovesWithTheObjectivesMetThePlayerSolvesWithNoWayBack()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(kFireFlyBoard, 1, new ObjectiveData { Type = ObjectiveType.FireFly, Amount = 2 });
+
+			Swipe(level, 22, Vector2.up);
+
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 5f));
+			Assert.True(level.Solving);
+			Assert.False(SceneManager.Instance.UIParent.transform.Find("SolveHUD/BoardButton").gameObject.activeSelf);
+			Assert.Equal(Level.kPlaying, level.LevelState);
+		}
+
+		[Fact]
+		public void ALessonAskedForShowsBeforeTheLevelBegins()
+		{
+			StartGameToMap();
+			LessonManager.Instance.RequestLesson(default(LessonType));
+			Game.Instance.TransitionToLevel(0, false);
+
+			Assert.True(RunRealTime(() => LessonManager.Instance.IsActive, 5f));
+			Lesson lesson = UnityEngine.Object.FindObjectOfType<Lesson>();
+			Assert.Same(SceneManager.Instance.AlertParent.transform, lesson.transform.parent);
+			Assert.True(Game.Instance.Tutorials.IsActive);
+			Assert.Equal("Swipe a tile to match three or more of a colour.", lesson.Messages[1].text);
+			RunRealTime(() => false, 1f);
+			Assert.Equal(GameState.Transition, Game.Instance.CurrentState);
+
+			lesson.Move(true);
+			Assert.Equal("Letters found on the board fill in the quote.\nSolve it to win!", lesson.Messages[1].text);
+			Assert.True(lesson.CancelButton.GetComponent<Button>().Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
+			Assert.False(LessonManager.Instance.IsActive);
+			Assert.False(LessonManager.Instance.ShowNextLesson(null));
+		}
+
+		[Fact]
+		public void ASpeedLevelIsCountedInAndRunsOnTheClock()
+		{
+			StartGameToMap();
+			int index = Game.Instance.FullLevelsData.LevelsList.FindIndex(l => l.ID == 5);
+			Game.Instance.TransitionToLevel(index, false);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("Countdown_UI") != null, 5f));
+			Assert.NotEqual(GameState.Level, Game.Instance.CurrentState);
+
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 6f));
+			Level level = Game.Instance.CurrentLevel;
+			Assert.Equal(90, level.Goals.SecondsLeft);
+			RunRealTime(() => false, 1.5f);
+			Assert.True(level.Goals.SecondsLeft < 90);
+			Assert.Null(DialogManager.Instance.GetActiveDialog("Countdown_UI"));
+			Assert.Equal(level.Goals.SecondsLeft.ToString(), DialogManager.Instance.GetActiveDialog<GameHudController>("GameHUD").MovesText.text);
+		}
+
+		[Fact]
+		public void TheLevelsSceneWavesAndGoesWithTheLevel()
+		{
+			StartGameToMap();
+			PlayLevel(1);
+			GameObject scene = GameObject.Find("GrassEnvironment");
+			Assert.NotNull(scene);
+			WaveBreakEffect waves = scene.GetComponentInChildren<WaveBreakEffect>();
+			float start = waves.ControlObject.transform.localPosition.x;
+			Assert.True(RunRealTime(() => waves.ControlObject.transform.localPosition.x > start, 8f));
+
+			Game.Instance.TransitionToMap(false, 0);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.Null(GameObject.Find("GrassEnvironment"));
+		}
+
+		[Fact]
+		public void AnUnknownLevelIndexStaysOnTheMap()
+		{
+			StartGameToMap();
+			Game.Instance.TransitionToLevel(99, false);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+			Assert.Null(Game.Instance.CurrentLevel);
 		}
 	}
 }

@@ -168,11 +168,13 @@ public partial class Game
 		SequenceManager.Instance.StartLevelInitSequence(data, source, LevelSceneName(source), null, onInitialized);
 	}
 
-	// The sequences run on the game's own object.
+	// The sequences run on the game's own object; the level's particles have their own.
 	private void InitializeSequences()
 	{
-		if (SequenceManager.Instance.LevelTransitionActions == null)
-			SequenceManager.Instance.Initialize(mRoot);
+		if (SequenceManager.Instance.LevelTransitionActions != null)
+			return;
+		SequenceManager.Instance.Initialize(mRoot);
+		ParticleSystemManager.Instance.Initialize();
 	}
 
 	// Takes the level in play off the screen.
