@@ -386,5 +386,77 @@ namespace BoldMoves.Tests
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
 			Assert.Null(Game.Instance.CurrentLevel);
 		}
+
+		[Fact]
+		public void WinningTheLastLevelOfAPackShowsItsThemeAndNextPlaysOn()
+		{
+			StartGameToMap();
+			// Level 3, to be solved with no objectives first.
+			int index = Game.Instance.FullLevelsData.LevelsList.FindIndex(l => l.ID == 3);
+			LevelData solveOnly = new LevelData(Game.Instance.FullLevelsData.LevelsList[index]);
+			solveOnly.Objectives.Clear();
+			solveOnly.Grid.ForEach(square => { square.Board = BoardTileType.Normal; square.Rand = true; });
+			Game.Instance.FullLevelsData.LevelsList[index] = solveOnly;
+			Level level = PlayLevel(3);
+			Assert.Equal("FORTUNE FAVORS THE BOLD", (string)level.Quote);
+
+			TouchSolveButton(level);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
+			foreach (LetterType letter in GameUtils.GetUniqueLetters(level.Quote.Data))
+				PressKey(letter);
+			Assert.NotNull(GameObject.Find("FX_CelebrationFireworks"));
+			Assert.True(RunRealTime(() => FindButton("GameHUD/EndButtons/NextButton").gameObject.activeInHierarchy, 10f));
+			SliceCompleteController slice = DialogManager.Instance.GetActiveDialog<SliceCompleteController>("SliceCompleteDialog");
+			Assert.NotNull(slice);
+			Assert.Equal("HAPPINESS", slice.Title.text);
+			Assert.True(RunRealTime(() => GameObject.Find("FX_CelebrationFireworks") == null, 3f), "the fireworks stay");
+
+			Assert.True(FindButton("GameHUD/EndButtons/NextButton").Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level && Game.Instance.CurrentLevel.Data.ID == 4, 10f));
+			Assert.Equal(1, Game.Instance.CurrentArea);
+			Assert.Null(DialogManager.Instance.GetActiveDialog("SliceCompleteDialog"));
+			Assert.True(SaveUtils.GetAlreadyBeat(3));
+		}
+
+		[Fact]
+		public void ARestartedLevelBeginsAgainOnItsScene()
+		{
+			StartGameToMap();
+			Level first = PlayBoard(kFireFlyBoard, 10, new ObjectiveData { Type = ObjectiveType.FireFly, Amount = 2 });
+			Swipe(first, 22, Vector2.up);
+			GameObject scene = GameObject.Find("GrassEnvironment");
+
+			Game.Instance.RestartLevel(null);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
+			Level again = Game.Instance.CurrentLevel;
+			Assert.NotSame(first, again);
+			Assert.Equal(first.Data.ID, again.Data.ID);
+			Assert.Equal(10, again.Goals.MovesRemaining);
+			Assert.Equal(0, again.CurrentScore);
+			Assert.NotNull(again.Board.Grid.GetObstacleTileAt(11));
+			Assert.Same(scene, GameObject.Find("GrassEnvironment"));
+			Assert.NotNull(DialogManager.Instance.GetActiveDialog<GameHudController>("GameHUD"));
+		}
+
+		[Fact]
+		public void AChosenPreGameBoosterStartsOnTheBoardAndIsSpent()
+		{
+			StartGameToMap();
+			Inventory.Add(RCRID.PGBomb, 1);
+			Game.Instance.PowerUps.PregamePowerups.Add(PowerUpType.PGBomb);
+			Game.Instance.PowerUps.PregamePowerups.Add(PowerUpType.PGPurge);
+			Level level = PlayLevel(1);
+
+			int bombs = 0, purges = 0;
+			for (int i = 0; i < level.Board.Grid.Size; i++)
+			{
+				bombs += level.Board.Grid.GetGameTileAt(i).Boost == BoostType.Bomb ? 1 : 0;
+				purges += level.Board.Grid.GetGameTileAt(i).Boost == BoostType.ColorPurge ? 1 : 0;
+			}
+			Assert.Equal(1, bombs);
+			Assert.Equal(0, purges);
+			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.PGBomb));
+			Assert.False(Game.Instance.PowerUps.IsPregamePowerupPrepped);
+		}
 	}
 }

@@ -79,7 +79,7 @@ public partial class Game
 		if (CurrentLevel == null)
 			return;
 		Level old = CurrentLevel;
-		EndLevel();
+		EndLevel(old.SceneName);
 		CurrentState = GameState.Transition;
 		InitializeSequences();
 		SequenceManager.Instance.RestartLevelInitSequence(old.Data, old.Source, old.SceneName, onInitialized);
@@ -177,16 +177,16 @@ public partial class Game
 		ParticleSystemManager.Instance.Initialize();
 	}
 
-	// Takes the level in play off the screen.
-	private void EndLevel()
+	// Takes the level in play off the screen, with what was made for it (but the scene kept, if any).
+	private void EndLevel(string keepScene = null)
 	{
 		if (CurrentLevel == null)
 			return;
 		CurrentLevel.Terminate();
 		CurrentLevel = null;
 		foreach (GameObject go in mRemoveableObjects)
-			if (go != null)
+			if (go != null && (keepScene == null || go.name != keepScene))
 				UnityEngine.Object.Destroy(go);
-		mRemoveableObjects.Clear();
+		mRemoveableObjects.RemoveAll(go => go == null || keepScene == null || go.name != keepScene);
 	}
 }

@@ -71,18 +71,14 @@ public partial class Level
 	{
 		if (Data.GamePlay == null)
 			Data.GamePlay = new GamePlayData();
-		if (Data.Objectives == null || Data.Grid == null || Data.SpawnTiles == null || Data.StarGoals == null)
-		{
-			List<GameTileData> grid = Data.Grid;
-			List<ObjectiveData> objectives = Data.Objectives;
-			List<SpawnData> spawns = Data.SpawnTiles;
-			List<int> stars = Data.StarGoals;
-			Data.InitializeLists();
-			Data.Grid = grid ?? Data.Grid;
-			Data.Objectives = objectives ?? Data.Objectives;
-			Data.SpawnTiles = spawns ?? Data.SpawnTiles;
-			Data.StarGoals = stars ?? Data.StarGoals;
-		}
+		if (Data.Grid == null)
+			Data.Grid = new List<GameTileData>();
+		if (Data.Objectives == null)
+			Data.Objectives = new List<ObjectiveData>();
+		if (Data.SpawnTiles == null)
+			Data.SpawnTiles = new List<SpawnData>();
+		if (Data.StarGoals == null)
+			Data.StarGoals = new List<int>();
 
 		PhraseData phrase = QuoteManager.Instance.GetQuoteForLevelId(Data.ID).Data;
 		Quote = new Phrase(phrase);

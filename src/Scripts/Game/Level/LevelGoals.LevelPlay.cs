@@ -186,10 +186,10 @@ public partial class LevelGoals
 			SecondsLeft = StartingMoves;
 	}
 
-	/// Runs a speed level's clock; its end is the end of the moves.
+	/// Runs a speed level's clock; its end is the end of the moves (once the board is still).
 	public void Tick(float deltaTime)
 	{
-		if (!IsSpeed || mPaused || mLevel.Solving || mLevel.LevelState != Level.kPlaying || SecondsLeft <= 0)
+		if (!IsSpeed || mPaused || mLevel.Solving || mLevel.LevelState != Level.kPlaying)
 			return;
 		mClock += deltaTime;
 		while (mClock >= 1f && SecondsLeft > 0)

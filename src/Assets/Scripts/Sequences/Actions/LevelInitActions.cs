@@ -230,9 +230,10 @@ public class PregameAction : BaseAction
 		base.Start();
 		foreach (PowerUpType powerUp in Game.Instance.PowerUps.TakePregamePowerups())
 		{
+			RCRID item = GameUtils.GetRCRIDForPowerUpType(powerUp);
 			BoostType boost = BoostOf(powerUp);
-			if (boost != BoostType.Normal && Globals.Board.PlaceBoost(boost))
-				Inventory.Spend(GameUtils.GetRCRIDForPowerUpType(powerUp), 1);
+			if (boost != BoostType.Normal && Inventory.Instance.Contains(item) && Globals.Board.PlaceBoost(boost))
+				Inventory.Spend(item, 1);
 		}
 		End();
 		return true;
