@@ -91,7 +91,7 @@ namespace BoldMoves.Tests
 
 
 		// A level of the test's own: rows of squares (R Y G B P a colour, F a dormant fire fly,
-		// f a lit one, # a rock, . a hole), added to the levels in play and started.
+		// f a lit one, # a rock, . a hole, I a letter drop item), added to the levels in play and started.
 		static Level PlayBoard(string[] rows, int moves, params ObjectiveData[] objectives)
 		{
 			var data = new LevelData(900 + Game.Instance.FullLevelsData.LevelsList.Count, "Test", LevelModeType.Normal, rows[0].Length, rows.Length, new List<GameTileData>(), new List<ObjectiveData>(objectives), new List<int> { 100, 200, 300 });
@@ -106,6 +106,7 @@ namespace BoldMoves.Tests
 						case 'f': square.Board = BoardTileType.FireFly; square.ObstacleSettings = 2; break;
 						case '#': square.Board = BoardTileType.Block; square.ObstacleSettings = 1; break;
 						case '.': square.Board = BoardTileType.Empty; break;
+						case 'I': square.Tile = GameTileType.Item; break;
 						default: square.Tile = Utils.ParseEnum<GameTileType>(ColorName(c), false); break;
 					}
 					data.Grid.Add(square);
@@ -457,6 +458,52 @@ namespace BoldMoves.Tests
 			Assert.Equal(0, purges);
 			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.PGBomb));
 			Assert.False(Game.Instance.PowerUps.IsPregamePowerupPrepped);
+		}
+
+		[Fact]
+		public void ADropItemThatFallsToTheBottomIsCollected()
+		{
+			StartGameToMap();
+			string[] board =
+			{
+				"RYGBP",
+				"GBPRY",
+				"PRYGB",
+				"YGIPR",
+				"BBRBG",
+			};
+			Level level = PlayBoard(board, 10, new ObjectiveData { Type = ObjectiveType.DropLetter, Amount = 1 });
+			GameTile item = level.Board.Grid.GetGameTileAt(17);
+			Assert.Equal(GameTileType.Item, item.Type);
+
+			Swipe(level, 22, Vector2.right);
+
+			for (int i = 0; i < level.Board.Grid.Size; i++)
+				Assert.NotEqual(GameTileType.Item, level.Board.Grid.GetGameTileAt(i).Type);
+			Assert.True(RunRealTime(() => level.Goals.Match3ObjectivesComplete, 3f));
+		}
+
+		[Fact]
+		public void MatchedTilesOfAnObjectivesColourCountForIt()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(kFireFlyBoard, 10, new ObjectiveData { Type = ObjectiveType.CollectYellow, Amount = 3 }, new ObjectiveData { Type = ObjectiveType.ClearRocks, Amount = 0 });
+			Assert.False(level.Goals.Objectives.ContainsKey(ObjectiveType.ClearRocks));
+
+			Swipe(level, 22, Vector2.up);
+
+			Assert.True(RunRealTime(() => level.Goals.Match3ObjectivesComplete, 3f));
+			Assert.Equal(0, level.Goals.Objectives[ObjectiveType.CollectYellow].Target);
+		}
+
+		[Fact]
+		public void AClearAllObjectiveCountsItsObstaclesOnTheBoard()
+		{
+			StartGameToMap();
+			Level level = PlayLevel(4);
+			Assert.Equal(4, level.Goals.Objectives[ObjectiveType.ClearRocks].Target);
+			Assert.Equal(BoardTileType.Block, level.Board.Grid.GetObstacleTileAt(15).Type);
+			Assert.Null(level.Board.Grid.GetGameTileAt(15));
 		}
 	}
 }

@@ -168,9 +168,12 @@ public partial class Game
 		SequenceManager.Instance.StartLevelInitSequence(data, source, LevelSceneName(source), null, onInitialized);
 	}
 
-	// The sequences run on the game's own object; the level's particles have their own.
+	// The sequences run on the game's own object; the level's particles have their own. The
+	// tile-to-objective tables are filled once (no static manager does it).
 	private void InitializeSequences()
 	{
+		if (GameUtils.GetObjectiveTypeFromGameTile(GameTileType.Blue) == ObjectiveType.None)
+			GameUtils.Initialize();
 		if (SequenceManager.Instance.LevelTransitionActions != null)
 			return;
 		SequenceManager.Instance.Initialize(mRoot);
