@@ -26,6 +26,7 @@ public class SkeletonAnimation : MonoBehaviour
 
 	public Spine.AnimationState state = new Spine.AnimationState();
 	public bool loop;
+	public float timeScale = 1f;
 
 	public string AnimationName
 	{

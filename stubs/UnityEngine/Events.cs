@@ -14,6 +14,8 @@ namespace UnityEngine.Events
 	{
 		public Object target;
 		public string methodName;
+		// The inspector's argument of the call (an int, float, bool or string), null for none.
+		public string argument;
 	}
 
 	[Serializable]
@@ -23,16 +25,26 @@ namespace UnityEngine.Events
 
 		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
 
+		/// A call "Method" or "Method(argument)".
 		internal void AddPersistentListener(KeyValuePair<Component, string> call)
 		{
-			m_PersistentCalls.Add(new PersistentCall { target = call.Key, methodName = call.Value });
+			int paren = call.Value.IndexOf('(');
+			m_PersistentCalls.Add(paren < 0 ? new PersistentCall { target = call.Key, methodName = call.Value }
+				: new PersistentCall { target = call.Key, methodName = call.Value.Substring(0, paren), argument = call.Value.Substring(paren + 1).TrimEnd(')') });
 		}
 
 		protected void InvokePersistent(object[] args)
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
-				if (call.target is Component c && call.target != null)
+			{
+				if (!(call.target is Component c) || call.target == null)
+					continue;
+				System.Reflection.MethodInfo m = call.argument == null ? null : Messages.Find(c.GetType(), call.methodName);
+				if (m != null && m.GetParameters().Length == 1)
+					Messages.Invoke(c, call.methodName, Convert.ChangeType(call.argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture));
+				else
 					Messages.Invoke(c, call.methodName, args);
+			}
 		}
 	}
 

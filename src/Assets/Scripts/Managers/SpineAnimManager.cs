@@ -31,4 +31,20 @@ public class SpineAnimManager
 		}
 		return true;
 	}
+
+	/// An animation (the prefab Resources/Spine/<name>) made under a parent; null when there is none.
+	public SpineAnim GetSpineAnim(string name, Transform parent, bool worldPositionStays)
+	{
+		GameObject prefab = Resources.Load<GameObject>("Spine/" + name);
+		if (prefab == null)
+		{
+			Logger.Log("No Spine animation " + name, LogLevel.Error, LogTag.Default);
+			return null;
+		}
+		GameObject go = Object.Instantiate(prefab);
+		go.name = name;
+		go.transform.SetParent(parent, worldPositionStays);
+		SpineAnim anim = go.GetComponent<SpineAnim>();
+		return anim != null ? anim : go.AddComponent<SpineAnim>();
+	}
 }

@@ -72,7 +72,7 @@ public class EpisodeAlert : MonoBehaviour
 
     #region Transistion
 
-    public virtual void Enter(System.Action end)
+    public virtual void Enter(System.Action end = null)
     {
         TweenUtils.UISlideUp(gameObject, 500, 0.5f, () => { if (end != null)end(); }, 1, EaseType.EaseOutQuart);
 
@@ -101,7 +101,7 @@ public class EpisodeAlert : MonoBehaviour
 
     #region Tweens
 
-    public virtual void FirstTimeEnter(System.Action end)
+    public virtual void FirstTimeEnter(System.Action end = null)
     {
         TweenUtils.UISlideUp(gameObject, 500, 0.5f, () => { if (end != null)end(); }, 1, EaseType.EaseOutQuart);
 

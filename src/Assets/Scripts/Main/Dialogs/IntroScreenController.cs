@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// "IntroScreenDialog", shown while the game starts: the phase under way, and a progress bar that
 /// each finished step moves on by its points (TotalPoints fill it). When start-up is over the
-/// Play button lets the player in.
+/// Play button lets the player in, to the map.
 /// </summary>
 public class IntroScreenController : DialogController
 {
@@ -64,9 +64,11 @@ public class IntroScreenController : DialogController
 		}
 	}
 
+	/// The player goes in: to the map of the chapter of the level to play next.
 	public void OnPlay()
 	{
 		DialogManager.Instance.Remove(Name, null);
+		Game.Instance.ShowMap(Game.Instance.Progress.GetAreaOfLevel(Game.Instance.Progress.CurrentActiveLevel));
 	}
 
 	private void ShowProgress()

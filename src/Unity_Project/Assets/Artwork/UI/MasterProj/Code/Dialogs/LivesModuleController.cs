@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// "LivesModule", the map HUD's lives: the lives held, or the time left of infinite lives.
+/// </summary>
+public class LivesModuleController : DialogModule
+{
+	public Text LivesCount;
+	public Text LivesTimer;
+
+	private void Update()
+	{
+		if (LifeManager.Instance.HasInfinite)
+		{
+			LivesCount.text = "\u221e";
+			LivesTimer.text = Utils.GetTimeSpanAsString(LifeManager.Instance.InfiniteTime);
+			return;
+		}
+		LivesCount.text = Inventory.Instance.CountOf(RCRID.Life).ToString();
+		LivesTimer.text = string.Empty;
+	}
+}
