@@ -33,7 +33,7 @@ public partial class Game
 			DropScene(ref mMapScene);
 		if (mMapScene == null)
 			mMapScene = LoadScene(map, "Map");
-		if (mMapScene == null || mMapScene.GetComponentInChildren<MapManager>() == null)
+		if (mMapScene == null || mMapScene.GetComponentInChildren<MapManager>(true) == null)
 		{
 			Logger.Log("The map scene " + map + " has no map.", LogLevel.Error, LogTag.Default);
 			DropScene(ref mMapScene);

@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class LevelMarker : BaseMapMarker
 {
-	public CircleCollider2D CircCol;
 	public TextMesh LevelNumber;
 	public GameObject LockedObj;
 	public GameObject Unlocked;

@@ -191,7 +191,7 @@ public class MarathonLevelCompleteController : DialogController
 
         mSlideDistance = 1100f;
 		int levelDisplayNumber = EpisodeManager.Instance.Current.GetLevelDisplayNumberById(level.ID);
-		int LevelSaveIndex = EpisodeManager.Instance.Current.GetLevelIndexBySequence(levelDisplayNumber);
+		int LevelSaveIndex = EpisodeManager.Instance.Current.GetLevelIndexBySequence(levelDisplayNumber - 1);
 
 
 		mTheme = LifeFocusType.Event;

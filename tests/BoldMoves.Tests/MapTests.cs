@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	/// M1/M2: the map, its HUD and menu panel, and the event map, reached as a player reaches them:
+	/// start-up from the Main prefab against the stand-in server, then PLAY.
+	public class MapTests : EngineTest
+	{
+		readonly GameServer.Server mServer;
+		readonly string mCdn;
+
+		public MapTests()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			mCdn = Path.Combine(DataFolder, "cdn-resources");
+			foreach (string folder in new[] { "Data", "AssetBundles/episode1" })
+			{
+				Directory.CreateDirectory(Path.Combine(mCdn, folder));
+				foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, folder)))
+					File.Copy(file, Path.Combine(mCdn, folder, Path.GetFileName(file)));
+			}
+			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), mCdn);
+			string url = "http://127.0.0.1:" + port + "/";
+			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
+			Globals.URL = url;
+			Globals.AssetURL = url + "AssetBundles/android_";
+		}
+
+		public override void Dispose()
+		{
+			mServer.Dispose();
+			base.Dispose();
+		}
+
+		/// Publishes event 1 on the CDN: running today, three levels.
+		void PublishEvent(EpisodeType type, int eventId = 1)
+		{
+			var schedule = new EpisodeSchedule(eventId, TimeKeeper.UtcDay) { Duration = 2, LevelCount = 3, LevelIndexOffset = 10000 };
+			var episodes = new EpisodesData { Version = 2 };
+			episodes.InitializeLists();
+			episodes.Calendar.Add(schedule);
+			Publish("Episodes.json", episodes);
+			var details = new EpisodeDetailsData(eventId) { Name = "Spring^Event", Type = type, UpperTextColor = "FFFFFF", MidTextColor = "333333", ButtonColor = "FF8800" };
+			Publish("Episodes_Episode" + eventId + ".json", details);
+			var pack = new LevelsPackData { Version = 1 };
+			for (int i = 1; i <= 3; i++)
+				pack.LevelsList.Add(new LevelData { ID = 500 + i, Name = "Event level " + i, Objectives = new List<ObjectiveData>() });
+			Publish("LevelsPack_Episode" + eventId + "_1.json", pack);
+		}
+
+		void Publish(string file, object data)
+		{
+			File.WriteAllText(Path.Combine(mCdn, "Data", file), JsonConvert.SerializeObject(data));
+		}
+
+		/// Starts the game and presses PLAY once start-up is over.
+		static void StartAndPlay()
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			InitManager init = GameControl.Instance.Init;
+			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.True(DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
+			RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f);
+		}
+
+		static Button ButtonAt(string dialog, string path)
+		{
+			return DialogManager.Instance.GetActiveDialog(dialog).transform.Find(path).GetComponent<Button>();
+		}
+
+		static string TextAt(DialogController dialog, string path)
+		{
+			return dialog.transform.Find(path).GetComponent<Text>().text;
+		}
+
+		/// A touch on a marker of the map, as the input system sends it: the marker's screen point.
+		static void Touch(Component marker)
+		{
+			Vector3 screen = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(marker.transform.position);
+			Signal.Send<Vector2>(SigType.Click, new Vector2(screen.x, screen.y));
+		}
+
+		[Fact]
+		public void PlayShowsTheChaptersMapWithItsHud()
+		{
+			StartAndPlay();
+
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+			Assert.Null(DialogManager.Instance.GetActiveDialog("IntroScreenDialog"));
+			MapHudController hud = DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD");
+			Assert.NotNull(hud);
+			Assert.Equal("5", TextAt(hud, "TopContent/TopLeft/LivesModule/LivesCount"));
+			Assert.Equal("0", TextAt(hud, "TopContent/TopRight/GemsModule/GemCount"));
+			Assert.False(hud.BackToMap.activeSelf);
+			Assert.False(hud.EpisodeAlertButton.activeSelf);
+
+			// The map of chapter 1: its three levels, the first open, the player over it.
+			MapManager map = Game.Instance.CurrentMapManager;
+			Assert.NotNull(map);
+			Assert.Equal("MountainLake", map.transform.parent.name);
+			BaseMapMarker first = map.GetMarker(1);
+			Assert.False(first.Locked);
+			Assert.True(map.GetMarker(2).Locked);
+			Assert.Null(map.GetMarker(4));
+			Assert.Equal(first.transform.position.x, map.GetComponentInChildren<PlayerMarker>().transform.position.x);
+			Touch(first);
+			Assert.Same(first, map.CurrentFocus);
+
+			// The gems' "+" opens the shop.
+			ButtonAt("MapHUD", "TopContent/TopRight/GemsModule/AddGems").Press();
+			Assert.NotNull(DialogManager.Instance.GetActiveDialog("ShopDialog"));
+		}
+
+		[Fact]
+		public void TheMenuPanelOpensOnTheMapAndClosesBackToTheHud()
+		{
+			StartAndPlay();
+			MapManager map = Game.Instance.CurrentMapManager;
+
+			Assert.True(ButtonAt("MenuPanelDialog", "MenuButton").Press());
+			RunRealTime(() => false, 1f);
+			Assert.False(DialogManager.Instance.IsActiveUI("MapHUD"));
+			Assert.True(map.Locked);
+			MenuPanelController menu = DialogManager.Instance.GetActiveDialog<MenuPanelController>("MenuPanelDialog");
+			Assert.NotNull(menu.GetComponentInChildren<MP_MapController>());
+
+			Assert.True(ButtonAt("MenuPanelDialog", "OtherTabs/SettingsTab").Press());
+			MP_SettingsController settings = menu.GetComponentInChildren<MP_SettingsController>();
+			Assert.NotNull(settings);
+			Assert.StartsWith("CLIENT ID: ", settings.ClientID.text);
+
+			Assert.True(ButtonAt("MenuPanelDialog", "Content/CloseTab").Press());
+			RunRealTime(() => false, 1f);
+			Assert.True(DialogManager.Instance.IsActiveUI("MapHUD"));
+			Assert.False(map.Locked);
+			Assert.False(menu.Locked);
+		}
+
+		[Fact]
+		public void TheEventAlertLeadsToTheEventMapWithItsTimeLeft()
+		{
+			PublishEvent(EpisodeType.Completion);
+			StartAndPlay();
+			Assert.True(EpisodeManager.Instance.HasCurrentEpisode);
+			MapHudController hud = DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD");
+			Assert.True(hud.EpisodeAlertButton.activeSelf);
+			Assert.True(RunRealTime(() => EpisodeManager.Instance.Alert != null, 10f));
+			Assert.True(EpisodeManager.Instance.Current.Seen);
+
+			Assert.True(hud.EpisodeAlertButton.GetComponent<Button>().Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Episode, 3f));
+			RunRealTime(() => false, 1.2f);
+
+			EpisodeMapManager map = UnityEngine.Object.FindObjectOfType<EpisodeMapManager>();
+			Assert.NotNull(map);
+			TimeSpan left = EpisodeManager.Instance.Current.End - TimeKeeper.SafeUtcTime;
+			string[] shown = map.Timer.TimerText.text.Split(':');
+			Assert.InRange(left.TotalSeconds - (int.Parse(shown[0]) * 3600 + int.Parse(shown[1]) * 60 + int.Parse(shown[2])), -3, 3);
+			Assert.Equal("1", map.Levels[0].LevelNumber.text);
+			Assert.False(map.Levels[0].Locked);
+			Assert.True(map.Levels[1].Locked);
+			Assert.False(DialogManager.Instance.IsActiveUI("MenuPanelDialog"));
+
+			// The HUD on the event map leads back to the chapter's map.
+			hud = DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD");
+			Assert.True(hud.BackToMap.activeSelf);
+			Assert.True(hud.BackToMap.GetComponent<Button>().Press());
+			RunRealTime(() => false, 1f);
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+			Assert.True(map == null);
+			Assert.True(DialogManager.Instance.IsActiveUI("MenuPanelDialog"));
+			Assert.False(Game.Instance.CurrentMapManager.Locked);
+		}
+
+		[Fact]
+		public void AMarathonLevelDoneInTheRunShowsItsResult()
+		{
+			PublishEvent(EpisodeType.Marathon);
+			StartAndPlay();
+			Episode episode = EpisodeManager.Instance.Current;
+			Assert.True(EpisodeManager.Instance.MarathonActive);
+			// Level 1 won in this run.
+			SaveUtils.SaveLevelResults(10001, 1200, 2);
+			episode.RecordMarathonLevel(10001, 1200, 2);
+
+			EpisodeManager.Instance.TransitionToEpisode();
+			EpisodeMapManager map = UnityEngine.Object.FindObjectOfType<EpisodeMapManager>();
+			Assert.True(map.Levels[0].Completed);
+			Assert.False(map.Levels[1].Locked);
+
+			Touch(map.Levels[0]);
+			MarathonLevelCompleteController done = DialogManager.Instance.GetActiveDialog<MarathonLevelCompleteController>("MarathonLevelCompleteDialog");
+			Assert.NotNull(done);
+			Assert.Equal("SPRING^EVENT", done.EventTitle.text);
+			Assert.Equal("LEVEL 1", done.LevelTitle.text);
+			Assert.Equal("1,200", done.TextScore.text);
+			Assert.Equal(new[] { true, true, false }, done.ImageStars.Select(s => s.gameObject.activeSelf));
+			RunRealTime(() => done.IsEntered, 2f);
+			done.CloseWindow();
+			RunRealTime(() => false, 1f);
+			Assert.False(DialogManager.Instance.IsActiveUI("MarathonLevelCompleteDialog"));
+
+			// The reward asks for the whole run; a lost level starts the run over.
+			Touch(map.Reward);
+			EpisodeMessageController message = DialogManager.Instance.GetActiveDialog<EpisodeMessageController>("EpisodeMessageDialog");
+			Assert.Equal("Complete all the levels without losing a life to receive the reward!", message.Message.text);
+			Assert.Equal("SPRING\nEVENT", message.EventTitle.text);
+			EpisodeManager.Instance.ProcessLevelFail();
+			Assert.False(episode.GetLevel(10001).Complete);
+		}
+
+		// An event whose art cannot be had (no alert for event 7 in the asset packs) is dropped: the
+		// HUD shows no event and the event map cannot be reached.
+		[Fact]
+		public void AnEventWithoutItsArtIsDropped()
+		{
+			PublishEvent(EpisodeType.Completion, 7);
+			StartAndPlay();
+
+			Assert.False(EpisodeManager.Instance.HasCurrentEpisode);
+			Assert.False(DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD").EpisodeAlertButton.activeSelf);
+			EpisodeManager.Instance.TransitionToEpisode();
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+		}
+	}
+}
