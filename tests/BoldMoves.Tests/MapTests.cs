@@ -11,14 +11,14 @@ using Xunit;
 
 namespace BoldMoves.Tests
 {
-	/// M1/M2: the map, its HUD and menu panel, and the event map, reached as a player reaches them:
-	/// start-up from the Main prefab against the stand-in server, then PLAY.
-	public class MapTests : EngineTest
+	/// The game started as a player starts it, from the Main prefab against the stand-in server (new
+	/// accounts get the gems given), then PLAY.
+	public abstract class OnlineMapTest : EngineTest
 	{
 		readonly GameServer.Server mServer;
-		readonly string mCdn;
+		protected readonly string mCdn;
 
-		public MapTests()
+		protected OnlineMapTest(int startGems)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
@@ -31,7 +31,9 @@ namespace BoldMoves.Tests
 				foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, folder)))
 					File.Copy(file, Path.Combine(mCdn, folder, Path.GetFileName(file)));
 			}
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", startGems.ToString());
 			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), mCdn);
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null);
 			string url = "http://127.0.0.1:" + port + "/";
 			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
 			Globals.URL = url;
@@ -42,6 +44,49 @@ namespace BoldMoves.Tests
 		{
 			mServer.Dispose();
 			base.Dispose();
+		}
+
+		/// Starts the game and presses PLAY once start-up is over.
+		protected static void StartAndPlay()
+		{
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			InitManager init = GameControl.Instance.Init;
+			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.True(DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
+			RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f);
+		}
+
+		/// Spends three lives and opens the lives' offer from the map HUD.
+		protected static MoreLivesController OfferMoreLives()
+		{
+			StartAndPlay();
+			Inventory.Spend(RCRID.Life, 3);
+			Assert.True(ButtonAt("MapHUD", "TopContent/TopLeft/LivesModule/AddLives").Press());
+			MoreLivesController more = DialogManager.Instance.GetActiveDialog<MoreLivesController>("MoreLivesDialog");
+			Assert.NotNull(more);
+			Assert.Equal("2", more.LivesCount.text);
+			Assert.True(RunRealTime(() => more.IsEntered, 2f));
+			return more;
+		}
+
+		protected static Button ButtonAt(string dialog, string path)
+		{
+			return DialogManager.Instance.GetActiveDialog(dialog).transform.Find(path).GetComponent<Button>();
+		}
+
+		protected static string TextAt(DialogController dialog, string path)
+		{
+			return dialog.transform.Find(path).GetComponent<Text>().text;
+		}
+	}
+
+	/// M1/M2: the map, its HUD and menu panel, and the event map.
+	public class MapTests : OnlineMapTest
+	{
+		public MapTests() : base(0)
+		{
 		}
 
 		/// Publishes event 1 on the CDN: running today, three levels.
@@ -63,28 +108,6 @@ namespace BoldMoves.Tests
 		void Publish(string file, object data)
 		{
 			File.WriteAllText(Path.Combine(mCdn, "Data", file), JsonConvert.SerializeObject(data));
-		}
-
-		/// Starts the game and presses PLAY once start-up is over.
-		static void StartAndPlay()
-		{
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			InitManager init = GameControl.Instance.Init;
-			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			Assert.True(DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
-			RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f);
-		}
-
-		static Button ButtonAt(string dialog, string path)
-		{
-			return DialogManager.Instance.GetActiveDialog(dialog).transform.Find(path).GetComponent<Button>();
-		}
-
-		static string TextAt(DialogController dialog, string path)
-		{
-			return dialog.transform.Find(path).GetComponent<Text>().text;
 		}
 
 		/// A touch on a marker of the map, as the input system sends it: the marker's screen point.
@@ -235,6 +258,17 @@ namespace BoldMoves.Tests
 			Assert.False(DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD").EpisodeAlertButton.activeSelf);
 			EpisodeManager.Instance.TransitionToEpisode();
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+		}
+
+		// E2: without the gems the server refuses a refill of lives: the error shows and the lives stay as they were.
+		[Fact]
+		public void ARefillWithoutTheGemsIsRefused()
+		{
+			OfferMoreLives();
+			ButtonAt("MoreLivesDialog", "Content/ButtonContainer/PurchaseButtonModule/ButtonBorder").Press();
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 10f));
+			Assert.Equal(2, Inventory.Instance.CountOf(RCRID.Life));
+			Assert.True(DialogManager.Instance.IsActiveUI("MoreLivesDialog"));
 		}
 	}
 }

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// "LivesModule", the map HUD's lives: the lives held, or the time left of infinite lives.
+/// "LivesModule", the map HUD's lives: the lives held, or the time left of infinite lives; below
+/// the most lives there can be, its "+" offers more.
 /// </summary>
 public class LivesModuleController : DialogModule
 {
@@ -19,5 +20,12 @@ public class LivesModuleController : DialogModule
 		}
 		LivesCount.text = Inventory.Instance.CountOf(RCRID.Life).ToString();
 		LivesTimer.text = string.Empty;
+	}
+
+	public void AddLives()
+	{
+		if (LifeManager.Instance.HasInfinite || Inventory.Instance.IsFull(RCRID.Life))
+			return;
+		DialogManager.Instance.Show<MoreLivesController>("MoreLivesDialog", c => c.SetData(null, null, string.Empty));
 	}
 }
