@@ -16,6 +16,13 @@ namespace Leaderboard
 			return true;
 		}
 
+		/// A level's leaders, best first (none before the server sent them).
+		public static List<Leader> GetLeaderboard(string level)
+		{
+			List<Leader> leaders;
+			return sLeaderboards.TryGetValue(level, out leaders) ? leaders : new List<Leader>();
+		}
+
 		/// Puts a level's leaders (best first) in place of what was known of that level.
 		public static void AddToLeaderboard(string level, List<Leader> leaders)
 		{

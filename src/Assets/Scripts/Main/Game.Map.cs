@@ -70,6 +70,19 @@ public partial class Game
 		DialogManager.Instance.Show("MapHUD");
 	}
 
+	/// A level's place in the levels data (its list as published, not the play order); -1 when
+	/// it is not there.
+	public int GetLevelIndexFromUnorderedList(long levelId)
+	{
+		return FullLevelsData == null ? -1 : FullLevelsData.LevelsList.FindIndex(l => l.ID == levelId);
+	}
+
+	/// The level at a place in the levels data; null past its end.
+	public LevelData GetLevelDataFromUnorderedList(int index)
+	{
+		return FullLevelsData != null && index >= 0 && index < FullLevelsData.LevelsList.Count ? FullLevelsData.LevelsList[index] : null;
+	}
+
 	/// Debug: every level on the map open to play.
 	public void UnlockAllLevels()
 	{
