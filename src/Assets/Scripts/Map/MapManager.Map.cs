@@ -14,7 +14,13 @@ public partial class MapManager
 	public Vector2 MarkerStep = new Vector2(0f, 2f);
 
 	private readonly List<BaseMapMarker> mMarkers = new List<BaseMapMarker>();
+	private readonly MapProgressSequence mProgressSequence = new MapProgressSequence();
 	private PlayerMarker mPlayer;
+
+	public MapProgressSequence ProgressSequence
+	{
+		get { return mProgressSequence; }
+	}
 
 	/// The map takes over: it is Game.CurrentMapManager, unlocked, with its markers laid out.
 	public void Initialize()
