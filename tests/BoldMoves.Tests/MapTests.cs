@@ -46,6 +46,27 @@ namespace BoldMoves.Tests
 			base.Dispose();
 		}
 
+		/// Publishes an event on the CDN: running today, three levels.
+		protected void PublishEvent(EpisodeType type, int eventId = 1)
+		{
+			var schedule = new EpisodeSchedule(eventId, TimeKeeper.UtcDay) { Duration = 2, LevelCount = 3, LevelIndexOffset = 10000 };
+			var episodes = new EpisodesData { Version = 2 };
+			episodes.InitializeLists();
+			episodes.Calendar.Add(schedule);
+			Publish("Episodes.json", episodes);
+			var details = new EpisodeDetailsData(eventId) { Name = "Spring^Event", Type = type, UpperTextColor = "FFFFFF", MidTextColor = "333333", ButtonColor = "FF8800" };
+			Publish("Episodes_Episode" + eventId + ".json", details);
+			var pack = new LevelsPackData { Version = 1 };
+			for (int i = 1; i <= 3; i++)
+				pack.LevelsList.Add(new LevelData { ID = 500 + i, Name = "Event level " + i, Objectives = new List<ObjectiveData>() });
+			Publish("LevelsPack_Episode" + eventId + "_1.json", pack);
+		}
+
+		protected void Publish(string file, object data)
+		{
+			File.WriteAllText(Path.Combine(mCdn, "Data", file), JsonConvert.SerializeObject(data));
+		}
+
 		/// Starts the game and presses PLAY once start-up is over.
 		protected static void StartAndPlay()
 		{
@@ -71,6 +92,13 @@ namespace BoldMoves.Tests
 			return more;
 		}
 
+		/// A touch on a marker of the map, as the input system sends it: the marker's screen point.
+		protected static void Touch(Component marker)
+		{
+			Vector3 screen = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(marker.transform.position);
+			Signal.Send<Vector2>(SigType.Click, new Vector2(screen.x, screen.y));
+		}
+
 		protected static Button ButtonAt(string dialog, string path)
 		{
 			return DialogManager.Instance.GetActiveDialog(dialog).transform.Find(path).GetComponent<Button>();
@@ -87,34 +115,6 @@ namespace BoldMoves.Tests
 	{
 		public MapTests() : base(0)
 		{
-		}
-
-		/// Publishes event 1 on the CDN: running today, three levels.
-		void PublishEvent(EpisodeType type, int eventId = 1)
-		{
-			var schedule = new EpisodeSchedule(eventId, TimeKeeper.UtcDay) { Duration = 2, LevelCount = 3, LevelIndexOffset = 10000 };
-			var episodes = new EpisodesData { Version = 2 };
-			episodes.InitializeLists();
-			episodes.Calendar.Add(schedule);
-			Publish("Episodes.json", episodes);
-			var details = new EpisodeDetailsData(eventId) { Name = "Spring^Event", Type = type, UpperTextColor = "FFFFFF", MidTextColor = "333333", ButtonColor = "FF8800" };
-			Publish("Episodes_Episode" + eventId + ".json", details);
-			var pack = new LevelsPackData { Version = 1 };
-			for (int i = 1; i <= 3; i++)
-				pack.LevelsList.Add(new LevelData { ID = 500 + i, Name = "Event level " + i, Objectives = new List<ObjectiveData>() });
-			Publish("LevelsPack_Episode" + eventId + "_1.json", pack);
-		}
-
-		void Publish(string file, object data)
-		{
-			File.WriteAllText(Path.Combine(mCdn, "Data", file), JsonConvert.SerializeObject(data));
-		}
-
-		/// A touch on a marker of the map, as the input system sends it: the marker's screen point.
-		static void Touch(Component marker)
-		{
-			Vector3 screen = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(marker.transform.position);
-			Signal.Send<Vector2>(SigType.Click, new Vector2(screen.x, screen.y));
 		}
 
 		[Fact]
@@ -140,8 +140,9 @@ namespace BoldMoves.Tests
 			Assert.True(map.GetMarker(2).Locked);
 			Assert.Null(map.GetMarker(4));
 			Assert.Equal(first.transform.position.x, map.GetComponentInChildren<PlayerMarker>().transform.position.x);
-			Touch(first);
-			Assert.Same(first, map.CurrentFocus);
+			// A locked level takes no touch.
+			Touch(map.GetMarker(2));
+			Assert.Null(map.CurrentFocus);
 
 			// The gems' "+" opens the shop.
 			ButtonAt("MapHUD", "TopContent/TopRight/GemsModule/AddGems").Press();
