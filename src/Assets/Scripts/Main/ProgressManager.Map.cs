@@ -2,10 +2,20 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The map's pies: the pie (six theme slices) that the level to play next is on, with the themes
-/// the player chose for its finished slices.
+/// the player chose for its finished slices; a slice's theme.
 /// </summary>
 public partial class ProgressManager
 {
+	/// The theme the player chose for a finished slice; else the theme of the slice's pack.
+	public LifeFocusType GetSliceTheme(int pie, int slice)
+	{
+		LifeFocusType chosen = GetSavedTheme(pie, slice);
+		if (chosen != LifeFocusType.None)
+			return chosen;
+		int pack = pie * kSlicesPerPie + slice;
+		return pack < mPacks.Count ? mPacks[pack].Theme : LifeFocusType.None;
+	}
+
 	public Pie CurrentPie
 	{
 		get
