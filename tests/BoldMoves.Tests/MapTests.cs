@@ -149,6 +149,23 @@ namespace BoldMoves.Tests
 			Assert.NotNull(DialogManager.Instance.GetActiveDialog("ShopDialog"));
 		}
 
+		// M4: the map scene's parallax layers follow its camera, the nearer (smaller Distance) less.
+		[Fact]
+		public void TheMapsParallaxLayersFollowItsCamera()
+		{
+			StartAndPlay();
+			GameObject scene = Game.Instance.CurrentMapManager.transform.parent.gameObject;
+			Transform sky = scene.transform.Find("Background/Sky");
+			Transform lake = scene.transform.Find("Background/Lake");
+			Vector3 skyAt = sky.localPosition, lakeAt = lake.localPosition;
+
+			scene.transform.Find("Cameras/MapCam").localPosition = new Vector3(1f, 0f, 0f);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.Equal(-Mathf.Log(9f), sky.localPosition.x - skyAt.x, 3);
+			Assert.Equal(-Mathf.Log(4f), lake.localPosition.x - lakeAt.x, 3);
+			Assert.Equal(skyAt.y, sky.localPosition.y);
+		}
+
 		[Fact]
 		public void TheMenuPanelOpensOnTheMapAndClosesBackToTheHud()
 		{
