@@ -12,13 +12,8 @@ public class PG_BoosterController : DialogController
 	public Text Count;
 	public GameObject Lock;
 
-	public PowerUpType Type { get; private set; }
-	public bool Available { get; private set; }
-
 	public void SetData(PowerUpType type, bool available)
 	{
-		Type = type;
-		Available = available;
 		// A pre-game booster is held in the inventory under its own name.
 		RCRID item = (RCRID)Enum.Parse(typeof(RCRID), type.ToString());
 		Icon.sprite = ResourceManager.GetSprite(GameUtils.RCRIDToImageName(item));
