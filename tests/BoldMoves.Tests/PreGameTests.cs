@@ -1,0 +1,84 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace BoldMoves.Tests
+{
+	/// M3: a level's pre-game dialog, opened from its marker on the map, with its goals; PLAY goes
+	/// into the level, closing it goes back to the map.
+	public class PreGameTests : OnlineMapTest
+	{
+		public PreGameTests() : base(0)
+		{
+			// The resource pools of a game started before hold objects of its (gone) scene.
+			typeof(ResourceManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		}
+
+		static PreGameController OpenPreGame(long levelId)
+		{
+			Touch(Game.Instance.CurrentMapManager.GetMarker(levelId));
+			PreGameController pre = DialogManager.Instance.GetActiveDialog<PreGameController>("PreGameDialog");
+			Assert.NotNull(pre);
+			Assert.True(RunRealTime(() => pre.IsEntered, 3f));
+			return pre;
+		}
+
+		[Fact]
+		public void ALevelsPreGameDialogShowsItsGoalsAndPlaysIt()
+		{
+			StartAndPlay();
+			Game.Instance.UnlockAllLevels();
+			PreGameController pre = OpenPreGame(2);
+			Assert.False(DialogManager.Instance.IsActiveUI("MapHUD"));
+			Assert.Equal(2, pre.LevelID);
+			PG_DynamicController goals = pre.GetComponentInChildren<PG_DynamicController>();
+			Assert.Equal(new[] { true, true, false }, goals.Slots.Select(s => s.activeSelf));
+			Assert.Equal("12", goals.Amounts[0].text);
+			Assert.Equal(4, pre.GetComponentsInChildren<PG_BoosterController>().Length);
+
+			pre.CloseWindow();
+			Assert.True(DialogManager.Instance.IsActiveUI("MapHUD"));
+			Assert.False(Game.Instance.CurrentMapManager.Locked);
+			PreGameController closing = pre;
+			Assert.True(RunRealTime(() => closing == null, 3f));
+
+			pre = OpenPreGame(1);
+			Assert.NotNull(pre.GetComponentInChildren<PG_SimpleController>());
+			Assert.True(pre.ButtonPlay.Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 20f));
+			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
+		}
+
+		// Out of lives, PLAY offers more lives instead of the level.
+		[Fact]
+		public void WithoutLivesPlayOffersMoreLives()
+		{
+			StartAndPlay();
+			Inventory.Spend(RCRID.Life, 5);
+			PreGameController pre = OpenPreGame(1);
+			Assert.True(pre.ButtonPlay.Press());
+			Assert.NotNull(DialogManager.Instance.GetActiveDialog<MoreLivesController>("MoreLivesDialog"));
+			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+		}
+
+		// On the event map, an open level's marker opens the pre-game dialog for that event level.
+		[Fact]
+		public void AnEventLevelsPreGameDialogComesFromTheEventMap()
+		{
+			PublishEvent(EpisodeType.Completion);
+			StartAndPlay();
+			EpisodeManager.Instance.TransitionToEpisode();
+			EpisodeMapManager map = Object.FindObjectOfType<EpisodeMapManager>();
+			Touch(map.Levels[0]);
+			PreGameController pre = DialogManager.Instance.GetActiveDialog<PreGameController>("PreGameDialog");
+			Assert.NotNull(pre);
+			Assert.Equal(501, pre.LevelID);
+			Assert.Equal("LEVEL 1", pre.LevelTitle.text);
+			Assert.Equal("SPRING^EVENT", pre.EventTitle.text);
+			Assert.True(RunRealTime(() => pre.IsEntered, 3f));
+			Assert.True(pre.ButtonPlay.Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 20f));
+			Assert.Equal(LevelSource.Episode, Game.Instance.CurrentLevel.Source);
+		}
+	}
+}
