@@ -23,6 +23,9 @@ namespace BoldMoves.Tests
 			// The editors keep their state for the session: each test is a new session.
 			typeof(LevelEditor).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			typeof(AutoPlayerManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// The resource pools and lessons of a game started before belong to its (gone) scene.
+			typeof(ResourceManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(LessonManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Globals.LastChapterEditorChapter = "0";
 			Globals.UnsavedLevelEdits = ColorStatus.Transparent;
 			var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -380,6 +383,42 @@ namespace BoldMoves.Tests
 			Assert.Equal(4, (int)record["Plays"]);
 			Assert.Equal(75f, (float)record["Percent"]);
 			Assert.Equal(5f, (float)record["Moves"]);
+		}
+
+		// T2: in a level opened to edit, the debug menu's tile editor paints a square: the board is
+		// built again and the level data takes it; touching a dispenser again opens its options.
+		[Fact]
+		public void TileEditorPaintsASquareIntoTheLevelAndOpensADispensersOptions()
+		{
+			StartGame();
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.True(Active<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
+			RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f);
+			ChapterEditorController editor = OpenChapterEditor();
+			ChooseOption(Areas(editor)[0].MarkerThumbnails[0], "Edit");
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level && Game.Instance.BoardSettled, 30f), Game.Instance.CurrentState + " " + Game.Instance.BoardSettled);
+			Assert.Same(LevelEditor.Instance.mThisLevel, Globals.Level.Data);
+
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/TileEditorButton");
+			var tiles = Active<TileEditorController>("TileEditorDialog");
+			Transform palette = tiles.TilesContainer.transform;
+
+			// The palette's block (button 9): square 40 becomes a block.
+			Assert.True(palette.GetChild(9).GetComponent<Button>().Press());
+			Signal.Send(SigType.TileSelect, 40);
+			Assert.Equal(BoardTileType.Block, Globals.Grid.GetObstacleTileAt(40).Type);
+			Assert.Equal(BoardTileType.Block, Globals.Level.Data.Grid[40].Board);
+
+			// The dispenser (button 12) on square 4, then again: its options.
+			Assert.True(palette.GetChild(12).GetComponent<Button>().Press());
+			Signal.Send(SigType.TileSelect, 4);
+			Assert.Equal(BoardTileType.Dispenser, Globals.Grid.GetObstacleTileAt(4).Type);
+			Assert.NotNull(tiles.GetDispenserAt(4));
+			Assert.Null(DialogManager.Instance.GetActiveDialog("DispenserOptionsDialog"));
+			Signal.Send(SigType.TileSelect, 4);
+			FrameLoop.Run(0.5f);
+			Assert.NotNull(DialogManager.Instance.GetActiveDialog<DispenserOptionsController>("DispenserOptionsDialog"));
 		}
 	}
 }
