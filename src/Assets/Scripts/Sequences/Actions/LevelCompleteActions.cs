@@ -189,7 +189,11 @@ public class CollectQuoteCardAction : BaseAction
 	{
 		base.Start();
 		Logger.Log("Collecting the quote card" + (mAutoAdvance ? ", next level after" : ""), LogLevel.Verbose, LogTag.Default);
-		DialogManager.Instance.Remove("LevelQuoteCardDialog", End);
+		QuoteCardController card = DialogManager.Instance.GetActiveDialog<QuoteCardController>("LevelQuoteCardDialog");
+		if (card == null)
+			End();
+		else
+			card.CollectQuoteJournal(End);
 		return true;
 	}
 }
