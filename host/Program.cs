@@ -3,6 +3,7 @@
 // screen as text whenever it changes and takes typed lines as the player's touches:
 //   click <object path>        touch a button (path from the canvas, e.g. IntroScreenDialog/PlayButton)
 //   type <object path> <text>  type into an input field
+//   tap <object path>          touch an object of the scene (a map marker) where the Game camera shows it
 //   touch <fingers>            put that many fingers on the screen for a frame (4: the debug menu)
 //   wait <seconds>             let the game run
 //   screen                     print the screen now
@@ -120,6 +121,20 @@ static class Program
 					field.onEndEdit.Invoke(field.text);
 				}
 				return true;
+			case "tap":
+				Transform target = words.Length > 1 ? Find<Transform>(words[1]) : null;
+				if (target == null)
+				{
+					Console.WriteLine("[host] no object " + (words.Length > 1 ? words[1] : ""));
+					return true;
+				}
+				// A finger down and up on the object's screen point: the touch, then the click signal.
+				Vector3 point = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(target.position);
+				TouchScreen.Press(new Vector2(point.x, point.y));
+				sLiftFingers = true;
+				Signal.Send(SigType.TouchDown, new Vector2(point.x, point.y));
+				Signal.Send(SigType.Click, new Vector2(point.x, point.y));
+				return true;
 			case "touch":
 				int fingers;
 				if (words.Length < 2 || !int.TryParse(words[1], out fingers) || fingers < 1)
@@ -132,7 +147,7 @@ static class Program
 				sLiftFingers = true;
 				return true;
 			default:
-				Console.WriteLine("[host] commands: click <path>, type <path> <text>, touch <fingers>, wait <seconds>, screen, quit");
+				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>, touch <fingers>, wait <seconds>, screen, quit");
 				return true;
 		}
 	}
