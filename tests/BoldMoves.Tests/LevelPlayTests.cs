@@ -336,7 +336,7 @@ namespace BoldMoves.Tests
 			RunRealTime(() => false, 1f);
 			Assert.Equal(GameState.Transition, Game.Instance.CurrentState);
 
-			lesson.Move(true);
+			Assert.True(lesson.transform.Find("Panel/RightButton").GetComponent<Button>().Press());
 			Assert.Equal("Letters found on the board fill in the quote.\nSolve it to win!", lesson.Messages[1].text);
 			Assert.True(lesson.CancelButton.GetComponent<Button>().Press());
 			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
