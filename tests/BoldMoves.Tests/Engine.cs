@@ -55,6 +55,16 @@ namespace BoldMoves.Tests
 			return done();
 		}
 
+		/// A loopback port no one listens on now: for a server started in the test.
+		protected static int FreePort()
+		{
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
 		public virtual void Dispose()
 		{
 			FrameLoop.Reset();

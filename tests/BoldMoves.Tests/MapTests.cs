@@ -20,10 +20,7 @@ namespace BoldMoves.Tests
 
 		protected OnlineMapTest(int startGems)
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
+			int port = FreePort();
 			mCdn = Path.Combine(DataFolder, "cdn-resources");
 			foreach (string folder in new[] { "Data", "AssetBundles/episode1" })
 			{

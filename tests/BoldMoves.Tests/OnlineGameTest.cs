@@ -37,14 +37,6 @@ namespace BoldMoves.Tests
 			ForgetSingletons();
 		}
 
-		protected static int FreePort()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
 
 		protected void StartServer()
 		{

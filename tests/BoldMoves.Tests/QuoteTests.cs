@@ -17,10 +17,7 @@ namespace BoldMoves.Tests
 
 		public QuoteTests()
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
+			int port = FreePort();
 			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), Resources.Root);
 			string url = "http://127.0.0.1:" + port + "/";
 			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);

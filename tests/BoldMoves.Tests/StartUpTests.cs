@@ -18,10 +18,7 @@ namespace BoldMoves.Tests
 
 		public StartUpTests()
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			mPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
+			mPort = FreePort();
 			mResources = Path.Combine(DataFolder, "cdn-resources");
 			Directory.CreateDirectory(Path.Combine(mResources, "Data"));
 			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))

@@ -6,6 +6,12 @@ namespace BoldMoves.Tests
 {
 	public class StoreTests : EngineTest
 	{
+		public StoreTests()
+		{
+			// The saves are this test's new device's, not those a game before left in memory.
+			SaveLoadManager.Instance.Initialize();
+		}
+
 		static StoreItem GemPack()
 		{
 			var item = new StoreItem { UniqueID = 26, UniqueName = "GemPack100", NameKey = "ui_free", ProductID = "gems_100", DisplayPrice = "$1.99" };

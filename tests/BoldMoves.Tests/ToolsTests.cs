@@ -28,10 +28,7 @@ namespace BoldMoves.Tests
 			typeof(LessonManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Globals.LastChapterEditorChapter = "0";
 			Globals.UnsavedLevelEdits = ColorStatus.Transparent;
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
+			int port = FreePort();
 			string resources = Path.Combine(DataFolder, "cdn-resources");
 			Directory.CreateDirectory(Path.Combine(resources, "Data"));
 			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))
