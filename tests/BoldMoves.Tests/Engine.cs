@@ -17,7 +17,7 @@ namespace BoldMoves.Tests
 		protected EngineTest()
 		{
 			FrameLoop.Reset();
-			typeof(DialogManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			ForgetSingletons();
 			Directory.CreateDirectory(DataFolder);
 			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, DataFolder);
 		}
@@ -65,9 +65,25 @@ namespace BoldMoves.Tests
 			return port;
 		}
 
+		/// A new run of the app starts without the game's singletons of the last run.
+		protected static void ForgetSingletons()
+		{
+			foreach (Type type in typeof(InitManager).Assembly.GetTypes())
+			{
+				if (type.IsValueType || type.ContainsGenericParameters)
+					continue;
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
+						field.SetValue(null, null);
+				}
+			}
+		}
+
 		public virtual void Dispose()
 		{
 			FrameLoop.Reset();
+			ForgetSingletons();
 			Directory.Delete(DataFolder, true);
 		}
 	}

@@ -30,9 +30,6 @@ namespace BoldMoves.Tests
 			Globals.URL = url;
 			Globals.AssetURL = url + "AssetBundles/android_";
 			UnityEngine.Random.InitState(7);
-			// The resource pools and lessons of a game started before belong to its (gone) scene.
-			typeof(ResourceManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			typeof(LessonManager).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		public override void Dispose()

@@ -34,7 +34,6 @@ namespace BoldMoves.Tests
 			foreach (LocalNotification.Scheduled notification in new System.Collections.Generic.List<LocalNotification.Scheduled>(LocalNotification.Pending))
 				LocalNotification.CancelNotification(notification.Id);
 			base.Dispose();
-			ForgetSingletons();
 		}
 
 
@@ -74,21 +73,6 @@ namespace BoldMoves.Tests
 		{
 			FrameLoop.Reset();
 			return StartGame();
-		}
-
-		/// A new run of the app starts without the game's singletons of the last run.
-		static void ForgetSingletons()
-		{
-			foreach (Type type in typeof(InitManager).Assembly.GetTypes())
-			{
-				if (type.IsValueType || type.ContainsGenericParameters)
-					continue;
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
-						field.SetValue(null, null);
-				}
-			}
 		}
 
 		/// Makes a server request through the game and runs the game until its callback reports.

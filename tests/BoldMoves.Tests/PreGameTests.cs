@@ -10,8 +10,6 @@ namespace BoldMoves.Tests
 	{
 		public PreGameTests() : base(0)
 		{
-			// The resource pools of a game started before hold objects of its (gone) scene.
-			typeof(ResourceManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		static PreGameController OpenPreGame(long levelId)

@@ -35,7 +35,7 @@ namespace BoldMoves.Tests
 		void StartGame()
 		{
 			FrameLoop.Reset();
-			typeof(DialogManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			ForgetSingletons();
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
 			FrameLoop.Step(FrameLoop.kFrameTime);
 			InitManager init = GameControl.Instance.Init;

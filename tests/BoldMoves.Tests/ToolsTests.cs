@@ -20,12 +20,6 @@ namespace BoldMoves.Tests
 
 		public ToolsTests()
 		{
-			// The editors keep their state for the session: each test is a new session.
-			typeof(LevelEditor).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(AutoPlayerManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			// The resource pools and lessons of a game started before belong to its (gone) scene.
-			typeof(ResourceManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(LessonManager).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Globals.LastChapterEditorChapter = "0";
 			Globals.UnsavedLevelEdits = ColorStatus.Transparent;
 			int port = FreePort();
