@@ -102,9 +102,9 @@ public partial class Game
 		CurrentState = GameState.Map;
 		if (autoAdvance)
 			return;
+		ShowMap(CurrentArea);
 		if (CurrentMapManager != null)
 			CurrentMapManager.Resume();
-		DialogManager.Instance.Show("MapHUD");
 	}
 
 	/// Leaves whatever is played for the map, with no dialogs on it (a level started next
@@ -121,10 +121,10 @@ public partial class Game
 	public void TransitionToEpisode()
 	{
 		EndLevel();
-		CurrentState = GameState.Episode;
-		if (CurrentMapManager != null)
-			CurrentMapManager.Resume();
-		DialogManager.Instance.Show("MapHUD");
+		if (EpisodeManager.Instance.HasCurrentEpisode)
+			ShowEpisodeMap(EpisodeManager.Instance.Current);
+		else
+			TransitionToMap(false, CurrentArea);
 	}
 
 	/// The scene a level is played on: its chapter's environment (the editor's own for a level

@@ -246,8 +246,7 @@ public partial class Level
 		if (Source != LevelSource.Editor)
 		{
 			SaveUtils.SaveLevelResults(Data.ID, 0, 0);
-			if (!LifeManager.Instance.HasInfinite && Inventory.Instance.Contains(RCRID.Life))
-				Inventory.Spend(RCRID.Life, 1);
+			LifeManager.Instance.UseLife();
 		}
 		DialogManager.Instance.Remove("SolveHUD");
 		if (Source == LevelSource.Episode)

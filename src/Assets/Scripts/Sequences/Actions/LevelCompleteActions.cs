@@ -296,10 +296,10 @@ public class ResumeMapAction : BaseAction
 	public override bool Start()
 	{
 		base.Start();
+		if (!DialogManager.Instance.IsActiveUI("MapHUD"))
+			Game.Instance.ShowMap(Game.Instance.CurrentArea);
 		if (Game.Instance.CurrentMapManager != null)
 			Game.Instance.CurrentMapManager.Resume();
-		if (!DialogManager.Instance.IsActiveUI("MapHUD"))
-			DialogManager.Instance.Show("MapHUD");
 		End();
 		return true;
 	}
