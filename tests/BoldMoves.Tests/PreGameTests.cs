@@ -47,6 +47,32 @@ namespace BoldMoves.Tests
 			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
 		}
 
+		// In the level, QUIT asks first: keep playing goes back to the board, giving up costs a
+		// life and goes back to the map.
+		[Fact]
+		public void QuittingALevelAsksFirstAndCostsALife()
+		{
+			StartAndPlay();
+			Assert.True(OpenPreGame(1).ButtonPlay.Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level && !Globals.Level.Locked, 20f));
+			Assert.True(ButtonAt("GameHUD", "Top/QuitButton").Press());
+			QuitConfirmController quit = DialogManager.Instance.GetActiveDialog<QuitConfirmController>("QuitConfirmDialog");
+			Assert.Equal("QUIT", quit.DestinationText.GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Globals.Level.Locked);
+			Assert.True(quit.transform.Find("Content/ContinueButton").GetComponent<UnityEngine.UI.Button>().Press());
+			Assert.False(Globals.Level.Locked);
+			Assert.True(DialogManager.Instance.IsActiveUI("GameHUD"));
+			QuitConfirmController closing = quit;
+			Assert.True(RunRealTime(() => closing == null, 3f));
+
+			Assert.True(ButtonAt("GameHUD", "Top/QuitButton").Press());
+			quit = DialogManager.Instance.GetActiveDialog<QuitConfirmController>("QuitConfirmDialog");
+			Assert.True(RunRealTime(() => quit.IsEntered, 3f));
+			Assert.True(quit.transform.Find("Content/QuitButton").GetComponent<UnityEngine.UI.Button>().Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map && DialogManager.Instance.IsActiveUI("MapHUD"), 10f));
+			Assert.Equal(4, Inventory.Instance.CountOf(RCRID.Life));
+		}
+
 		// Out of lives, PLAY offers more lives instead of the level.
 		[Fact]
 		public void WithoutLivesPlayOffersMoreLives()

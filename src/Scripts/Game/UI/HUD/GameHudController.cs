@@ -89,6 +89,29 @@ public class GameHudController : DialogController
 		chosen();
 	}
 
+	/// "Quit": asks before the level is given up (a life is lost).
+	public void HandleQuit()
+	{
+		ConfirmGiveUp(false);
+	}
+
+	/// "Restart": asks before the level is played again (a life is lost).
+	public void HandleRestart()
+	{
+		ConfirmGiveUp(true);
+	}
+
+	void ConfirmGiveUp(bool restarting)
+	{
+		Level level = Globals.Level;
+		if (level == null || level.Locked || EndButtons.activeSelf)
+			return;
+		level.Lock();
+		level.Goals.PauseGame();
+		DialogManager.Instance.Remove("GameHUD");
+		DialogManager.Instance.Show<QuitConfirmController>("QuitConfirmDialog", c => c.SetCallingFunction(restarting, level.Source == LevelSource.Episode));
+	}
+
 	/// The level editor's tile editor, over the board (from the debug menu).
 	public void InGameTileEditor()
 	{
