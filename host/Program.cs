@@ -4,6 +4,8 @@
 //   click <object path>        touch a button (path from the canvas, e.g. IntroScreenDialog/PlayButton)
 //   type <object path> <text>  type into an input field
 //   tap <object path>          touch an object of the scene (a map marker) where the Game camera shows it
+//   tap <col> <row>            touch a square of the level's board (printed as [Board])
+//   swipe <col> <row> <dir>    move a finger from a square of the board up, down, left or right
 //   touch <fingers>            put that many fingers on the screen for a frame (4: the debug menu)
 //   wait <seconds>             let the game run
 //   screen                     print the screen now
@@ -55,11 +57,10 @@ static class Program
 			double now = sClock.Elapsed.TotalSeconds;
 			FrameLoop.Step((float)Math.Min(now - last, 0.25));
 			last = now;
-			if (sLiftFingers)
-			{
-				TouchScreen.Release();
-				sLiftFingers = false;
-			}
+			// A finger's way over the screen, one step a frame; an empty step lifts it.
+			Vector2[] step;
+			if (sFingers.TryDequeue(out step))
+				TouchScreen.Press(step);
 			if (now - sLastPrint >= 0.5)
 				PrintScreen(false);
 
@@ -74,7 +75,7 @@ static class Program
 	}
 
 	static double sWaitUntil;
-	static bool sLiftFingers;
+	static readonly ConcurrentQueue<Vector2[]> sFingers = new ConcurrentQueue<Vector2[]>();
 
 	static void ReadInput()
 	{
@@ -122,18 +123,23 @@ static class Program
 				}
 				return true;
 			case "tap":
-				Transform target = words.Length > 1 ? Find<Transform>(words[1]) : null;
-				if (target == null)
+			case "swipe":
+				string[] parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				Vector2? at = parts.Length == 2 ? ScreenPointOf(Find<Transform>(parts[1])) : parts.Length >= 3 ? ScreenPointOfSquare(parts[1], parts[2]) : null;
+				if (at == null)
 				{
-					Console.WriteLine("[host] no object " + (words.Length > 1 ? words[1] : ""));
+					Console.WriteLine("[host] nothing there: " + line);
 					return true;
 				}
-				// A finger down and up on the object's screen point: the touch, then the click signal.
-				Vector3 point = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(target.position);
-				TouchScreen.Press(new Vector2(point.x, point.y));
-				sLiftFingers = true;
-				Signal.Send(SigType.TouchDown, new Vector2(point.x, point.y));
-				Signal.Send(SigType.Click, new Vector2(point.x, point.y));
+				// A finger down on the point and up again; a swipe moves it a square's way first.
+				sFingers.Enqueue(new[] { at.Value });
+				if (words[0] == "swipe")
+				{
+					string dir = parts.Length < 4 ? "" : parts[3];
+					var way = new Vector2(dir == "right" ? 1f : dir == "left" ? -1f : 0f, dir == "up" ? 1f : dir == "down" ? -1f : 0f);
+					sFingers.Enqueue(new[] { at.Value + way * 50f });
+				}
+				sFingers.Enqueue(new Vector2[0]);
 				return true;
 			case "touch":
 				int fingers;
@@ -143,13 +149,33 @@ static class Program
 					return true;
 				}
 				var centre = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-				TouchScreen.Press(Enumerable.Range(0, fingers).Select(i => centre + new Vector2(60f * i, 0f)).ToArray());
-				sLiftFingers = true;
+				sFingers.Enqueue(Enumerable.Range(0, fingers).Select(i => centre + new Vector2(60f * i, 0f)).ToArray());
+				sFingers.Enqueue(new Vector2[0]);
 				return true;
 			default:
-				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>, touch <fingers>, wait <seconds>, screen, quit");
+				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>|<col> <row>, swipe <col> <row> <up|down|left|right>, touch <fingers>, wait <seconds>, screen, quit");
 				return true;
 		}
+	}
+
+	/// Where the Game camera shows an object of the scene.
+	static Vector2? ScreenPointOf(Transform target)
+	{
+		if (target == null)
+			return null;
+		Vector3 point = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(target.position);
+		return new Vector2(point.x, point.y);
+	}
+
+	/// Where the Game camera shows a square of the level's board.
+	static Vector2? ScreenPointOfSquare(string col, string row)
+	{
+		int x, y;
+		if (Game.Instance.CurrentLevel == null || Game.Instance.CurrentLevel.Board == null || !int.TryParse(col, out x) || !int.TryParse(row, out y)
+			|| x < 0 || y < 0 || x >= Globals.Grid.Width || y >= Globals.Grid.Height)
+			return null;
+		Vector3 point = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(Globals.Grid.GetPositionOf(y * Globals.Grid.Width + x));
+		return new Vector2(point.x, point.y);
 	}
 
 	/// The component on the object at a path from a canvas (or anywhere by its name).
@@ -177,6 +203,7 @@ static class Program
 				screen.AppendLine("[" + dialog.name + "]");
 				Describe(dialog, dialog.name, screen);
 			}
+		DescribeBoard(screen);
 		string text = screen.ToString();
 		if (!always && text == sLastScreen)
 			return;
@@ -185,6 +212,29 @@ static class Program
 		Console.WriteLine("==== screen " + Time.time.ToString("0.0") + "s ====");
 		Console.Write(text.Length > 0 ? text : "(nothing on screen)\n");
 		Console.WriteLine("====");
+	}
+
+	/// The level's board as the Game camera shows it: a row a line, a square as its tile's colour
+	/// (two letters) and letter, "##" an obstacle, ".." nothing.
+	static void DescribeBoard(StringBuilder screen)
+	{
+		if (Game.Instance == null || Game.Instance.CurrentState != GameState.Level || Game.Instance.CurrentLevel == null || Game.Instance.CurrentLevel.Board == null)
+			return;
+		Grid grid = Globals.Grid;
+		screen.AppendLine("[Board] " + grid.Width + " columns x " + grid.Height + " rows");
+		for (int row = 0; row < grid.Height; row++)
+		{
+			screen.Append("  ");
+			for (int col = 0; col < grid.Width; col++)
+			{
+				int index = row * grid.Width + col;
+				GameTile tile = grid.GetGameTileAt(index);
+				string square = tile != null ? tile.Type.ToString().Substring(0, 2) + (tile.Letter != LetterType.None ? tile.Letter.ToString() : " ")
+					: grid.GetObstacleTileAt(index) != null ? "## " : ".. ";
+				screen.Append(square.PadRight(4));
+			}
+			screen.AppendLine();
+		}
 	}
 
 	static void Describe(Transform parent, string path, StringBuilder screen)

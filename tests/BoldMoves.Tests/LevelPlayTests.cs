@@ -121,10 +121,17 @@ namespace BoldMoves.Tests
 			}
 		}
 
-		// The player's swipe from a square, as the input sends it (screen up is the board's up).
+		// The player's swipe from a square: a finger put on it, moved (screen up is the board's up)
+		// and lifted, a frame each.
 		static void Swipe(Level level, int index, Vector2 screenDirection)
 		{
-			Signal.Send(SigType.Swipe, ScreenPoint(level.Board.Grid.GetPositionOf(index)), screenDirection * 40f);
+			Vector2 from = ScreenPoint(level.Board.Grid.GetPositionOf(index));
+			TouchScreen.Press(from);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Press(from + screenDirection * 40f);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Release();
+			FrameLoop.Step(FrameLoop.kFrameTime);
 		}
 
 		// Yellows at 15 and 16; the yellow at 22 swiped up to 17 makes three under the fire flies.

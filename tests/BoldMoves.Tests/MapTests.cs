@@ -89,11 +89,14 @@ namespace BoldMoves.Tests
 			return more;
 		}
 
-		/// A touch on a marker of the map, as the input system sends it: the marker's screen point.
+		/// A touch on a marker of the map: a finger put on its screen point and lifted, a frame each.
 		protected static void Touch(Component marker)
 		{
 			Vector3 screen = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(marker.transform.position);
-			Signal.Send<Vector2>(SigType.Click, new Vector2(screen.x, screen.y));
+			TouchScreen.Press(new Vector2(screen.x, screen.y));
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Release();
+			FrameLoop.Step(FrameLoop.kFrameTime);
 		}
 
 		protected static Button ButtonAt(string dialog, string path)

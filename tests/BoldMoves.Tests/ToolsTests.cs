@@ -376,7 +376,7 @@ namespace BoldMoves.Tests
 			Assert.Equal(5f, (float)record["Moves"]);
 		}
 
-		// T2: in a level opened to edit, the debug menu's tile editor paints a square: the board is
+		// T2: in a level opened to edit, the debug menu's tile editor paints a touched square: the board is
 		// built again and the level data takes it; touching a dispenser again opens its options.
 		[Fact]
 		public void TileEditorPaintsASquareIntoTheLevelAndOpensADispensersOptions()
@@ -397,7 +397,10 @@ namespace BoldMoves.Tests
 
 			// The palette's block (button 9): square 40 becomes a block.
 			Assert.True(palette.GetChild(9).GetComponent<Button>().Press());
-			Signal.Send(SigType.TileSelect, 40);
+			Vector3 square = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(Globals.Grid.GetPositionOf(40));
+			TouchScreen.Press(new Vector2(square.x, square.y));
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Release();
 			Assert.Equal(BoardTileType.Block, Globals.Grid.GetObstacleTileAt(40).Type);
 			Assert.Equal(BoardTileType.Block, Globals.Level.Data.Grid[40].Board);
 

@@ -1,8 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's touch: where on the screen it last was (the screen's centre before any). A
-/// four-finger touch is the developer's: it goes to Game.HandleFourFingerTouch.
+/// The player's touch: where on the screen it last was (the screen's centre before any), and the
+/// signals the game listens to for it. A finger put down sends TouchDown (and, on a level's board,
+/// TileSelect with the square under it); moved far enough it sends one Swipe (start, move);
+/// lifted without a swipe it sends Click. A four-finger touch is the developer's: it goes to
+/// Game.HandleFourFingerTouch.
 /// </summary>
 public class InputManager
 {
@@ -18,7 +21,12 @@ public class InputManager
 		}
 	}
 
+	// How far (screen pixels) a finger moves before its touch is a swipe.
+	private const float kSwipeDistance = 20f;
+
 	private int mTouchCount;
+	private Vector2 mTouchStart;
+	private bool mSwiped;
 
 	public Vector2 InputPosition { get; private set; }
 
@@ -32,6 +40,29 @@ public class InputManager
 	public void Update()
 	{
 		int count = Input.touchCount;
+		if (count == 1)
+		{
+			Vector2 position = Input.GetTouch(0).position;
+			if (mTouchCount == 0)
+			{
+				mTouchStart = position;
+				mSwiped = false;
+				Signal.Send(SigType.TouchDown, position);
+				if (Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.Board != null)
+				{
+					int index = Globals.Grid.GetIndexAt(CameraManager.Instance.ScreenToWorldPos(position, "Game"));
+					if (index >= 0)
+						Signal.Send(SigType.TileSelect, index);
+				}
+			}
+			else if (mTouchCount == 1 && !mSwiped && Vector2.Distance(position, mTouchStart) >= kSwipeDistance)
+			{
+				mSwiped = true;
+				Signal.Send(SigType.Swipe, mTouchStart, position - mTouchStart);
+			}
+		}
+		else if (count == 0 && mTouchCount == 1 && !mSwiped)
+			Signal.Send(SigType.Click, InputPosition);
 		if (count > 0)
 			InputPosition = Input.GetTouch(0).position;
 		if (count == 4 && mTouchCount < 4)
