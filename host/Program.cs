@@ -6,6 +6,7 @@
 //   tap <object path>          touch an object of the scene (a map marker) where the Game camera shows it
 //   tap <col> <row>            touch a square of the level's board (printed as [Board])
 //   swipe <col> <row> <dir>    move a finger from a square of the board up, down, left or right
+//   back                       press the device's back key
 //   touch <fingers>            put that many fingers on the screen for a frame (4: the debug menu)
 //   wait <seconds>             let the game run
 //   screen                     print the screen now
@@ -141,6 +142,9 @@ static class Program
 				}
 				sFingers.Enqueue(new Vector2[0]);
 				return true;
+			case "back":
+				TouchScreen.PressKey(KeyCode.Escape);
+				return true;
 			case "touch":
 				int fingers;
 				if (words.Length < 2 || !int.TryParse(words[1], out fingers) || fingers < 1)
@@ -153,7 +157,7 @@ static class Program
 				sFingers.Enqueue(new Vector2[0]);
 				return true;
 			default:
-				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>|<col> <row>, swipe <col> <row> <up|down|left|right>, touch <fingers>, wait <seconds>, screen, quit");
+				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>|<col> <row>, swipe <col> <row> <up|down|left|right>, back, touch <fingers>, wait <seconds>, screen, quit");
 				return true;
 		}
 	}

@@ -1,6 +1,7 @@
-// Stand-in of the Unity engine: Input, the player's touches in the frame. TouchScreen is the
-// stand-in's screen: the host (or a test) puts fingers on it and takes them off, as a player's
-// hand does, and the game reads them through Input as on a device.
+// Stand-in of the Unity engine: Input, the player's touches and keys in the frame. TouchScreen is
+// the stand-in's screen: the host (or a test) puts fingers on it and takes them off, as a player's
+// hand does, and presses a device key (Android's back key is Escape) for the next frame; the game
+// reads them through Input as on a device.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,6 +17,18 @@ namespace UnityEngine
 		{
 			return TouchScreen.sTouches[index];
 		}
+
+		/// Whether the key went down in this frame.
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return TouchScreen.sKeysDown.Contains(key) && TouchScreen.sKeyFrame == Time.frameCount;
+		}
+	}
+
+	public enum KeyCode
+	{
+		None,
+		Escape,
 	}
 
 	public struct Touch
@@ -34,6 +47,18 @@ namespace UnityEngine
 			sTouches.Clear();
 			for (int i = 0; i < positions.Length; i++)
 				sTouches.Add(new Touch { fingerId = i, position = positions[i] });
+		}
+
+		internal static readonly List<KeyCode> sKeysDown = new List<KeyCode>();
+		internal static int sKeyFrame = -1;
+
+		/// Presses a device key: it is down in the next frame.
+		public static void PressKey(KeyCode key)
+		{
+			if (sKeyFrame != Time.frameCount + 1)
+				sKeysDown.Clear();
+			sKeysDown.Add(key);
+			sKeyFrame = Time.frameCount + 1;
 		}
 
 		/// Takes every finger off the screen.

@@ -47,8 +47,8 @@ namespace BoldMoves.Tests
 			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
 		}
 
-		// In the level, QUIT asks first: keep playing goes back to the board, giving up costs a
-		// life and goes back to the map.
+		// In the level, QUIT asks first: the back key keeps playing, giving up costs a life and goes
+		// back to the map.
 		[Fact]
 		public void QuittingALevelAsksFirstAndCostsALife()
 		{
@@ -59,7 +59,9 @@ namespace BoldMoves.Tests
 			QuitConfirmController quit = DialogManager.Instance.GetActiveDialog<QuitConfirmController>("QuitConfirmDialog");
 			Assert.Equal("QUIT", quit.DestinationText.GetComponent<UnityEngine.UI.Text>().text);
 			Assert.True(Globals.Level.Locked);
-			Assert.True(quit.transform.Find("Content/ContinueButton").GetComponent<UnityEngine.UI.Button>().Press());
+			Assert.True(RunRealTime(() => quit.IsEntered, 3f));
+			TouchScreen.PressKey(KeyCode.Escape);
+			FrameLoop.Step(FrameLoop.kFrameTime);
 			Assert.False(Globals.Level.Locked);
 			Assert.True(DialogManager.Instance.IsActiveUI("GameHUD"));
 			QuitConfirmController closing = quit;

@@ -161,8 +161,8 @@ namespace BoldMoves.Tests
 			Assert.False(Await(cb => AccountManager.Instance.GetProfileData(cb)));
 		}
 
-		// An account the server does not know ("003"): the game plays offline, and at the next start
-		// makes a new account.
+		// An account the server does not know ("003"): the game starts offline, and at the next log-in
+		// (a request of this run that logs in again, or the next start) makes a new account.
 		[Fact]
 		public void UnknownAccountPlaysOfflineThenGetsANewAccount()
 		{
@@ -170,8 +170,8 @@ namespace BoldMoves.Tests
 			string lost = AccountManager.Instance.Login.AccountId;
 			ServerLosesItsAccounts();
 
-			RestartGame();
-			Assert.False(AccountManager.Instance.IsLoggedIn);
+			InitManager init = RestartGame();
+			Assert.Contains("Log In to RED Server Failed", init.GetLog());
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
 
 			RestartGame();

@@ -377,7 +377,8 @@ namespace BoldMoves.Tests
 		}
 
 		// T2: in a level opened to edit, the debug menu's tile editor paints a touched square: the board is
-		// built again and the level data takes it; touching a dispenser again opens its options.
+		// built again and the level data takes it; touching a dispenser again opens its options; the
+		// button that opened the editor closes it.
 		[Fact]
 		public void TileEditorPaintsASquareIntoTheLevelAndOpensADispensersOptions()
 		{
@@ -413,6 +414,13 @@ namespace BoldMoves.Tests
 			Signal.Send(SigType.TileSelect, 4);
 			FrameLoop.Run(0.5f);
 			Assert.NotNull(DialogManager.Instance.GetActiveDialog<DispenserOptionsController>("DispenserOptionsDialog"));
+
+			// The debug menu's tile editor button again closes the editor: the board plays on.
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/TileEditorButton");
+			FrameLoop.Run(0.5f);
+			Assert.Null(DialogManager.Instance.GetActiveDialog("TileEditorDialog"));
+			Assert.False(Globals.Level.Locked);
 		}
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// The player's touch: where on the screen it last was (the screen's centre before any), and the
 /// signals the game listens to for it. A finger put down sends TouchDown (and, on a level's board,
 /// TileSelect with the square under it); moved far enough it sends one Swipe (start, move);
-/// lifted without a swipe it sends Click. A four-finger touch is the developer's: it goes to
+/// lifted without a swipe it sends Click. The device's back key sends BackButton. A four-finger touch is the developer's: it goes to
 /// Game.HandleFourFingerTouch.
 /// </summary>
 public class InputManager
@@ -65,6 +65,8 @@ public class InputManager
 			Signal.Send(SigType.Click, InputPosition);
 		if (count > 0)
 			InputPosition = Input.GetTouch(0).position;
+		if (Input.GetKeyDown(KeyCode.Escape))
+			Signal.Send(SigType.BackButton);
 		if (count == 4 && mTouchCount < 4)
 			Game.Instance.HandleFourFingerTouch();
 		mTouchCount = count;

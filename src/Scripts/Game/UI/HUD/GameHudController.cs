@@ -112,11 +112,18 @@ public class GameHudController : DialogController
 		DialogManager.Instance.Show<QuitConfirmController>("QuitConfirmDialog", c => c.SetCallingFunction(restarting, level.Source == LevelSource.Episode));
 	}
 
-	/// The level editor's tile editor, over the board (from the debug menu).
+	/// The level editor's tile editor, over the board (from the debug menu); asked again, it closes
+	/// (saving the edits) and the board plays on.
 	public void InGameTileEditor()
 	{
 		if (Globals.Level == null)
 			return;
+		if (DialogManager.Instance.IsActiveUI("TileEditorDialog"))
+		{
+			DialogManager.Instance.Remove("TileEditorDialog");
+			Globals.Level.Resume();
+			return;
+		}
 		Globals.Level.Lock();
 		DialogManager.Instance.Show("TileEditorDialog");
 	}
