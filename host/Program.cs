@@ -7,6 +7,7 @@
 //   tap <col> <row>            touch a square of the level's board (printed as [Board])
 //   swipe <col> <row> <dir>    move a finger from a square of the board up, down, left or right
 //   back                       press the device's back key
+//   pause, resume              the app goes to the background and comes back
 //   touch <fingers>            put that many fingers on the screen for a frame (4: the debug menu)
 //   wait <seconds>             let the game run
 //   screen                     print the screen now
@@ -142,6 +143,10 @@ static class Program
 				}
 				sFingers.Enqueue(new Vector2[0]);
 				return true;
+			case "pause":
+			case "resume":
+				FrameLoop.Pause(words[0] == "pause");
+				return true;
 			case "back":
 				TouchScreen.PressKey(KeyCode.Escape);
 				return true;
@@ -157,7 +162,7 @@ static class Program
 				sFingers.Enqueue(new Vector2[0]);
 				return true;
 			default:
-				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>|<col> <row>, swipe <col> <row> <up|down|left|right>, back, touch <fingers>, wait <seconds>, screen, quit");
+				Console.WriteLine("[host] commands: click <path>, type <path> <text>, tap <path>|<col> <row>, swipe <col> <row> <up|down|left|right>, back, pause, resume, touch <fingers>, wait <seconds>, screen, quit");
 				return true;
 		}
 	}

@@ -39,9 +39,9 @@ namespace BoldMoves.Tests
 			return result.Value;
 		}
 
-		// S4: the server publishes newer quotes; the game hears of it at its next log-in, refreshes
-		// the data and then its systems. A later refresh calls back only its own caller; new levels wait
-		// for a chapter transition.
+		// S4: the server publishes newer quotes; the player leaves the app and comes back: the game logs
+		// in again, hears of it, refreshes the data and then its systems. A later refresh calls back
+		// only its own caller; new levels wait for a chapter transition.
 		[Fact]
 		public void RefreshPicksUpANewerManifest()
 		{
@@ -49,14 +49,13 @@ namespace BoldMoves.Tests
 			Publish("Data/Phrases_2.json", Shipped("Phrases.json").Replace("\"Bold moves.\"", "\"Bold moves, daily.\""));
 			PublishManifest("Phrases.json", "Phrases_2.json");
 			AccountManager.Instance.UpdateGamefile(true, "Phrases_2.json");
-			Assert.True(Await(cb => AccountManager.Instance.LogIn(false, cb)));
-			Assert.True(RefreshManager.Instance.NeedsDataRefresh);
-
+			FrameLoop.Pause(true);
+			FrameLoop.Pause(false);
+			Assert.True(RunRealTime(() => RefreshManager.Instance.NeedsSystemsRefresh, 20f));
+			Assert.False(RefreshManager.Instance.NeedsDataRefresh);
 			int firstCalls = 0;
 			RefreshManager.Instance.DataRefresh(success => firstCalls++);
 			Assert.True(RunRealTime(() => firstCalls > 0, 20f));
-			Assert.False(RefreshManager.Instance.NeedsDataRefresh);
-			Assert.True(RefreshManager.Instance.NeedsSystemsRefresh);
 			Assert.True(RefreshManager.Instance.FullSystemsRefresh());
 			Assert.False(RefreshManager.Instance.NeedsSystemsRefresh);
 			Assert.Equal("Bold moves, daily.", QuoteManager.Instance.GetQuoteById(0).Data.Full);

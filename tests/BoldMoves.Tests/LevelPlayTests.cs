@@ -187,6 +187,29 @@ namespace BoldMoves.Tests
 			Assert.Equal(2, Game.Instance.Progress.CurrentActiveLevel);
 		}
 
+		// E4: the rate data asks after a won level: the player likes the game and is sent to rate it
+		// in the store; then the way back to the map goes on.
+		[Fact]
+		public void AWonLevelThatMeetsARateConditionAsksForARating()
+		{
+			File.WriteAllText(Path.Combine(DataFolder, "cdn-resources", "Data", "Rate.json"), "{ \"Version\": 1, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"BeatLevel\": 1 } } ] }");
+			StartGameToMap();
+			Level level = PlayLevel(1);
+			TouchSolveButton(level);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
+			foreach (LetterType letter in GameUtils.GetUniqueLetters(level.Quote.Data))
+				Assert.True(PressKey(letter));
+			Assert.True(RunRealTime(() => FindButton("GameHUD/EndButtons/MapButton").gameObject.activeInHierarchy, 10f));
+			Assert.True(FindButton("GameHUD/EndButtons/MapButton").Press());
+
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("RateFirstDialog") != null, 10f));
+			Assert.True(FindButton("RateFirstDialog/Content/YesButton").Press());
+			Assert.Equal(Translator.Instance.GetCopy("rate_ask_store"), SceneManager.Instance.UIParent.transform.Find("RateSecondDialog/Content/Message").GetComponent<Text>().text);
+			Assert.True(FindButton("RateSecondDialog/Content/YesButton").Press());
+			Assert.Equal(Game.Instance.Tuning.URL.RateURL, Application.OpenedURLs[Application.OpenedURLs.Count - 1]);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map, 5f));
+		}
+
 		[Fact]
 		public void AWrongLetterInTheSolveEndsTheLevelWhenThePlayerQuits()
 		{

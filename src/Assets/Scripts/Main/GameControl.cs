@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The game's start: sits on the "Main" object beside the InitManager. Its Start begins the
 /// initialization; each frame it pumps what no other object drives (the account server's requests,
-/// the job queue's main-thread jobs, the touches); pausing and resuming the app reach the notifications.
+/// the job queue's main-thread jobs, the touches); pausing and resuming the app reach the notifications,
+/// and back in the app the game logs in again, which refreshes its data when the server has newer.
 /// </summary>
 public class GameControl : MonoBehaviour
 {
@@ -74,7 +75,8 @@ public class GameControl : MonoBehaviour
 	}
 
 	/// Stops game time while the app is away (or covered by the Facebook overlay) and schedules the
-	/// player's local notifications; on return, game time runs again and the come-back clock restarts.
+	/// player's local notifications; on return, game time runs again, the come-back clock restarts and
+	/// a new log-in tells whether the data needs a refresh (or the debug info asked for one).
 	public void PauseApplication(bool paused)
 	{
 		if (paused == mPaused)
@@ -86,6 +88,13 @@ public class GameControl : MonoBehaviour
 		if (paused)
 			NotificationManager.Instance.DoYourThing();
 		else
+		{
 			NotificationManager.Instance.SetUnpausedTime();
+			AccountManager.Instance.LogIn(false, success =>
+			{
+				if (success && (Globals.RefreshDataOnLogin || RefreshManager.Instance.NeedsDataRefresh))
+					RefreshManager.Instance.DataRefresh(null);
+			});
+		}
 	}
 }

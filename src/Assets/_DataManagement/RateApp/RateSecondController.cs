@@ -2,7 +2,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// "RateSecondDialog", the rate prompt's second step: a player who likes the game is asked to rate
-/// it in the store, one who does not to tell us why (support). The choice goes to RateAppManager.
+/// it in the store, one who does not to tell us why (support). The choice goes to RateAppManager,
+/// and the prompt is over: what waited on it goes on.
 /// </summary>
 public class RateSecondController : DialogController
 {
@@ -33,12 +34,12 @@ public class RateSecondController : DialogController
 	{
 		RateAppManager.Instance.ChooseRateNow();
 		UnityEngine.Application.OpenURL(mLikesGame ? Game.Instance.Tuning.URL.RateURL : Game.Instance.Tuning.URL.SupportURL);
-		DialogManager.Instance.Hide(Name, null);
+		DialogManager.Instance.Remove(Name, RateAppManager.Instance.CloseRateAppPrompt);
 	}
 
 	public void OnNo()
 	{
 		RateAppManager.Instance.ChooseNo();
-		DialogManager.Instance.Hide(Name, null);
+		DialogManager.Instance.Remove(Name, RateAppManager.Instance.CloseRateAppPrompt);
 	}
 }
