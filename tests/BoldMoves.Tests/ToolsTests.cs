@@ -48,9 +48,6 @@ namespace BoldMoves.Tests
 			JObject data = JObject.Parse(File.ReadAllText(file));
 			foreach (JObject level in data["LevelsList"])
 			{
-				level["Width"] = 9;
-				level["Height"] = 9;
-				level["Grid"] = new JArray();
 				level["Objectives"] = new JArray();
 				level["StarGoals"] = new JArray(0, 1000, 2000, 3000);
 				level["SpawnTiles"] = new JArray(new JObject { ["Type"] = "Red", ["Active"] = true, ["Weight"] = 10 }, new JObject { ["Type"] = "Blue", ["Active"] = true, ["Weight"] = 10 });
@@ -377,7 +374,7 @@ namespace BoldMoves.Tests
 		}
 
 		// T2: in a level opened to edit, the debug menu's tile editor paints a touched square: the board is
-		// built again and the level data takes it; touching a dispenser again opens its options; the
+		// built again and the level data takes it; touching a dispenser or consumer again opens its options; the
 		// button that opened the editor closes it.
 		[Fact]
 		public void TileEditorPaintsASquareIntoTheLevelAndOpensADispensersOptions()
@@ -413,7 +410,18 @@ namespace BoldMoves.Tests
 			Assert.Null(DialogManager.Instance.GetActiveDialog("DispenserOptionsDialog"));
 			Signal.Send(SigType.TileSelect, 4);
 			FrameLoop.Run(0.5f);
-			Assert.NotNull(DialogManager.Instance.GetActiveDialog<DispenserOptionsController>("DispenserOptionsDialog"));
+			Press(Active<DispenserOptionsController>("DispenserOptionsDialog"), "Panel/SaveButton");
+
+			// The consumer (button 13) on square 5, then again: its options set the waterings a flower takes.
+			Assert.True(palette.GetChild(13).GetComponent<Button>().Press());
+			Signal.Send(SigType.TileSelect, 5);
+			Signal.Send(SigType.TileSelect, 5);
+			FrameLoop.Run(0.5f);
+			var consumer = Active<ConsumerOptionsController>("ConsumerOptionsDialog");
+			Press(consumer, "Panel/FlowerCount/Up");
+			Press(consumer, "Panel/FlowerCount/Up");
+			Press(consumer, "Panel/SaveButton");
+			Assert.Equal(2, ((ConsumerObstacle)Globals.Grid.GetObstacleTileAt(5)).FlowerCount);
 
 			// The debug menu's tile editor button again closes the editor: the board plays on.
 			FourFingerTouch();
@@ -421,6 +429,7 @@ namespace BoldMoves.Tests
 			FrameLoop.Run(0.5f);
 			Assert.Null(DialogManager.Instance.GetActiveDialog("TileEditorDialog"));
 			Assert.False(Globals.Level.Locked);
+			Assert.Equal(2, Globals.Level.Data.Grid[5].ObstacleSettings);
 		}
 	}
 }

@@ -117,7 +117,7 @@ public partial class Grid
 				tile == null ? BoostType.Normal : tile.Boost, tile == null, tile == null || tile.Letter == LetterType.None ? string.Empty : tile.Letter.ToString(),
 				tile != null && tile.Locked);
 			if (obstacle != null)
-				square.ObstacleSettings = obstacle.Health;
+				square.ObstacleSettings = obstacle is ConsumerObstacle consumer ? consumer.FlowerCount : obstacle.Health;
 			data.Add(square);
 		}
 		return data;
