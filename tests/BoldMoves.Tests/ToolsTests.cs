@@ -330,8 +330,12 @@ namespace BoldMoves.Tests
 			AutoPlayerManager.Instance.PlayBatch();
 			Assert.False(Game.Instance.AutoPlayEngaged);
 			ChapterEditorController editor = OpenChapterEditor();
+			TextWriter console = Console.Error, errors = new StringWriter();
+			Console.SetError(errors);
 			Press(editor, "AutoPlayModeButton");
 			FrameLoop.Run(1f);
+			Console.SetError(console);
+			Assert.DoesNotContain("Exception", errors.ToString());
 			Assert.True(AutoPlayerManager.Instance.EditorAddMode);
 
 			LevelThumbnailController level1 = Areas(editor)[0].MarkerThumbnails[0];
