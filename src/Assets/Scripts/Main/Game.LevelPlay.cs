@@ -121,6 +121,8 @@ public partial class Game
 	public void TransitionToEpisode()
 	{
 		EndLevel();
+		// The level's quote card leaves with it (the way to the event's map does not collect it).
+		DialogManager.Instance.Remove("LevelQuoteCardDialog");
 		if (EpisodeManager.Instance.HasCurrentEpisode)
 			ShowEpisodeMap(EpisodeManager.Instance.Current);
 		else
@@ -160,6 +162,8 @@ public partial class Game
 		CurrentState = GameState.Transition;
 		if (CurrentMapManager != null)
 			CurrentMapManager.Lock();
+		// An event's map goes (it comes back fresh after the level): it takes no touches under the board.
+		DropScene(ref mEpisodeScene);
 		DialogManager.Instance.Remove("MapHUD");
 		DialogManager.Instance.Remove("MenuPanelDialog");
 		// The transition's cover, until the board is ready (TransitionClearAction).

@@ -23,6 +23,9 @@ public partial class Game
 	{
 		CurrentArea = Mathf.Clamp(area, 0, Mathf.Max(0, ChapterList.Count - 1));
 		CurrentState = GameState.Map;
+		// Back from an event's map: its HUD (with the way back) goes, the chapter's comes up.
+		if (mEpisodeScene != null)
+			DialogManager.Instance.Remove("MapHUD");
 		DropScene(ref mEpisodeScene);
 
 		string map = MapSceneName(CurrentArea);
@@ -101,7 +104,13 @@ public partial class Game
 	private static void DropScene(ref GameObject scene)
 	{
 		if (scene != null)
+		{
+			// An event's map stops taking touches before it goes.
+			EpisodeMapManager episodeMap = scene.GetComponentInChildren<EpisodeMapManager>();
+			if (episodeMap != null)
+				episodeMap.Terminate();
 			Object.Destroy(scene);
+		}
 		scene = null;
 	}
 }

@@ -228,8 +228,15 @@ public partial class Level
 		int stars = LevelScore.StarScore;
 		if (Source == LevelSource.Normal)
 			Game.Instance.Progress.SaveLevelProgress(Data.ID, CurrentScore, stars, true);
-		else if (Source == LevelSource.Episode)
-			SaveUtils.SaveLevelResults(Data.ID, CurrentScore, stars);
+		else if (Source == LevelSource.Episode && EpisodeManager.Instance.Current != null)
+		{
+			// The event keeps its levels' results under their index in the event (EpisodeLevel).
+			Episode episode = EpisodeManager.Instance.Current;
+			int index = episode.GetLevelIndexBySequence(episode.GetLevelSequenceById(Data.ID));
+			SaveUtils.SaveLevelResults(index, CurrentScore, stars);
+			if (episode.IsMarathon)
+				episode.RecordMarathonLevel(index, CurrentScore, stars);
+		}
 		Signal.Send(SigType.LevelComplete, Data.ID);
 	}
 

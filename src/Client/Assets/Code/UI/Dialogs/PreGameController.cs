@@ -173,7 +173,7 @@ public class PreGameController : DialogController
 		mData = Game.Instance.GetLevelDataFromUnorderedList(index);
 		mLevelSeq = (int)Game.Instance.GetUltimateLevelOrder(levelId);
 
-		LevelTitle.text = Translator.Instance.GetCopy("ui_level").ToUpper() + Game.Instance.GetUltimateLevelOrder(mData.ID);
+		LevelTitle.text = Translator.Instance.GetCopy("ui_level").ToUpper() + " " + Game.Instance.GetUltimateLevelOrder(mData.ID);
 		EventTitle.gameObject.SetActive(false);
 
 		mInitialized = true;

@@ -126,6 +126,7 @@ public class MapHudController : DialogController
 		}
 		else
 		{
+			BackToMap.SetActive(false);
 			TopCenter.SetActive(true);
 			TopRight.GetComponent<RectTransform>().anchoredPosition = new Vector2(  40, -20 );
 			TopLeft.GetComponent<RectTransform>().anchoredPosition = new Vector2( -40, -20 );
