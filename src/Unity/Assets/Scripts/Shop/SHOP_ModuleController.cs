@@ -74,6 +74,31 @@ public class SHOP_ModuleController : DialogController
         Update();
     }
 
+    /// <summary>
+    /// The item's buy button: the shop buys it on its spend path and hears how it went.
+    /// </summary>
+    public void HandleBuyButton()
+    {
+        ShopController shop = ModuleParent as ShopController;
+        if (mItem == null || shop == null)
+        {
+            return;
+        }
+        PurchaseManager.Instance.RequestPurchase(mItem, shop.Path, (item, result) => shop.BuyItemCallback(item, result, mSpecial));
+    }
+
+    /// <summary>
+    /// "SHOP_Expand": the shop shows its full list.
+    /// </summary>
+    public void HandleExpandButton()
+    {
+        ShopController shop = ModuleParent as ShopController;
+        if (shop != null)
+        {
+            shop.HandleExpandButton();
+        }
+    }
+
     private void Update()
     {
         if (mCountingDown)
