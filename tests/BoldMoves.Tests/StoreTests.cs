@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace BoldMoves.Tests
@@ -84,6 +85,63 @@ namespace BoldMoves.Tests
 			module.Timer.text = string.Empty;
 			FrameLoop.Step(FrameLoop.kFrameTime);
 			Assert.StartsWith("01:29:", module.Timer.text);
+		}
+	}
+
+	/// E2/E3 on the map, against the stand-in server and its CDN.
+	public class ShopAndGiftTests : OnlineGameTest
+	{
+		static Transform Find(string dialog, string path)
+		{
+			Transform t = DialogManager.Instance.GetActiveDialog(dialog).transform.Find(path);
+			Assert.True(t != null, "no " + path);
+			return t;
+		}
+
+		static bool Press(string dialog, string path)
+		{
+			return Find(dialog, path).GetComponent<Button>().Press();
+		}
+
+		// E2: the HUD's gems open the shop, which loads its pack and lists its items; a gem pack sold
+		// for money is declined by the app store and the shop stays open.
+		[Fact]
+		public void TheShopListsItsItemsAndTheAppStoreDeclinesAGemPack()
+		{
+			StartGame();
+			Game.Instance.ShowMap(0);
+			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+			Assert.Equal("$0.99", Find("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/Price").GetComponent<Text>().text);
+
+			Assert.True(Press("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/BuyButton"));
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 5f));
+			Assert.Equal(Translator.Instance.GetCopy("purchase_error_declined"), Find("PurchaseErrorDialog", "Contents/Details").GetComponent<Text>().text);
+			Assert.True(Press("PurchaseErrorDialog", "Contents/CloseButton"));
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 5f));
+			Assert.True(DialogManager.Instance.IsActiveUI("ShopDialog"));
+			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.Gem));
+		}
+
+		// E3: after level 1, the menu's gifts tab explains the daily gift once, then the calendar
+		// opens today's gift and the player claims it.
+		[Fact]
+		public void TheGiftsTabExplainsThenGivesTodaysGift()
+		{
+			StartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
+			RestartGame();
+			Game.Instance.ShowMap(0);
+			Assert.True(Press("MenuPanelDialog", "OtherTabs/RetentionTab"));
+			Assert.True(Press("RetentionTutorialDialog", "CloseButton"));
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("RetentionTutorialDialog"), 5f));
+			Assert.True(Game.Instance.Retention.HasPendingReward);
+
+			Button tap = Find("MenuPanelDialog", "Content/ModulePanel/MP_RetentionModule/MainButton").GetComponent<Button>();
+			Assert.True(tap.Press());
+			Assert.True(tap.Press());
+			Assert.False(Game.Instance.Retention.HasPendingReward);
+			Assert.True(RunRealTime(() => !tap.gameObject.activeSelf, 5f));
 		}
 	}
 }
