@@ -141,6 +141,36 @@ namespace BoldMoves.Tests
 			Assert.Equal("Ben", Assert.Single(FacebookManager.Instance.GetFriendsAtHighLevel(3)).Name);
 		}
 
+		// A2/A4: Ana beat level 1 on another device; connecting Facebook from the map's settings on a
+		// new device brings that progress onto the map, and the map takes touches again: level 2 opens.
+		[Fact]
+		public void FacebookConnectOnTheMapOpensTheAccountsNextLevel()
+		{
+			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, Path.Combine(DataFolder, "other"));
+			StartGame();
+			ConnectFacebook(OpenSettings());
+			Game.Instance.Progress.SaveLevelProgress(1, 900, 2, true);
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+			FB.LogOut();
+
+			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, Path.Combine(DataFolder, "new"));
+			RestartGame();
+			Press(DialogManager.Instance.GetActiveDialog("IntroScreenDialog"), "PlayButton");
+			DialogController menu = DialogManager.Instance.GetActiveDialog("MenuPanelDialog");
+			Assert.True(RunRealTime(() => menu.IsEntered, 5f));
+			Press(menu, "MenuButton");
+			Press(menu, "OtherTabs/SettingsTab");
+			ConnectFacebook(menu.GetComponentInChildren<MP_SettingsController>());
+			MapManager map = Game.Instance.CurrentMapManager;
+			Assert.True(RunRealTime(() => !map.Locked, 2f));
+
+			Vector3 marker = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(map.GetMarker(2).transform.position);
+			TouchScreen.Press(new Vector2(marker.x, marker.y));
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Release();
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PreGameDialog"), 5f));
+		}
+
 		// A2: Facebook data saved in the old format (BinaryFormatter) is read, friends and all.
 		[Fact]
 		public void OldFormatFacebookSaveLoads()

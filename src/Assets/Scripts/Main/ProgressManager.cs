@@ -193,6 +193,9 @@ public partial class ProgressManager
 		}
 		SaveLoadManager.Instance.RequestSave();
 		UpdateAllProgress();
+		// A log-in while the map shows (Facebook connect, log out) brings its markers up to date.
+		if (Game.Instance.CurrentMapManager != null)
+			Game.Instance.CurrentMapManager.RefreshMarkers();
 		return true;
 	}
 
