@@ -1,7 +1,9 @@
 // The host: does Unity's part for BOLD MOVES and no more. It points the settings at this machine,
 // loads the game's "Main" prefab as the first scene, runs the frame loop in real time, prints the
-// screen as text whenever it changes and takes typed lines as the player's touches:
-//   click <object path>        touch a button (path from the canvas, e.g. IntroScreenDialog/PlayButton)
+// screen as text whenever it changes (dialogs, the level's board, the map's markers) and takes typed
+// lines as the player's touches:
+//   click <object path>        touch a button (path from the canvas, e.g. IntroScreenDialog/PlayButton;
+//                              <path>#<n> the n-th visible one of several on the same path)
 //   type <object path> <text>  type into an input field
 //   tap <object path>          touch an object of the scene (a map marker) where the Game camera shows it
 //   tap <col> <row>            touch a square of the level's board (printed as [Board])
@@ -187,17 +189,37 @@ static class Program
 		return new Vector2(point.x, point.y);
 	}
 
-	/// The component on the object at a path from a canvas (or anywhere by its name).
+	/// The component on the object at a path from a canvas (or anywhere by its name). Where several
+	/// visible objects share the path, "<path>#<n>" picks the n-th (the first by default).
 	static T Find<T>(string path) where T : Component
 	{
+		int n = 1;
+		int hash = path.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n))
+			path = path.Substring(0, hash);
+		var found = new System.Collections.Generic.List<T>();
 		foreach (CanvasBeacon canvas in UnityEngine.Object.FindObjectsOfType<CanvasBeacon>())
+			Collect(canvas.transform, path.Split('/'), 0, found);
+		if (found.Count == 0)
 		{
-			Transform t = canvas.transform.Find(path);
-			if (t != null && t.gameObject.activeInHierarchy && t.GetComponent<T>() != null)
-				return t.GetComponent<T>();
+			GameObject go = GameObject.Find(path);
+			if (go != null && go.GetComponent<T>() != null)
+				found.Add(go.GetComponent<T>());
 		}
-		GameObject go = GameObject.Find(path);
-		return go == null ? null : go.GetComponent<T>();
+		return n >= 1 && n <= found.Count ? found[n - 1] : null;
+	}
+
+	static void Collect<T>(Transform parent, string[] names, int depth, System.Collections.Generic.List<T> found) where T : Component
+	{
+		foreach (Transform child in parent)
+		{
+			if (child.name != names[depth] || !child.gameObject.activeInHierarchy)
+				continue;
+			if (depth < names.Length - 1)
+				Collect(child, names, depth + 1, found);
+			else if (child.GetComponent<T>() != null)
+				found.Add(child.GetComponent<T>());
+		}
 	}
 
 	/// The dialogs on the canvases: each with its visible texts and buttons.
@@ -213,6 +235,7 @@ static class Program
 				Describe(dialog, dialog.name, screen);
 			}
 		DescribeBoard(screen);
+		DescribeMarkers(screen);
 		string text = screen.ToString();
 		if (!always && text == sLastScreen)
 			return;
@@ -244,6 +267,17 @@ static class Program
 			}
 			screen.AppendLine();
 		}
+	}
+
+	/// The map's markers the Game camera shows, by the names `tap` takes.
+	static void DescribeMarkers(StringBuilder screen)
+	{
+		if (Game.Instance == null || (Game.Instance.CurrentState != GameState.Map && Game.Instance.CurrentState != GameState.Episode))
+			return;
+		var markers = UnityEngine.Object.FindObjectsOfType<BaseMapMarker>().Where(m => m.gameObject.activeInHierarchy)
+			.Select(m => m.name + (m.Locked ? " (locked)" : m.Completed ? " (done)" : "")).ToList();
+		if (markers.Count > 0)
+			screen.AppendLine("[Map] " + string.Join(", ", markers));
 	}
 
 	static void Describe(Transform parent, string path, StringBuilder screen)

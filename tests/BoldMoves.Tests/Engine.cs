@@ -65,9 +65,11 @@ namespace BoldMoves.Tests
 			return port;
 		}
 
-		/// A new run of the app starts without the game's singletons of the last run.
+		/// A new run of the app starts without the game's singletons of the last run, and without its
+		/// memory of a failed connection (which makes start-up skip its downloads).
 		protected static void ForgetSingletons()
 		{
+			typeof(NetworkTest).GetField("mLastFailure", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
 			foreach (Type type in typeof(InitManager).Assembly.GetTypes())
 			{
 				if (type.IsValueType || type.ContainsGenericParameters)
