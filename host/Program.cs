@@ -1,7 +1,7 @@
 // The host: does Unity's part for BOLD MOVES and no more. It points the settings at this machine,
-// loads the game's "Main" prefab as the first scene, runs the frame loop in real time, prints the
-// screen as text whenever it changes (dialogs, the level's board, the map's markers) and takes typed
-// lines as the player's touches:
+// starts the boot scene (whose IntroLoadingScreen loads the game's "Main" scene), runs the frame
+// loop in real time, prints the screen as text whenever it changes (dialogs, the level's board,
+// the map's markers) and takes typed lines as the player's touches:
 //   click <object path>        touch a button (path from the canvas, e.g. IntroScreenDialog/PlayButton;
 //                              <path>#<n> the n-th visible one of several on the same path)
 //   type <object path> <text>  type into an input field
@@ -46,8 +46,14 @@ static class Program
 		Globals.AssetURL = server + "AssetBundles/android_";
 		Console.WriteLine("[host] server " + server + ", device data " + Application.persistentDataPath);
 
-		GameObject main = Resources.Load<GameObject>("Game/Objects/Main");
-		UnityEngine.Object.Instantiate(main).name = "Main";
+		// The boot scene, the build's first: its loading screen loads the "Main" scene
+		// (Resources/Scenes/Main: GameControl, InitManager, the cameras and the canvases).
+		var boot = new GameObject("IntroLoading");
+		boot.SetActive(false);
+		IntroLoadingScreen loading = boot.AddComponent<IntroLoadingScreen>();
+		loading.TextLoading = new GameObject("TextLoading").AddComponent<Text>();
+		loading.TextPercent = new GameObject("TextPercent").AddComponent<Text>();
+		boot.SetActive(true);
 
 		var reader = new Thread(ReadInput) { IsBackground = true };
 		reader.Start();
