@@ -1,7 +1,4 @@
 using System.IO;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -10,18 +7,6 @@ namespace BoldMoves.Tests
 	/// S4-S6: live data refresh, asset packs and pooled prefabs in the running game.
 	public class ContentTests : OnlineGameTest
 	{
-		static string Shipped(string file)
-		{
-			return File.ReadAllText(Path.Combine(Resources.Root, "Data", file));
-		}
-
-		/// The server publishes a file on its CDN.
-		void Publish(string path, string text)
-		{
-			using (var http = new HttpClient())
-				Assert.Equal(HttpStatusCode.OK, http.PutAsync(Server.BaseUrl + path, new StringContent(text, Encoding.UTF8, "application/json")).Result.StatusCode);
-		}
-
 		/// The server publishes a manifest naming newer files (old name -> new name).
 		void PublishManifest(params string[] renames)
 		{

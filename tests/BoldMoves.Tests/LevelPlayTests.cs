@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,42 +7,18 @@ using Xunit;
 namespace BoldMoves.Tests
 {
 	/// L1-L7: levels played as a player plays them, from the map, against the stand-in server.
-	public class LevelPlayTests : EngineTest
+	public class LevelPlayTests : OnlineGameTest
 	{
-		readonly GameServer.Server mServer;
-
-		public LevelPlayTests()
+		// New accounts have gems enough for one more solve.
+		public LevelPlayTests() : base(30)
 		{
-			int port = FreePort();
-			string resources = Path.Combine(DataFolder, "cdn-resources");
-			Directory.CreateDirectory(Path.Combine(resources, "Data"));
-			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))
-				File.Copy(file, Path.Combine(resources, "Data", Path.GetFileName(file)));
-			// New accounts have gems enough for one more solve.
-			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", "30");
-			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), resources);
-			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null);
-			string url = "http://127.0.0.1:" + port + "/";
-			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
-			Globals.URL = url;
-			Globals.AssetURL = url + "AssetBundles/android_";
 			UnityEngine.Random.InitState(7);
 		}
 
-		public override void Dispose()
-		{
-			mServer.Dispose();
-			base.Dispose();
-		}
-
 		// The game started from its Main prefab, on the map.
-		static void StartGameToMap()
+		void StartGameToMap()
 		{
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			InitManager init = GameControl.Instance.Init;
-			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
-			FrameLoop.Step(FrameLoop.kFrameTime);
+			StartGame();
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
 		}
 
@@ -192,7 +165,7 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void AWonLevelThatMeetsARateConditionAsksForARating()
 		{
-			File.WriteAllText(Path.Combine(DataFolder, "cdn-resources", "Data", "Rate.json"), "{ \"Version\": 1, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"BeatLevel\": 1 } } ] }");
+			Publish("Data/Rate.json", "{ \"Version\": 1, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"BeatLevel\": 1 } } ] }");
 			StartGameToMap();
 			Level level = PlayLevel(1);
 			TouchSolveButton(level);

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,34 +10,10 @@ namespace BoldMoves.Tests
 {
 	/// The game started as a player starts it, from the Main prefab against the stand-in server (new
 	/// accounts get the gems given), then PLAY.
-	public abstract class OnlineMapTest : EngineTest
+	public abstract class OnlineMapTest : OnlineGameTest
 	{
-		readonly GameServer.Server mServer;
-		protected readonly string mCdn;
-
-		protected OnlineMapTest(int startGems)
+		protected OnlineMapTest(int startGems) : base(startGems)
 		{
-			int port = FreePort();
-			mCdn = Path.Combine(DataFolder, "cdn-resources");
-			foreach (string folder in new[] { "Data", "AssetBundles/episode1" })
-			{
-				Directory.CreateDirectory(Path.Combine(mCdn, folder));
-				foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, folder)))
-					File.Copy(file, Path.Combine(mCdn, folder, Path.GetFileName(file)));
-			}
-			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", startGems.ToString());
-			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), mCdn);
-			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null);
-			string url = "http://127.0.0.1:" + port + "/";
-			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
-			Globals.URL = url;
-			Globals.AssetURL = url + "AssetBundles/android_";
-		}
-
-		public override void Dispose()
-		{
-			mServer.Dispose();
-			base.Dispose();
 		}
 
 		/// Publishes an event on the CDN: running today, three levels.
@@ -61,23 +34,19 @@ namespace BoldMoves.Tests
 
 		protected void Publish(string file, object data)
 		{
-			File.WriteAllText(Path.Combine(mCdn, "Data", file), JsonConvert.SerializeObject(data));
+			base.Publish("Data/" + file, JsonConvert.SerializeObject(data));
 		}
 
 		/// Starts the game and presses PLAY once start-up is over.
-		protected static void StartAndPlay()
+		protected void StartAndPlay()
 		{
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			InitManager init = GameControl.Instance.Init;
-			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
-			FrameLoop.Step(FrameLoop.kFrameTime);
+			StartGame();
 			Assert.True(DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
 			RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f);
 		}
 
 		/// Spends three lives and opens the lives' offer from the map HUD.
-		protected static MoreLivesController OfferMoreLives()
+		protected MoreLivesController OfferMoreLives()
 		{
 			StartAndPlay();
 			Inventory.Spend(RCRID.Life, 3);

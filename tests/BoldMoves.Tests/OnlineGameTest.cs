@@ -16,10 +16,13 @@ namespace BoldMoves.Tests
 		protected readonly string ServerState;
 		protected GameServer.Server Server;
 
-		protected OnlineGameTest()
+		/// A server whose new accounts start with startGems gems.
+		protected OnlineGameTest(int startGems = 0)
 		{
 			ServerState = Path.Combine(DataFolder, "server");
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", startGems.ToString());
 			StartServer();
+			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null);
 			PointGameAt("http://127.0.0.1:" + Port + "/");
 		}
 
@@ -46,6 +49,19 @@ namespace BoldMoves.Tests
 		{
 			Server.Dispose();
 			Server = null;
+		}
+
+		/// A data file as the game ships it.
+		protected static string Shipped(string file)
+		{
+			return File.ReadAllText(Path.Combine(Resources.Root, "Data", file));
+		}
+
+		/// The server publishes a file on its CDN (path from the CDN's root, e.g. "Data/Rate.json").
+		protected void Publish(string path, string text)
+		{
+			using (var http = new System.Net.Http.HttpClient())
+				Assert.Equal(HttpStatusCode.OK, http.PutAsync(Server.BaseUrl + path, new System.Net.Http.StringContent(text, System.Text.Encoding.UTF8, "application/json")).Result.StatusCode);
 		}
 
 		/// Points the account server and the CDN at a URL, as the host does.

@@ -1,9 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,45 +7,15 @@ using Xunit;
 namespace BoldMoves.Tests
 {
 	/// Q1/Q2: the quote collection and the journal, in a game started against the stand-in server.
-	public class QuoteTests : EngineTest
+	public class QuoteTests : OnlineGameTest
 	{
-		readonly GameServer.Server mServer;
-
-		public QuoteTests()
-		{
-			int port = FreePort();
-			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), Resources.Root);
-			string url = "http://127.0.0.1:" + port + "/";
-			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
-			Globals.URL = url;
-			Globals.AssetURL = url + "AssetBundles/android_";
-		}
-
-		public override void Dispose()
-		{
-			mServer.Dispose();
-			base.Dispose();
-		}
-
-		// Starts the game (again, as a player does the next day) and runs it to the map.
-		void StartGame()
-		{
-			FrameLoop.Reset();
-			ForgetSingletons();
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			InitManager init = GameControl.Instance.Init;
-			Assert.True(RunRealTime(() => init.Initialized, 30f), init.GetLog());
-			FrameLoop.Step(FrameLoop.kFrameTime);
-		}
-
 		// Beats levels in one session; the quotes are in the collection at the next start.
 		void BeatLevelsAndRestart(params long[] levels)
 		{
 			StartGame();
 			foreach (long level in levels)
 				Game.Instance.Progress.SaveLevelProgress(level, 500, 2, false);
-			StartGame();
+			RestartGame();
 		}
 
 		static QuoteBrowserController OpenJournal()
@@ -143,7 +109,7 @@ namespace BoldMoves.Tests
 			Press(journal, "ThumbnailView/Scroll/ThumbnailContainer/QB_Thumbnail_1/FavoriteButton");
 			Press(journal, "CloseButton");
 
-			StartGame();
+			RestartGame();
 			Assert.True(QuoteManager.Instance.GetQuoteById(1).Favorite);
 			journal = OpenJournal();
 			Press(journal, "FavoritesButton");

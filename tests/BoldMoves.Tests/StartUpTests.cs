@@ -1,8 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,34 +6,10 @@ using Xunit;
 namespace BoldMoves.Tests
 {
 	/// S1: the game started as a player starts it, from its Main prefab, against the stand-in server.
-	public class StartUpTests : EngineTest
+	public class StartUpTests : OnlineGameTest
 	{
-		readonly int mPort;
-		readonly GameServer.Server mServer;
-		readonly string mResources;
-
-		public StartUpTests()
-		{
-			mPort = FreePort();
-			mResources = Path.Combine(DataFolder, "cdn-resources");
-			Directory.CreateDirectory(Path.Combine(mResources, "Data"));
-			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))
-				File.Copy(file, Path.Combine(mResources, "Data", Path.GetFileName(file)));
-			mServer = new GameServer.Server(mPort, Path.Combine(DataFolder, "server"), mResources);
-			string url = "http://127.0.0.1:" + mPort + "/";
-			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
-			Globals.URL = url;
-			Globals.AssetURL = url + "AssetBundles/android_";
-		}
-
-		public override void Dispose()
-		{
-			mServer.Dispose();
-			base.Dispose();
-		}
-
-
-		static InitManager StartGame()
+		// The game from its Main prefab, its first frame run: start-up has begun.
+		static InitManager Launch()
 		{
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
 			FrameLoop.Step(FrameLoop.kFrameTime);
@@ -47,7 +19,7 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void StartUpFromTheMainPrefabReachesTheMap()
 		{
-			InitManager init = StartGame();
+			InitManager init = Launch();
 			IntroScreenController intro = DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog");
 			Assert.NotNull(intro);
 
@@ -70,8 +42,8 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void AFailedStartUpStepShowsTheInitLog()
 		{
-			File.WriteAllText(Path.Combine(mResources, "Data", "Levels.json"), "{ \"Version\": 2 }");
-			InitManager init = StartGame();
+			Publish("Data/Levels.json", "{ \"Version\": 2 }");
+			InitManager init = Launch();
 
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("InitLogDialog") != null, 30f), init.GetLog());
 			RunRealTime(() => false, 0.5f);

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,38 +11,25 @@ namespace BoldMoves.Tests
 	/// T1, T3, T4: the developer tools of the debug build, reached as a developer reaches them: the
 	/// game started from its Main prefab against the stand-in server, a four-finger touch, the
 	/// debug menu's buttons.
-	public class ToolsTests : EngineTest
+	public class ToolsTests : OnlineGameTest
 	{
-		readonly GameServer.Server mServer;
-
 		public ToolsTests()
 		{
 			Globals.LastChapterEditorChapter = "0";
 			Globals.UnsavedLevelEdits = ColorStatus.Transparent;
-			int port = FreePort();
-			string resources = Path.Combine(DataFolder, "cdn-resources");
-			Directory.CreateDirectory(Path.Combine(resources, "Data"));
-			foreach (string file in Directory.GetFiles(Path.Combine(Resources.Root, "Data")))
-				File.Copy(file, Path.Combine(resources, "Data", Path.GetFileName(file)));
-			CompleteTheLevels(Path.Combine(resources, "Data", "Levels.json"));
-			mServer = new GameServer.Server(port, Path.Combine(DataFolder, "server"), resources);
-			string url = "http://127.0.0.1:" + port + "/";
-			Environment.SetEnvironmentVariable(REST.Restful.kServerUrlSetting, url);
-			Globals.URL = url;
-			Globals.AssetURL = url + "AssetBundles/android_";
+			CompleteTheLevels();
 		}
 
 		public override void Dispose()
 		{
 			TimeKeeper.SetDebugOffsetTime(0, 0, 0);
-			mServer.Dispose();
 			base.Dispose();
 		}
 
 		// The editor draws a level's moves, spawns and goals: the published levels carry them.
-		static void CompleteTheLevels(string file)
+		void CompleteTheLevels()
 		{
-			JObject data = JObject.Parse(File.ReadAllText(file));
+			JObject data = JObject.Parse(Shipped("Levels.json"));
 			foreach (JObject level in data["LevelsList"])
 			{
 				level["Objectives"] = new JArray();
@@ -53,13 +37,7 @@ namespace BoldMoves.Tests
 				level["SpawnTiles"] = new JArray(new JObject { ["Type"] = "Red", ["Active"] = true, ["Weight"] = 10 }, new JObject { ["Type"] = "Blue", ["Active"] = true, ["Weight"] = 10 });
 				level["GamePlay"] = new JObject { ["Moves"] = 20 };
 			}
-			File.WriteAllText(file, data.ToString());
-		}
-
-		static void StartGame()
-		{
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Game/Objects/Main")).name = "Main";
-			Assert.True(RunRealTime(() => GameControl.Instance.Init.Initialized, 30f), GameControl.Instance.Init.GetLog());
+			Publish("Data/Levels.json", data.ToString());
 		}
 
 		static void FourFingerTouch()
