@@ -15,6 +15,11 @@ namespace BoldMoves.Tests
 	/// A1: the player's account on the game server, through AccountManager as the game uses it.
 	public class ServerTests : OnlineGameTest
 	{
+		/// New accounts start with 20 gems on the server.
+		public ServerTests() : base(20)
+		{
+		}
+
 		/// The player's other device logs in to the same account: the session here ends on the server.
 		void OtherDeviceLogsIn()
 		{
@@ -42,14 +47,6 @@ namespace BoldMoves.Tests
 		}
 
 		/// Starts the server again with new accounts getting gems.
-		void GiveNewAccountsGems(int gems)
-		{
-			StopServer();
-			Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", gems.ToString());
-			try { StartServer(); }
-			finally { Environment.SetEnvironmentVariable("BOLDMOVES_SERVER_START_GEMS", null); }
-		}
-
 		/// The server forgets every account (a new server state).
 		void ServerLosesItsAccounts()
 		{
@@ -80,7 +77,6 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void GemsAreSyncedFromTheLedger()
 		{
-			GiveNewAccountsGems(20);
 			StartGame();
 			Assert.True(Await(cb => AccountManager.Instance.GetInventory(cb)));
 			Assert.Equal(20, Inventory.Instance.CountOf(RCRID.Gem));
@@ -115,8 +111,8 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void EndedSessionLogsInAgainAndRetries()
 		{
-			GiveNewAccountsGems(20);
 			StartGame();
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
 			OtherDeviceLogsIn();
 			var answers = new List<bool>();
 			AccountManager.Instance.GetProfileData(answers.Add);
