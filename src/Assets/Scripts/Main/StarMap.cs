@@ -23,7 +23,14 @@ public partial class StarMap
 	public int GetStars(long levelId, int score)
 	{
 		List<int> goals;
-		if (!mGoals.TryGetValue(levelId, out goals) || goals.Count == 0)
+		mGoals.TryGetValue(levelId, out goals);
+		return StarsFor(goals, score);
+	}
+
+	/// The stars a score earns against star goals (none: one for any score).
+	public static int StarsFor(List<int> goals, int score)
+	{
+		if (goals == null || goals.Count == 0)
 			return score > 0 ? 1 : 0;
 		int stars = 0;
 		for (int i = 0; i < goals.Count; i++)

@@ -129,14 +129,7 @@ public partial class LevelGoals
 	/// The stars a score earns: one per star goal reached (a level without goals: one for any score).
 	public int StarsFor(int score)
 	{
-		List<int> goals = mLevel.Data.StarGoals;
-		if (goals == null || goals.Count == 0)
-			return score > 0 ? 1 : 0;
-		int stars = 0;
-		for (int i = 0; i < goals.Count; i++)
-			if (score >= goals[i])
-				stars = i + 1;
-		return stars;
+		return StarMap.StarsFor(mLevel.Data.StarGoals, score);
 	}
 
 	public void WinConditionMet()
