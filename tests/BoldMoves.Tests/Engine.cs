@@ -55,6 +55,21 @@ namespace BoldMoves.Tests
 			return done();
 		}
 
+		/// Where the Game camera shows a point of the scene.
+		protected static Vector2 ScreenPoint(Vector3 world)
+		{
+			return CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(world);
+		}
+
+		/// A player's touch: fingers put on the screen and lifted, a frame each.
+		protected static void Touch(params Vector2[] points)
+		{
+			TouchScreen.Press(points);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			TouchScreen.Release();
+			FrameLoop.Step(FrameLoop.kFrameTime);
+		}
+
 		/// A loopback port no one listens on now: for a server started in the test.
 		protected static int FreePort()
 		{

@@ -31,11 +31,6 @@ namespace BoldMoves.Tests
 			return Game.Instance.CurrentLevel;
 		}
 
-		static Vector2 ScreenPoint(Vector3 world)
-		{
-			return CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(world);
-		}
-
 		// A touch on the solve button, as the input sends it.
 		static void TouchSolveButton(Level level)
 		{

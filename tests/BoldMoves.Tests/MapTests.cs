@@ -58,14 +58,10 @@ namespace BoldMoves.Tests
 			return more;
 		}
 
-		/// A touch on a marker of the map: a finger put on its screen point and lifted, a frame each.
+		/// A touch on a marker of the map, where the Game camera shows it.
 		protected static void Touch(Component marker)
 		{
-			Vector3 screen = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(marker.transform.position);
-			TouchScreen.Press(new Vector2(screen.x, screen.y));
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			TouchScreen.Release();
-			FrameLoop.Step(FrameLoop.kFrameTime);
+			Touch(ScreenPoint(marker.transform.position));
 		}
 
 		protected static Button ButtonAt(string dialog, string path)

@@ -164,10 +164,7 @@ namespace BoldMoves.Tests
 			MapManager map = Game.Instance.CurrentMapManager;
 			Assert.True(RunRealTime(() => !map.Locked, 2f));
 
-			Vector3 marker = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(map.GetMarker(2).transform.position);
-			TouchScreen.Press(new Vector2(marker.x, marker.y));
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			TouchScreen.Release();
+			Touch(ScreenPoint(map.GetMarker(2).transform.position));
 			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PreGameDialog"), 5f));
 		}
 

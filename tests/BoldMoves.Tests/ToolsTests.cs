@@ -42,10 +42,7 @@ namespace BoldMoves.Tests
 
 		static void FourFingerTouch()
 		{
-			TouchScreen.Press(new Vector2(400, 900), new Vector2(460, 900), new Vector2(520, 900), new Vector2(580, 900));
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			TouchScreen.Release();
-			FrameLoop.Step(FrameLoop.kFrameTime);
+			Touch(new Vector2(400, 900), new Vector2(460, 900), new Vector2(520, 900), new Vector2(580, 900));
 		}
 
 		static void Press(DialogController dialog, string path)
@@ -377,10 +374,7 @@ namespace BoldMoves.Tests
 
 			// The palette's block (button 9): square 40 becomes a block.
 			Assert.True(palette.GetChild(9).GetComponent<Button>().Press());
-			Vector3 square = CameraManager.Instance.GetCamera("Game").WorldToScreenPoint(Globals.Grid.GetPositionOf(40));
-			TouchScreen.Press(new Vector2(square.x, square.y));
-			FrameLoop.Step(FrameLoop.kFrameTime);
-			TouchScreen.Release();
+			Touch(ScreenPoint(Globals.Grid.GetPositionOf(40)));
 			Assert.Equal(BoardTileType.Block, Globals.Grid.GetObstacleTileAt(40).Type);
 			Assert.Equal(BoardTileType.Block, Globals.Level.Data.Grid[40].Board);
 
