@@ -145,7 +145,8 @@ namespace BoldMoves.Tests
 			}
 		}
 
-		// With the server down the game starts offline, on its own data.
+		// With the server down the game starts offline, on its own data; once start-up's own requests
+		// have given up, a profile request fails.
 		[Fact]
 		public void ServerDownStartsOffline()
 		{
@@ -154,6 +155,7 @@ namespace BoldMoves.Tests
 			Assert.False(AccountManager.Instance.IsLoggedIn);
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
 			Assert.Equal(DataSource.Resources, DataManager.Instance.GetDataSource(DataType.Levels));
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
 			Assert.False(Await(cb => AccountManager.Instance.GetProfileData(cb)));
 		}
 
