@@ -65,11 +65,11 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void QuoteCardIsFetchedFromItsPackAndKept()
 		{
-			StartGame();
+			InitManager init = StartGame();
 			AssetBundleManager bundles = AssetBundleManager.Instance;
 			Assert.True(bundles.AssetExists("quotecard_lg_1.jpg"));
 			Assert.False(bundles.IsAssetLoaded("quotecard_lg_1.jpg"));
-			Assert.True(Preload("quotecard_lg_1.jpg"));
+			Assert.True(Preload("quotecard_lg_1.jpg"), init.GetLog());
 			Assert.True(bundles.IsAssetLoaded("quotecard_lg_1.jpg"));
 			Assert.Equal(8, bundles.GetPreloadedAsset<Sprite>("quotecard_lg_1.jpg").texture.width);
 
