@@ -81,9 +81,18 @@ namespace BoldMoves.Tests
 		}
 
 		/// A new run of the app starts without the game's singletons of the last run, and without its
-		/// memory of a failed connection (which makes start-up skip its downloads).
+		/// memory of a failed connection (which makes start-up skip its downloads). The last run's
+		/// background jobs (a connection test under way …) end first, so none of them reports into the new run.
 		protected static void ForgetSingletons()
 		{
+			var jobs = (JobQueue)typeof(JobQueue).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			if (jobs != null)
+			{
+				jobs.Initialize();
+				var done = new System.Threading.ManualResetEventSlim();
+				jobs.AddBackgroundJob(new DelegateJob(done.Set));
+				done.Wait(TimeSpan.FromSeconds(10));
+			}
 			typeof(NetworkTest).GetField("mLastFailure", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.MinValue);
 			foreach (Type type in typeof(InitManager).Assembly.GetTypes())
 			{
