@@ -6,6 +6,8 @@
 //   { "id": "1001", "first_name": "Ana", "name": "Ana Silva", "picture": "ana.png", "friends": ["1002"] }
 // where "picture" is a file in that folder or a URL, and friends are listed by id (those with a data
 // file are the friends who play). App requests and feed shares are printed. Callbacks run at once.
+// As the SDK keeps its access token, the log-in is kept in the device's persistent-data folder
+// (FacebookSession.json): Init in a later run restores it, LogOut forgets it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -56,6 +58,7 @@ namespace Facebook.Unity
 		public DateTime ExpirationTime { get; }
 		public IEnumerable<string> Permissions { get; }
 
+		[JsonConstructor]
 		internal AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions)
 		{
 			TokenString = tokenString;
@@ -109,9 +112,21 @@ namespace Facebook.Unity
 			}
 		}
 
+		/// The device's stored log-in.
+		static string SessionFile { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookSession.json"); } }
+
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
 			IsInitialized = true;
+			if (File.Exists(SessionFile))
+			{
+				var token = JsonConvert.DeserializeObject<AccessToken>(File.ReadAllText(SessionFile));
+				if (token.ExpirationTime > DateTime.UtcNow)
+				{
+					AccessToken.CurrentAccessToken = token;
+					Print("restored the log-in of " + token.UserId);
+				}
+			}
 			if (onInitComplete != null) { onInitComplete(); }
 		}
 
@@ -139,6 +154,7 @@ namespace Facebook.Unity
 				var token = new AccessToken(Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N"), userId,
 					DateTime.UtcNow.AddDays(60), permissions ?? new string[0]);
 				AccessToken.CurrentAccessToken = token;
+				File.WriteAllText(SessionFile, JsonConvert.SerializeObject(token));
 				Print("logged in as " + userId + " with " + string.Join(",", token.Permissions));
 				result = new Result(null, new Dictionary<string, object>
 				{
@@ -156,6 +172,7 @@ namespace Facebook.Unity
 		{
 			if (AccessToken.CurrentAccessToken != null) { Print("logged out " + AccessToken.CurrentAccessToken.UserId); }
 			AccessToken.CurrentAccessToken = null;
+			File.Delete(SessionFile);
 		}
 
 		/// Answers a Graph request: /{id|me}, /{id}/picture, /{id}/friends, with fields=... selections

@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine: assets (TextAsset, Sprite, Texture2D, Material, Shader, Font,
-// AudioClip, Mesh), asset bundles (a zip of files) and WWW over http:// and file://. Art is a blank
-// placeholder that keeps its name and, for an image, its bytes and size.
+// AudioClip, Mesh), asset bundles (a zip of files) and WWW over http:// and file:// (a pack loaded
+// from cache or download is kept by URL and version, see Caching). Art is a blank placeholder that
+// keeps its name and, for an image, its bytes and size.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -250,18 +251,23 @@ namespace UnityEngine
 		public readonly string url;
 		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
 
-		public WWW(string url)
+		public WWW(string url) : this(url, null) { }
+
+		/// With a cache file: read from it when there, else downloaded and kept in it.
+		WWW(string url, string cached)
 		{
 			this.url = url;
-			mTask = Task.Run(Fetch);
+			mTask = Task.Run(() => Fetch(cached));
 		}
 
-		async Task Fetch()
+		async Task Fetch(string cached)
 		{
 			try
 			{
 				var uri = new Uri(url);
-				if (uri.IsFile)
+				if (cached != null && File.Exists(cached))
+					mBytes = File.ReadAllBytes(cached);
+				else if (uri.IsFile)
 					mBytes = File.ReadAllBytes(uri.LocalPath);
 				else
 				{
@@ -272,6 +278,11 @@ namespace UnityEngine
 							mError = (int)response.StatusCode + " " + response.ReasonPhrase;
 					}
 				}
+				if (cached != null && mError == null && !File.Exists(cached) && AssetBundle.LoadFromMemory(mBytes) != null)
+				{
+					Directory.CreateDirectory(Path.GetDirectoryName(cached));
+					File.WriteAllBytes(cached, mBytes);
+				}
 			}
 			catch (Exception e)
 			{
@@ -280,9 +291,10 @@ namespace UnityEngine
 			}
 		}
 
+		/// An asset pack from the cache when this version of it was loaded before, else downloaded and cached.
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
-			return new WWW(url);
+			return new WWW(url, Caching.PathOf(url, version));
 		}
 
 		public bool isDone { get { return mTask.IsCompleted; } }

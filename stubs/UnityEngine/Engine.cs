@@ -83,9 +83,17 @@ namespace UnityEngine
 		public static float dpi = 326f;
 	}
 
+	/// The cache of asset packs: a file per URL and version in the folder "Cache" of the device's
+	/// persistent-data folder.
 	public static class Caching
 	{
 		public static bool ready { get { return true; } }
+
+		internal static string PathOf(string url, int version)
+		{
+			byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(url));
+			return Path.Combine(Application.persistentDataPath, "Cache", Convert.ToHexString(hash) + "_" + version);
+		}
 	}
 
 	public static class PlayerPrefs

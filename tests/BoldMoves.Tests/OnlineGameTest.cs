@@ -84,10 +84,13 @@ namespace BoldMoves.Tests
 			return init;
 		}
 
-		/// Leaves the game and starts it again on the same device (the same persistent-data folder).
+		/// Leaves the game and starts it again on the same device (the same persistent-data folder); the
+		/// Facebook SDK starts again too, with only what it kept on the device.
 		protected InitManager RestartGame()
 		{
 			FrameLoop.Reset();
+			typeof(Facebook.Unity.FB).GetProperty("IsInitialized").SetValue(null, false);
+			typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
 			return StartGame();
 		}
 

@@ -78,9 +78,13 @@ namespace BoldMoves.Tests
 			StartGame();
 			string device = AccountManager.Instance.Login.AccountId;
 			MP_SettingsController settings = OpenSettings();
+			FrameLoop.Step(FrameLoop.kFrameTime);
 			Assert.True(Shown(settings, "ConnectButton"));
+			Assert.True(Shown(settings, "FacebookImage"));
+			Assert.False(settings.ConnectionPanel.gameObject.activeSelf);
 
 			ConnectFacebook(settings);
+			Assert.False(Shown(settings, "FacebookImage"));
 			Assert.Equal("1001", AccountManager.Instance.FBID);
 			Assert.NotEqual(device, AccountManager.Instance.Login.AccountId);
 			Assert.Equal("Ana", settings.AvatarName.text);
@@ -118,6 +122,23 @@ namespace BoldMoves.Tests
 			Assert.True(Shown(settings, "ConnectButton"));
 			Assert.Contains("NonFacebook", FirebaseMessaging.Topics);
 			Assert.DoesNotContain("Facebook", FirebaseMessaging.Topics);
+		}
+
+		// A2: the Facebook log-in is kept on the device: at the next start the pre-game leaderboard
+		// names the player "YOU".
+		[Fact]
+		public void FacebookLogInIsBackAtTheNextStart()
+		{
+			StartGame();
+			ConnectFacebook(OpenSettings());
+			Game.Instance.Progress.SaveLevelProgress(1, 900, 2, true);
+			Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+
+			RestartGame();
+			Press(DialogManager.Instance.GetActiveDialog("IntroScreenDialog"), "PlayButton");
+			Touch(ScreenPoint(Game.Instance.CurrentMapManager.GetMarker(1).transform.position));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("PreGameDialog")?.GetComponentInChildren<LeaderboardController>() is LeaderboardController board && !board.Waiting.activeSelf, 10f));
+			Assert.Equal("1. YOU  900", DialogManager.Instance.GetActiveDialog("PreGameDialog").GetComponentInChildren<LeaderboardController>().Rows[0].text);
 		}
 
 		// A2: the Facebook log-in brings the friends' progress from the server: Ben, who played level 3
@@ -196,12 +217,43 @@ namespace BoldMoves.Tests
 			Assert.False(settings.SoundsImage.activeSelf);
 			Assert.True(settings.MusicInactiveImage.activeSelf);
 			Assert.True(SaveUtils.GetSoundMuted() && SaveUtils.GetMusicMuted());
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.False(MusicManager.Instance.Playing);
 			Assert.False(OpenSettings().MusicOn);
+			Press(settings, "MusicButton");
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Assert.True(MusicManager.Instance.Playing);
 
 			Press(settings, "RateButton");
 			Assert.Equal(Game.Instance.Tuning.URL.AndroidRateURL, Application.OpenedURLs.Last());
 			Press(settings, "StoreButton");
 			Assert.True(DialogManager.Instance.IsActiveUI("ShopDialog"));
+		}
+
+		// A4: the settings' help and account dialogs open and close, the privacy policy opens and the
+		// arrows turn the player's picture.
+		[Fact]
+		public void SettingsShowHelpAndAccountOpenThePolicyAndTurnThePicture()
+		{
+			StartGame();
+			MP_SettingsController settings = OpenSettings();
+			Press(settings, "HelpButton");
+			Press(DialogManager.Instance.GetActiveDialog("InstructionDialog"), "Panel/CloseButton");
+			Assert.False(DialogManager.Instance.IsActiveUI("InstructionDialog"));
+
+			Press(settings, "AccountButton");
+			DialogController account = DialogManager.Instance.GetActiveDialog("AccountFieldDialog");
+			Assert.Equal(AccountManager.Instance.DeviceID, account.transform.Find("Panel/AccountID").GetComponent<Text>().text);
+			Press(account, "Panel/CloseButton");
+			Assert.False(DialogManager.Instance.IsActiveUI("AccountFieldDialog"));
+
+			Press(settings, "PolicyButton");
+			Assert.Equal(Game.Instance.Tuning.URL.PrivacyPolicyURL, Application.OpenedURLs.Last());
+			Press(settings, "Profile/PrevPicButton");
+			Assert.Equal("Picture3", settings.ProfilePicture.sprite.texture.name);
+			Press(settings, "Profile/NextPicButton");
+			Press(settings, "Profile/NextPicButton");
+			Assert.Equal("Picture2", settings.ProfilePicture.sprite.texture.name);
 		}
 
 		// A3: a new player's topics are subscribed; leaving the app schedules the lives-full, the

@@ -123,6 +123,23 @@ namespace BoldMoves.Tests
 			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.Gem));
 		}
 
+		// S5: the store's pack, fetched when the shop first opened, is kept in the device's cache: with
+		// the server gone at the next start the shop still fills.
+		[Fact]
+		public void TheShopFillsFromTheCachedPackWithTheServerGone()
+		{
+			StartGame();
+			Game.Instance.ShowMap(0);
+			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+
+			StopServer();
+			RestartGame();
+			Game.Instance.ShowMap(0);
+			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+		}
+
 		// E3: after level 1, the menu's gifts tab explains the daily gift once, then the calendar
 		// opens today's gift and the player claims it.
 		[Fact]

@@ -55,6 +55,7 @@ public class GameControl : MonoBehaviour
 		AccountManager.Instance.Update();
 		JobQueue.Instance.Update();
 		InputManager.Instance.Update();
+		MusicManager.Instance.Update();
 		if (!mSessionStarted && Init.Initialized)
 		{
 			// The session begins unpaused: the come-back notifications count from now.
