@@ -415,8 +415,15 @@ namespace GameServer
 
 		void Manifest(HttpListenerContext context, JObject body)
 		{
+			Changed((bool?)body["manifest"] ?? false, (string)body["name"]);
+			Reply(context, 200, new { mManifest.ManifestChangeTime, mManifest.RedirectChangeTime });
+		}
+
+		/// The manifest (or the redirect) changed now, with a file published; the next log in reports it.
+		internal void Changed(bool manifest, string name)
+		{
 			DateTime now = DateTime.UtcNow;
-			if ((bool?)body["manifest"] ?? false)
+			if (manifest)
 			{
 				mManifest.ManifestChangeTime = now;
 			}
@@ -424,13 +431,11 @@ namespace GameServer
 			{
 				mManifest.RedirectChangeTime = now;
 			}
-			string name = (string)body["name"];
 			if (!string.IsNullOrEmpty(name))
 			{
 				mManifest.Files[name] = now;
 			}
 			File.WriteAllText(ManifestFile, JsonConvert.SerializeObject(mManifest, Formatting.Indented));
-			Reply(context, 200, new { mManifest.ManifestChangeTime, mManifest.RedirectChangeTime });
 		}
 
 		// ---- helpers

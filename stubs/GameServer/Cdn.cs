@@ -1,6 +1,7 @@
 // Stand-in for the game's CDN: the manifest, data files and asset packs, from the Resources folder.
 // GET Data/<file> answers the file published to the state folder (cdn/Data/<file>) or else the one in
-// Resources/Data. PUT Data/<file> publishes a file (editors' uploads, the check-out lock file).
+// Resources/Data. PUT Data/<file> publishes a file (editors' uploads, the check-out lock file) and
+// counts as a change of the manifest, which the next log in reports.
 // GET AssetBundles/<platform>_<pack> answers a zip built from Resources/AssetBundles/<pack>/, its
 // entries named as Unity names a bundle's assets (assets/assetbundles/<pack>/<file>); an empty
 // image file there stands for a blank placeholder picture, made here.
@@ -35,6 +36,7 @@ namespace GameServer
 				Directory.CreateDirectory(Path.GetDirectoryName(file));
 				using (var stream = File.Create(file))
 					context.Request.InputStream.CopyTo(stream);
+				mServer.Api.Changed(true, path.Substring(5));
 				Server.Reply(context, 200, "text/plain", Encoding.UTF8.GetBytes("published"));
 				return;
 			}

@@ -24,37 +24,36 @@ namespace BoldMoves.Tests
 			return result.Value;
 		}
 
-		// S4: the server publishes newer quotes; the player leaves the app and comes back: the game logs
-		// in again, hears of it, refreshes the data and then its systems. A later refresh calls back
-		// only its own caller; new levels wait for a chapter transition.
+		// S4: the server publishes newer quotes (a data file of a higher Version) while the game runs;
+		// the player leaves the app and comes back: the game logs in again, hears of it and downloads
+		// the file; the next map load (PLAY) puts it in use. A later refresh calls back only its own
+		// caller; an older or equal version is no refresh; new levels wait for a chapter transition.
 		[Fact]
-		public void RefreshPicksUpANewerManifest()
+		public void APublishedQuoteIsInUseAfterTheNextMapLoad()
 		{
 			StartGame();
-			Publish("Data/Phrases_2.json", Shipped("Phrases.json").Replace("\"Bold moves.\"", "\"Bold moves, daily.\""));
-			PublishManifest("Phrases.json", "Phrases_2.json");
-			AccountManager.Instance.UpdateGamefile(true, "Phrases_2.json");
+			Publish("Data/Phrases.json", Shipped("Phrases.json").Replace("\"Version\": 1", "\"Version\": 2").Replace("\"Bold moves.\"", "\"Bold moves, daily.\""));
 			FrameLoop.Pause(true);
 			FrameLoop.Pause(false);
 			Assert.True(RunRealTime(() => RefreshManager.Instance.NeedsSystemsRefresh, 20f));
-			Assert.False(RefreshManager.Instance.NeedsDataRefresh);
+			Assert.True(DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("MenuPanelDialog"), 10f));
+			Assert.False(RefreshManager.Instance.NeedsSystemsRefresh);
+			Assert.Equal("Bold moves, daily.", QuoteManager.Instance.GetQuoteById(0).Data.Full);
+			Assert.Contains("Bold moves, daily.", File.ReadAllText(Path.Combine(DataFolder, "Data", "Phrases.json")));
+
 			int firstCalls = 0;
 			RefreshManager.Instance.DataRefresh(success => firstCalls++);
 			Assert.True(RunRealTime(() => firstCalls > 0, 20f));
-			Assert.True(RefreshManager.Instance.FullSystemsRefresh());
-			Assert.False(RefreshManager.Instance.NeedsSystemsRefresh);
-			Assert.Equal("Bold moves, daily.", QuoteManager.Instance.GetQuoteById(0).Data.Full);
-			Assert.True(File.Exists(Path.Combine(DataFolder, "Data", "Phrases_2.json")));
-
-			Publish("Data/Episodes_2.json", Shipped("Episodes.json").Replace("\"NextID\": 1", "\"NextID\": 7"));
-			PublishManifest("Phrases.json", "Phrases_2.json", "Episodes.json", "Episodes_2.json");
+			Publish("Data/Episodes.json", Shipped("Episodes.json").Replace("\"Version\": 1", "\"Version\": 2").Replace("\"NextID\": 1", "\"NextID\": 7"));
+			Publish("Data/Phrases.json", Shipped("Phrases.json"));
 			Assert.True(Refresh());
 			Assert.Equal(1, firstCalls);
 			Assert.True(RefreshManager.Instance.RefreshEpisodesOnly());
 			Assert.Equal(7, EpisodeManager.Instance.Data.NextID);
+			Assert.Equal("Bold moves, daily.", QuoteManager.Instance.GetQuoteById(0).Data.Full);
 
-			Publish("Data/Levels_2.json", Shipped("Levels.json"));
-			PublishManifest("Phrases.json", "Phrases_2.json", "Episodes.json", "Episodes_2.json", "Levels.json", "Levels_2.json");
+			Publish("Data/Levels.json", Shipped("Levels.json").Replace("\"Version\": 1", "\"Version\": 2"));
 			Assert.True(Refresh());
 			Assert.False(RefreshManager.Instance.RefreshLevelsOnly());
 			Assert.True(RefreshManager.Instance.NeedsSystemsRefresh);

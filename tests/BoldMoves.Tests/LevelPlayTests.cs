@@ -153,6 +153,7 @@ namespace BoldMoves.Tests
 			Assert.Null(Game.Instance.CurrentLevel);
 			Assert.Null(DialogManager.Instance.GetActiveDialog("GameHUD"));
 			Assert.Equal(2, Game.Instance.Progress.CurrentActiveLevel);
+			Assert.False(Game.Instance.CurrentMapManager.GetMarker(2).Locked);
 		}
 
 		// E4: the rate data asks after a won level: the player likes the game and is sent to rate it

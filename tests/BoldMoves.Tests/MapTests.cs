@@ -25,6 +25,7 @@ namespace BoldMoves.Tests
 			episodes.Calendar.Add(schedule);
 			Publish("Episodes.json", episodes);
 			var details = new EpisodeDetailsData(eventId) { Name = "Spring^Event", Type = type, UpperTextColor = "FFFFFF", MidTextColor = "333333", ButtonColor = "FF8800" };
+			details.Prizes = new RetentionReward { Goodies = { new RCR(RCRID.PGBomb, 2) } };
 			Publish("Episodes_Episode" + eventId + ".json", details);
 			var pack = new LevelsPackData { Version = 1 };
 			for (int i = 1; i <= 3; i++)
@@ -43,6 +44,14 @@ namespace BoldMoves.Tests
 			StartGame();
 			Assert.True(DialogManager.Instance.GetActiveDialog<IntroScreenController>("IntroScreenDialog").PlayButton.Press());
 			RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f);
+		}
+
+		/// The event's map, once its load sequence has brought it up with the HUD's way back.
+		protected static EpisodeMapManager ShowEventMap()
+		{
+			EpisodeManager.Instance.TransitionToEpisode();
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD") is MapHudController hud && hud.BackToMap.activeSelf, 5f));
+			return UnityEngine.Object.FindObjectOfType<EpisodeMapManager>();
 		}
 
 		/// Spends three lives and opens the lives' offer from the map HUD.
@@ -107,28 +116,36 @@ namespace BoldMoves.Tests
 			Assert.Equal(first.transform.position.x, map.GetComponentInChildren<PlayerMarker>().transform.position.x);
 			// A locked level takes no touch.
 			Touch(map.GetMarker(2));
-			Assert.Null(map.CurrentFocus);
+			Assert.Same(first, map.CurrentFocus);
 
 			// The gems' "+" opens the shop.
 			ButtonAt("MapHUD", "TopContent/TopRight/GemsModule/AddGems").Press();
 			Assert.NotNull(DialogManager.Instance.GetActiveDialog("ShopDialog"));
 		}
 
-		// M4: the map scene's parallax layers follow its camera, the nearer (smaller Distance) less.
+		// M1/M4: the debug menu's Complete Current Level opens the next marker at once and the map
+		// centres on it: the Game camera moves over it and the parallax layers follow, the nearer
+		// (smaller Distance) less.
 		[Fact]
-		public void TheMapsParallaxLayersFollowItsCamera()
+		public void ACompletedLevelOpensTheNextMarkerAndTheMapCentresOnIt()
 		{
 			StartAndPlay();
-			GameObject scene = Game.Instance.CurrentMapManager.transform.parent.gameObject;
-			Transform sky = scene.transform.Find("Background/Sky");
-			Transform lake = scene.transform.Find("Background/Lake");
+			Transform scene = Game.Instance.CurrentMapManager.transform.parent;
+			Transform sky = scene.Find("Background/Sky");
+			Transform lake = scene.Find("Background/Lake");
 			Vector3 skyAt = sky.localPosition, lakeAt = lake.localPosition;
 
-			scene.transform.Find("Cameras/MapCam").localPosition = new Vector3(1f, 0f, 0f);
+			Touch(new Vector2(400, 900), new Vector2(460, 900), new Vector2(520, 900), new Vector2(580, 900));
+			Assert.True(ButtonAt("DebugMainMenu", "MainPanel/ToolButtons/CompleteLevelButton").Press());
+			BaseMapMarker second = Game.Instance.CurrentMapManager.GetMarker(2);
+			Assert.False(second.Locked);
+			Vector3 camera = CameraManager.Instance.GetCameraObject("Game").transform.position;
+			Assert.Equal(second.transform.position.y, camera.y);
+			Assert.NotEqual(0f, camera.y);
 			FrameLoop.Step(FrameLoop.kFrameTime);
-			Assert.Equal(-Mathf.Log(9f), sky.localPosition.x - skyAt.x, 3);
-			Assert.Equal(-Mathf.Log(4f), lake.localPosition.x - lakeAt.x, 3);
-			Assert.Equal(skyAt.y, sky.localPosition.y);
+			Assert.Equal(-Mathf.Log(9f) * camera.y, sky.localPosition.y - skyAt.y, 3);
+			Assert.Equal(-Mathf.Log(4f) * camera.y, lake.localPosition.y - lakeAt.y, 3);
+			Assert.Equal(skyAt.x, sky.localPosition.x);
 		}
 
 		[Fact]
@@ -203,15 +220,14 @@ namespace BoldMoves.Tests
 			SaveUtils.SaveLevelResults(10001, 1200, 2);
 			episode.RecordMarathonLevel(10001, 1200, 2);
 
-			EpisodeManager.Instance.TransitionToEpisode();
-			EpisodeMapManager map = UnityEngine.Object.FindObjectOfType<EpisodeMapManager>();
+			EpisodeMapManager map = ShowEventMap();
 			Assert.True(map.Levels[0].Completed);
 			Assert.False(map.Levels[1].Locked);
 
 			Touch(map.Levels[0]);
 			MarathonLevelCompleteController done = DialogManager.Instance.GetActiveDialog<MarathonLevelCompleteController>("MarathonLevelCompleteDialog");
 			Assert.NotNull(done);
-			Assert.Equal("SPRING^EVENT", done.EventTitle.text);
+			Assert.Equal("SPRING\nEVENT", done.EventTitle.text);
 			Assert.Equal("LEVEL 1", done.LevelTitle.text);
 			Assert.Equal("1,200", done.TextScore.text);
 			Assert.Equal(new[] { true, true, false }, done.ImageStars.Select(s => s.gameObject.activeSelf));
@@ -227,6 +243,29 @@ namespace BoldMoves.Tests
 			Assert.Equal("SPRING\nEVENT", message.EventTitle.text);
 			EpisodeManager.Instance.ProcessLevelFail();
 			Assert.False(episode.GetLevel(10001).Complete);
+		}
+
+		// M2: with every level of the event won, its map gives the prize once: the reward dialog shows
+		// it, its button gives it and the event's progress keeps it collected (at the next start too).
+		[Fact]
+		public void AnEventsPrizeIsGivenOnceItsLevelsAreWon()
+		{
+			PublishEvent(EpisodeType.Completion);
+			StartAndPlay();
+			EpisodeManager.Instance.BeatAllLevels();
+			int bombs = Inventory.Instance.CountOf(RCRID.PGBomb);
+
+			ShowEventMap();
+			EpisodeRewardController reward = DialogManager.Instance.GetActiveDialog<EpisodeRewardController>("EpisodeRewardDialog");
+			Assert.NotNull(reward);
+			Assert.Equal("+2 PGBomb", reward.PrizeText.text);
+			Assert.True(ButtonAt("EpisodeRewardDialog", "Panel/CollectButton").Press());
+			Assert.Equal(bombs + 2, Inventory.Instance.CountOf(RCRID.PGBomb));
+
+			RestartGame();
+			ShowEventMap();
+			Assert.False(DialogManager.Instance.IsActiveUI("EpisodeRewardDialog"));
+			Assert.True(EpisodeManager.Instance.Current.RewardRecieved);
 		}
 
 		// An event whose art cannot be had (no alert for event 7 in the asset packs) is dropped: the

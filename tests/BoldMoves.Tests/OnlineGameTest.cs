@@ -91,6 +91,13 @@ namespace BoldMoves.Tests
 			return StartGame();
 		}
 
+		/// Shows the map of a chapter and runs the game until its load sequence has brought it up.
+		protected static void ShowMap(int area)
+		{
+			Game.Instance.ShowMap(area);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map && DialogManager.Instance.IsActiveUI("MenuPanelDialog"), 10f));
+		}
+
 		/// Makes a server request through the game and runs the game until its callback reports.
 		protected static bool Await(Action<ServerRequestCallback> request, float seconds = 30f)
 		{

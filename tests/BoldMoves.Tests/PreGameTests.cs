@@ -93,14 +93,13 @@ namespace BoldMoves.Tests
 		{
 			PublishEvent(EpisodeType.Completion);
 			StartAndPlay();
-			EpisodeManager.Instance.TransitionToEpisode();
-			EpisodeMapManager map = Object.FindObjectOfType<EpisodeMapManager>();
+			EpisodeMapManager map = ShowEventMap();
 			Touch(map.Levels[0]);
 			PreGameController pre = DialogManager.Instance.GetActiveDialog<PreGameController>("PreGameDialog");
 			Assert.NotNull(pre);
 			Assert.Equal(501, pre.LevelID);
 			Assert.Equal("LEVEL 1", pre.LevelTitle.text);
-			Assert.Equal("SPRING^EVENT", pre.EventTitle.text);
+			Assert.Equal("SPRING\nEVENT", pre.EventTitle.text);
 			Assert.True(RunRealTime(() => pre.IsEntered, 3f));
 			Assert.True(pre.ButtonPlay.Press());
 			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 20f));

@@ -18,7 +18,7 @@ namespace BoldMoves.Tests
 		public void QuoteCardShowsThePhraseSharesAndGoesIntoTheJournal()
 		{
 			StartGame();
-			Game.Instance.ShowMap(0);
+			ShowMap(0);
 			MapHudController hud = DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD");
 			Assert.NotNull(hud);
 

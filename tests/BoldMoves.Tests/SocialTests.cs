@@ -89,6 +89,10 @@ namespace BoldMoves.Tests
 			FacebookFriend ben = Assert.Single(FacebookManager.Instance.FriendsArray);
 			Assert.Equal("Ben", ben.Name);
 			Assert.Equal(1, ben.GetTexture(PictureSize.large).width);
+			// The menu's map tab shows the friend by name.
+			var menu = (MenuPanelController)DialogManager.Instance.mActiveDialogs["MenuPanelDialog"];
+			menu.TouchButton(1);
+			Assert.Equal("Ben", menu.ModulePanel.GetComponentInChildren<MP_MapController>().FriendsContainer.GetComponentInChildren<Text>().text);
 			Assert.True(FacebookManager.Instance.HasAvatarTexture);
 			Assert.Contains("Facebook", FirebaseMessaging.Topics);
 			Assert.DoesNotContain("NonFacebook", FirebaseMessaging.Topics);
@@ -156,8 +160,8 @@ namespace BoldMoves.Tests
 			Environment.SetEnvironmentVariable(Application.kPersistentDataSetting, Path.Combine(DataFolder, "new"));
 			RestartGame();
 			Press(DialogManager.Instance.GetActiveDialog("IntroScreenDialog"), "PlayButton");
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f));
 			DialogController menu = DialogManager.Instance.GetActiveDialog("MenuPanelDialog");
-			Assert.True(RunRealTime(() => menu.IsEntered, 5f));
 			Press(menu, "MenuButton");
 			Press(menu, "OtherTabs/SettingsTab");
 			ConnectFacebook(menu.GetComponentInChildren<MP_SettingsController>());

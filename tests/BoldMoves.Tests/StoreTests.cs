@@ -109,7 +109,7 @@ namespace BoldMoves.Tests
 		public void TheShopListsItsItemsAndTheAppStoreDeclinesAGemPack()
 		{
 			StartGame();
-			Game.Instance.ShowMap(0);
+			ShowMap(0);
 			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
 			Assert.Equal("$0.99", Find("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/Price").GetComponent<Text>().text);
@@ -131,7 +131,7 @@ namespace BoldMoves.Tests
 			StartGame();
 			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
 			RestartGame();
-			Game.Instance.ShowMap(0);
+			ShowMap(0);
 			Assert.True(Press("MenuPanelDialog", "OtherTabs/RetentionTab"));
 			Assert.True(Press("RetentionTutorialDialog", "CloseButton"));
 			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("RetentionTutorialDialog"), 5f));

@@ -96,11 +96,12 @@ public class ManifestManager
 		});
 	}
 
-	/// True when the type's file at this path is already the one in use: nothing to reload.
+	/// True when the type's file is updated in place, with no reload (an image, overwritten for
+	/// display). A data file is not: it is downloaded again, the same path or a new one, and its
+	/// Version tells whether it is newer than the data in use (RefreshManager).
 	public bool TargetedUpdate(DataType type, string path)
 	{
-		string current;
-		return Manifest != null && Manifest.DataPaths.TryGetValue(type.ToString(), out current) && current == path;
+		return false;
 	}
 
 	public void UpdateDownloadTimes()

@@ -162,6 +162,8 @@ public partial class Game
 		CurrentState = GameState.Transition;
 		if (CurrentMapManager != null)
 			CurrentMapManager.Lock();
+		// The board is laid out where the camera rests (the map moves it over its markers).
+		CameraManager.Instance.ResetCamera("Game");
 		// An event's map goes (it comes back fresh after the level): it takes no touches under the board.
 		DropScene(ref mEpisodeScene);
 		DialogManager.Instance.Remove("MapHUD");

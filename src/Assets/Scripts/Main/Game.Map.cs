@@ -18,11 +18,17 @@ public partial class Game
 		get { return Progress.Chapters; }
 	}
 
-	/// A chapter's map on screen with the HUD and the menu panel (start-up's PLAY, leaving an event).
+	/// A chapter's map on screen with the HUD and the menu panel (start-up's PLAY, back from a level,
+	/// leaving an event), through the chapter load sequence: the map's pack and the chapter's offer
+	/// fetched, data refreshed since put in use (the game is in transition meanwhile), the scene loaded.
 	public void ShowMap(int area)
 	{
+		InitializeSequences();
+		// A chapter load under way brings its map up itself.
+		if (SequenceManager.Instance.ChapterTransitionActions.GetGroup("Load Chapter") != null)
+			return;
 		CurrentArea = Mathf.Clamp(area, 0, Mathf.Max(0, ChapterList.Count - 1));
-		CurrentState = GameState.Map;
+		CurrentState = GameState.Transition;
 		// Back from an event's map: its HUD (with the way back) goes, the chapter's comes up.
 		if (mEpisodeScene != null)
 			DialogManager.Instance.Remove("MapHUD");
@@ -31,22 +37,14 @@ public partial class Game
 		string map = MapSceneName(CurrentArea);
 		if (mMapScene != null && mMapScene.name != map)
 			DropScene(ref mMapScene);
-		if (mMapScene == null)
-			mMapScene = LoadScene(map, "Map");
-		if (mMapScene == null || mMapScene.GetComponentInChildren<MapManager>(true) == null)
-		{
-			Logger.Log("The map scene " + map + " has no map.", LogLevel.Error, LogTag.Default);
-			DropScene(ref mMapScene);
-			return;
-		}
-		mMapScene.SetActive(true);
-		mMapScene.GetComponent<SceneController>().Initialize(mMapScene, false);
-
-		DialogManager.Instance.Show("MapHUD");
-		DialogManager.Instance.Show("MenuPanelDialog");
+		// The map kept from before is found by the load, not loaded again.
+		if (mMapScene != null)
+			mMapScene.SetActive(true);
+		SequenceManager.Instance.StartChapterLoadSequence(CurrentArea, map, () => MapLoaded(map));
 	}
 
-	/// The event's map on screen with the HUD; the chapter's map waits behind it.
+	/// The event's map on screen with the HUD, through the episode load sequence; the chapter's map
+	/// waits behind it.
 	public void ShowEpisodeMap(Episode episode)
 	{
 		CurrentState = GameState.Episode;
@@ -58,15 +56,8 @@ public partial class Game
 			mMapScene.SetActive(false);
 
 		DropScene(ref mEpisodeScene);
-		mEpisodeScene = LoadScene("Episode" + episode.Id + "_Map", "Episode");
-		if (mEpisodeScene == null || mEpisodeScene.GetComponentInChildren<EpisodeMapManager>() == null)
-		{
-			DropScene(ref mEpisodeScene);
-			EpisodeManager.Instance.CatastrophicFailure();
-			return;
-		}
-		mEpisodeScene.GetComponent<SceneController>().Initialize(mEpisodeScene, false);
-		DialogManager.Instance.Show("MapHUD");
+		InitializeSequences();
+		SequenceManager.Instance.StartEpisodeLoadSequence(episode.Id, () => EpisodeMapLoaded(episode));
 	}
 
 	/// Debug: every level on the map open to play.
@@ -87,16 +78,47 @@ public partial class Game
 		return Globals.DefaultMap;
 	}
 
-	private static GameObject LoadScene(string name, string scene)
+	// The chapter load sequence is over: the map comes up with the progress as saved.
+	private void MapLoaded(string map)
 	{
-		GameObject prefab = Resources.Load<GameObject>("Scenes/" + name);
-		if (prefab == null || prefab.GetComponent<SceneController>() == null)
+		CurrentState = GameState.Map;
+		if (mMapScene == null)
+			mMapScene = TakeScene(map, "Map");
+		if (mMapScene == null || mMapScene.GetComponentInChildren<MapManager>(true) == null)
+		{
+			Logger.Log("The map scene " + map + " has no map.", LogLevel.Error, LogTag.Default);
+			DropScene(ref mMapScene);
+			return;
+		}
+		Progress.UpdateAllProgress();
+		mMapScene.GetComponent<SceneController>().Initialize(mMapScene, false);
+
+		DialogManager.Instance.Show("MapHUD");
+		DialogManager.Instance.Show("MenuPanelDialog");
+	}
+
+	private void EpisodeMapLoaded(Episode episode)
+	{
+		mEpisodeScene = TakeScene("Episode" + episode.Id + "_Map", "Episode");
+		if (mEpisodeScene == null || mEpisodeScene.GetComponentInChildren<EpisodeMapManager>() == null)
+		{
+			DropScene(ref mEpisodeScene);
+			EpisodeManager.Instance.CatastrophicFailure();
+			return;
+		}
+		mEpisodeScene.GetComponent<SceneController>().Initialize(mEpisodeScene, false);
+		DialogManager.Instance.Show("MapHUD");
+	}
+
+	// The scene the load sequence loaded (LoadChapterAction), moved into the game's scene of that name.
+	private static GameObject TakeScene(string name, string scene)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null || go.GetComponent<SceneController>() == null)
 		{
 			Logger.Log("No map scene " + name, LogLevel.Error, LogTag.Default);
 			return null;
 		}
-		GameObject go = Object.Instantiate(prefab);
-		go.name = name;
 		SceneManager.Instance.MoveToScene(go, scene);
 		return go;
 	}
@@ -109,6 +131,8 @@ public partial class Game
 			EpisodeMapManager episodeMap = scene.GetComponentInChildren<EpisodeMapManager>();
 			if (episodeMap != null)
 				episodeMap.Terminate();
+			// It leaves the screen at once (a load looking for a scene of its name finds none).
+			scene.SetActive(false);
 			Object.Destroy(scene);
 		}
 		scene = null;

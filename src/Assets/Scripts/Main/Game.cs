@@ -152,12 +152,12 @@ public partial class Game
 		return Progress.GetLevelOrder(levelId);
 	}
 
-	/// Rebuilds the map's markers from the progress saved.
+	/// Rebuilds the map's markers from the progress saved (the map on screen lays them out again).
 	public void ResetMap()
 	{
 		Progress.ReloadLevels();
-		if (CurrentMapManager != null)
-			CurrentMapManager.Resume();
+		if (CurrentMapManager != null && CurrentState == GameState.Map)
+			CurrentMapManager.Initialize();
 	}
 
 	/// Shows the board's squares smaller, so that the tile-lock indicators show.

@@ -22,13 +22,18 @@ public partial class MapManager
 		get { return mProgressSequence; }
 	}
 
-	/// The map takes over: it is Game.CurrentMapManager, unlocked, with its markers laid out.
+	/// The map takes over: it is Game.CurrentMapManager, unlocked, with its markers laid out, centred
+	/// on the level to play next; the scene's parallax layers follow the Game camera.
 	public void Initialize()
 	{
 		Game.Instance.CurrentMapManager = this;
 		mLocked = false;
 		mModalLocks = 0;
 		BuildMarkers();
+		ParallaxSceneController parallax = GetComponentInParent<ParallaxSceneController>();
+		if (parallax != null)
+			parallax.ParallaxCam = CameraManager.Instance.GetCameraObject("Game");
+		ShowcaseMarker(GetMarker(Game.Instance.Progress.CurrentActiveLevel));
 		Signal.AddListener<Vector2>(SigType.Click, HandleClick, true);
 	}
 

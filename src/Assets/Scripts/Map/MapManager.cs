@@ -41,12 +41,15 @@ public partial class MapManager : MonoBehaviour
 			mModalLocks--;
 	}
 
-	/// Centres the map on a marker and shows it off.
+	/// Centres the map on a marker (the Game camera moves over it) and shows it off.
 	public void ShowcaseMarker(BaseMapMarker marker)
 	{
 		CurrentFocus = marker;
-		if (marker != null)
-			marker.gameObject.SetActive(true);
+		if (marker == null)
+			return;
+		marker.gameObject.SetActive(true);
+		Vector3 at = marker.transform.position;
+		CameraManager.Instance.MoveCameraTo("Game", new Vector2(at.x, at.y));
 	}
 
 	/// Stops showing off the focused level.

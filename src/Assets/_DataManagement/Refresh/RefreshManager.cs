@@ -193,6 +193,13 @@ public class RefreshManager
                 DataRefreshSuccess();
             return;
         }
+        if (data.Version <= DataManager.Instance.GetDataVersion(type))
+        {
+            Logger.Log(type + " version " + data.Version + " is already in use: nothing to refresh.", Logger.Level.INFO, LogTag.Data);
+            if (mTypesToReload.Count == 0)
+                DataRefreshSuccess();
+            return;
+        }
         try
         {
             Logger.Log(type+" finished downloading data for refresh.",Logger.Level.INFO,LogTag.Data);

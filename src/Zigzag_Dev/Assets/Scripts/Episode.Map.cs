@@ -36,7 +36,7 @@ public partial class Episode
 	/// The event's title; a '^' breaks it into lines.
 	public string DisplayName
 	{
-		get { return Data.Name ?? string.Empty; }
+		get { return (Data.Name ?? string.Empty).Replace('^', '\n'); }
 	}
 
 	public DateTime Start

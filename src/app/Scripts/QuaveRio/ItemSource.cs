@@ -5,4 +5,5 @@ public enum ItemSource
 {
 	Purchased,
 	Retention,
+	Episode,
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The menu panel's map page: the player's Facebook friends on it, and the chapter portals.
@@ -17,9 +18,12 @@ public class MP_MapController : DialogController
 			return;
 		foreach (Transform child in FriendsContainer.transform)
 			Destroy(child.gameObject);
-		foreach (string friend in FacebookManager.Instance.FriendCSVList.Split(','))
-			if (friend.Length > 0)
-				new GameObject(friend).transform.SetParent(FriendsContainer.transform, false);
+		foreach (FacebookFriend friend in FacebookManager.Instance.FriendsArray)
+		{
+			GameObject entry = new GameObject(friend.AccountID);
+			entry.transform.SetParent(FriendsContainer.transform, false);
+			entry.AddComponent<Text>().text = friend.Name;
+		}
 	}
 
 	public void DestroyPortals()
