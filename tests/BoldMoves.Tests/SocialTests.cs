@@ -140,6 +140,7 @@ namespace BoldMoves.Tests
 
 			RestartGame();
 			Press(DialogManager.Instance.GetActiveDialog("IntroScreenDialog"), "PlayButton");
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f));
 			Touch(ScreenPoint(Game.Instance.CurrentMapManager.GetMarker(1).transform.position));
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("PreGameDialog")?.GetComponentInChildren<LeaderboardController>() is LeaderboardController board && !board.Waiting.activeSelf, 10f));
 			Assert.Equal("1. YOU  900", DialogManager.Instance.GetActiveDialog("PreGameDialog").GetComponentInChildren<LeaderboardController>().Rows[0].text);

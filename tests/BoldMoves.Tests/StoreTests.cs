@@ -129,13 +129,13 @@ namespace BoldMoves.Tests
 		public void TheShopFillsFromTheCachedPackWithTheServerGone()
 		{
 			StartGame();
-			Game.Instance.ShowMap(0);
+			ShowMap(0);
 			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
 
 			StopServer();
 			RestartGame();
-			Game.Instance.ShowMap(0);
+			ShowMap(0);
 			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
 		}
