@@ -398,6 +398,8 @@ namespace BoldMoves.Tests
 			Press(consumer, "Panel/FlowerCount/Up");
 			Press(consumer, "Panel/SaveButton");
 			Assert.Equal(2, ((ConsumerObstacle)Globals.Grid.GetObstacleTileAt(5)).FlowerCount);
+			Assert.Equal(BoardTileType.Dispenser, Globals.Grid.GetObstacleTileAt(4).Type);
+			Assert.Equal(BoardTileType.Block, Globals.Grid.GetObstacleTileAt(40).Type);
 
 			// The debug menu's tile editor button again closes the editor: the board plays on.
 			FourFingerTouch();
@@ -406,6 +408,8 @@ namespace BoldMoves.Tests
 			Assert.Null(DialogManager.Instance.GetActiveDialog("TileEditorDialog"));
 			Assert.False(Globals.Level.Locked);
 			Assert.Equal(2, Globals.Level.Data.Grid[5].ObstacleSettings);
+			// The level keeps every square painted.
+			Assert.Equal(new[] { BoardTileType.Dispenser, BoardTileType.Consumer, BoardTileType.Block }, new[] { 4, 5, 40 }.Select(i => Globals.Level.Data.Grid[i].Board));
 		}
 	}
 }

@@ -65,8 +65,8 @@ public partial class Layout
 		GameObject go = ResourceManager.Create(prefab, Grid.GetPositionOf(index));
 		go.transform.SetParent(mRoot.transform, true);
 		ObstacleTile obstacle = go.GetComponent<ObstacleTile>();
-		Grid.SetObstacleTileAt(index, obstacle);
 		obstacle.Setup(type, index, data);
+		Grid.SetObstacleTileAt(index, obstacle);
 		return obstacle;
 	}
 
