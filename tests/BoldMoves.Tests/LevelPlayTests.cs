@@ -313,6 +313,27 @@ namespace BoldMoves.Tests
 			Assert.Equal(Level.kPlaying, level.LevelState);
 		}
 
+		// L1: the top corners of level 2 are holes: the columns under them are fed by their spawners,
+		// so after every move every square of the board holds a tile.
+		[Fact]
+		public void Level2PlayedForFortyMovesKeepsEverySquareFilled()
+		{
+			StartGameToMap();
+			Level level = PlayLevel(2);
+			level.Goals.MovesRemaining = 40;
+			for (int move = 1; move <= 40; move++)
+			{
+				int index;
+				Direction direction;
+				Assert.True(level.Board.FindPossibleMove(out index, out direction));
+				Swipe(level, index, direction.x != 0 ? Vector2.right : -Vector2.up);
+				Assert.True(RunRealTime(() => Game.Instance.BoardSettled, 5f));
+				Assert.Equal(40 - move, level.Goals.MovesRemaining);
+				for (int i = 0; i < level.Board.Grid.Size; i++)
+					Assert.True(!level.Board.Grid.IsPlayable(i) || level.Board.Grid.GetGameTileAt(i) != null, "square " + i + " empty after move " + move);
+			}
+		}
+
 		[Fact]
 		public void ALessonAskedForShowsBeforeTheLevelBegins()
 		{

@@ -663,7 +663,8 @@ public partial class Layout
 	#region Falling
 
 	/// Tiles fall into the empty squares below them and new tiles fill the tops, worked out on a
-	/// scratch grid first.
+	/// scratch grid first. A run of squares is fed by its column's spawner when only holes lie
+	/// above it, by the dispenser over it, and otherwise by tiles beside its top sliding down into it.
 	void Cascade()
 	{
 		ScratchGrid scratch = new ScratchGrid();
@@ -677,7 +678,52 @@ public partial class Layout
 		}
 
 		List<KeyValuePair<int, GameTileType>> spawns = new List<KeyValuePair<int, GameTileType>>();
-		List<int> spawnSquares = new List<int>();
+		do
+			Fall(scratch, spawns);
+		while (SlideIn(scratch));
+
+		// Moved tiles take their new squares; new tiles are made.
+		GameTile[] before = new GameTile[Grid.Size];
+		Dictionary<int, int> squareOf = new Dictionary<int, int>();
+		for (int i = 0; i < Grid.Size; i++)
+		{
+			squareOf[scratch.GetTileAt(i).Id] = i;
+			before[i] = Grid.GetGameTileAt(i);
+			if (!(Grid.GetObstacleTileAt(i) != null && Grid.GetObstacleTileAt(i).HoldsTile))
+				Grid.SetGameTileAt(i, null);
+		}
+		for (int i = 0; i < Grid.Size; i++)
+		{
+			ScratchTile st = scratch.GetTileAt(i);
+			if (st.Id >= 0 && st.Id < Grid.Size && st.Id != i && before[st.Id] != null && st.Tile != GameTileType.None)
+			{
+				Grid.SetGameTileAt(i, before[st.Id]);
+				before[st.Id].MoveTo(i);
+			}
+			else if (st.Id == i && before[i] != null && st.Tile != GameTileType.None)
+				Grid.SetGameTileAt(i, before[i]);
+		}
+
+		List<GameTileType> drops = Globals.Level.DropItemManager.GetItemsToDrop(spawns.FindAll(s => s.Value == GameTileType.None).Count);
+		foreach (KeyValuePair<int, GameTileType> spawn in spawns)
+		{
+			GameTileType type = spawn.Value;
+			if (type == GameTileType.None && drops.Count > 0)
+			{
+				type = drops[0];
+				drops.RemoveAt(0);
+			}
+			if (type == GameTileType.None || type == GameTileType.ColorLetter)
+				type = mColors[Random.Range(0, mColors.Count)];
+			GameTile tile = CreateTile(type, BoostType.Normal, squareOf[spawn.Key]);
+			if (tile.IsColorTile && Globals.Level.DropItemManager.CheckSpawnColorLetter())
+				Globals.Level.LetterManager.AssignLetterToTile(tile, DistributionListType.Color);
+		}
+	}
+
+	// Each column's runs of open squares: their tiles fall to the bottom, and a fed run fills up.
+	void Fall(ScratchGrid scratch, List<KeyValuePair<int, GameTileType>> spawns)
+	{
 		for (int col = 0; col < Grid.Width; col++)
 		{
 			int bottom = Grid.Height - 1;
@@ -701,8 +747,11 @@ public partial class Layout
 							scratch.MoveTile(from, to);
 						write--;
 					}
-					int feeder = top < 0 ? -1 : top * Grid.Width + col;
-					bool fed = top < 0 ? Globals.Level.Data.IsSpawnerAt(col) : mDispensed.ContainsKey(feeder);
+					int above = top;
+					while (above >= 0 && !Grid.IsPlayable(above * Grid.Width + col))
+						above--;
+					int feeder = above < 0 ? -1 : top * Grid.Width + col;
+					bool fed = above < 0 ? Globals.Level.Data.IsSpawnerAt(col) : mDispensed.ContainsKey(feeder);
 					for (int row = write; row > top && fed; row--)
 					{
 						int square = row * Grid.Width + col;
@@ -713,51 +762,36 @@ public partial class Layout
 								break;
 							type = mDispensed[feeder].Dequeue();
 						}
+						// A new tile's colour is picked once it has landed: till then it holds its square.
 						int id = scratch.GetNextId();
-						scratch.PlaceTile(type, square, id);
-						spawnSquares.Add(square);
+						scratch.PlaceTile(type == GameTileType.None ? GameTileType.ColorLetter : type, square, id);
 						spawns.Add(new KeyValuePair<int, GameTileType>(id, type));
 					}
 				}
 				bottom = top - 1;
 			}
 		}
+	}
 
-		// Moved tiles take their new squares; new tiles are made.
-		GameTile[] before = new GameTile[Grid.Size];
-		for (int i = 0; i < Grid.Size; i++)
+	// A square left empty under a blocker or a hole takes the tile beside its top, one down
+	// diagonally (the left one first); true when a tile slid.
+	bool SlideIn(ScratchGrid scratch)
+	{
+		bool slid = false;
+		for (int i = Grid.Size - 1; i >= Grid.Width; i--)
 		{
-			before[i] = Grid.GetGameTileAt(i);
-			if (!(Grid.GetObstacleTileAt(i) != null && Grid.GetObstacleTileAt(i).HoldsTile))
-				Grid.SetGameTileAt(i, null);
+			if (!Open(scratch, i) || scratch.GetTileAt(i).Tile != GameTileType.None)
+				continue;
+			int col = Grid.GetColOfIndex(i);
+			foreach (int from in new[] { col > 0 ? i - Grid.Width - 1 : -1, col < Grid.Width - 1 ? i - Grid.Width + 1 : -1 })
+				if (from >= 0 && Open(scratch, from) && scratch.GetTileAt(from).Tile != GameTileType.None)
+				{
+					scratch.MoveTile(from, i);
+					slid = true;
+					break;
+				}
 		}
-		for (int i = 0; i < Grid.Size; i++)
-		{
-			ScratchTile st = scratch.GetTileAt(i);
-			if (st.Id >= 0 && st.Id < Grid.Size && st.Id != i && before[st.Id] != null && st.Tile != GameTileType.None)
-			{
-				Grid.SetGameTileAt(i, before[st.Id]);
-				before[st.Id].MoveTo(i);
-			}
-			else if (st.Id == i && before[i] != null && st.Tile != GameTileType.None)
-				Grid.SetGameTileAt(i, before[i]);
-		}
-
-		List<GameTileType> drops = Globals.Level.DropItemManager.GetItemsToDrop(spawns.FindAll(s => s.Value == GameTileType.None).Count);
-		for (int k = 0; k < spawnSquares.Count; k++)
-		{
-			GameTileType type = spawns[k].Value;
-			if (type == GameTileType.None && drops.Count > 0)
-			{
-				type = drops[0];
-				drops.RemoveAt(0);
-			}
-			if (type == GameTileType.None || type == GameTileType.ColorLetter)
-				type = mColors[Random.Range(0, mColors.Count)];
-			GameTile tile = CreateTile(type, BoostType.Normal, spawnSquares[k]);
-			if (tile.IsColorTile && Globals.Level.DropItemManager.CheckSpawnColorLetter())
-				Globals.Level.LetterManager.AssignLetterToTile(tile, DistributionListType.Color);
-		}
+		return slid;
 	}
 
 	// A square tiles fall through: on the board with no obstacle, and no fixed tile in it.
@@ -774,22 +808,32 @@ public partial class Layout
 	/// Some swap of two neighbouring tiles would match.
 	public bool HasPossibleMove()
 	{
-		for (int i = 0; i < Grid.Size; i++)
+		int index;
+		Direction direction;
+		return FindPossibleMove(out index, out direction);
+	}
+
+	/// A swap of two neighbouring tiles that would match: the square of one and the way it moves.
+	public bool FindPossibleMove(out int index, out Direction direction)
+	{
+		for (index = 0; index < Grid.Size; index++)
 		{
-			if (!Movable(i))
+			if (!Movable(index))
 				continue;
 			foreach (Direction d in new[] { Direction.right, Direction.down })
 			{
-				int j = Grid.GetIndexRelativeTo(i, d);
+				int j = Grid.GetIndexRelativeTo(index, d);
 				if (j < 0 || !Movable(j))
 					continue;
-				Swap(i, j);
-				bool match = MatchesAt(i) || MatchesAt(j);
-				Swap(i, j);
+				Swap(index, j);
+				bool match = MatchesAt(index) || MatchesAt(j);
+				Swap(index, j);
+				direction = d;
 				if (match)
 					return true;
 			}
 		}
+		direction = Direction.right;
 		return false;
 	}
 
