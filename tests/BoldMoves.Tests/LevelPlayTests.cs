@@ -335,29 +335,6 @@ namespace BoldMoves.Tests
 		}
 
 		[Fact]
-		public void ALessonAskedForShowsBeforeTheLevelBegins()
-		{
-			StartGameToMap();
-			LessonManager.Instance.RequestLesson(default(LessonType));
-			Game.Instance.TransitionToLevel(0, false);
-
-			Assert.True(RunRealTime(() => LessonManager.Instance.IsActive, 5f));
-			Lesson lesson = UnityEngine.Object.FindObjectOfType<Lesson>();
-			Assert.Same(SceneManager.Instance.AlertParent.transform, lesson.transform.parent);
-			Assert.True(Game.Instance.Tutorials.IsActive);
-			Assert.Equal("Swipe a tile to match three or more of a colour.", lesson.Messages[1].text);
-			RunRealTime(() => false, 1f);
-			Assert.Equal(GameState.Transition, Game.Instance.CurrentState);
-
-			Assert.True(lesson.transform.Find("Panel/RightButton").GetComponent<Button>().Press());
-			Assert.Equal("Letters found on the board fill in the quote.\nSolve it to win!", lesson.Messages[1].text);
-			Assert.True(lesson.CancelButton.GetComponent<Button>().Press());
-			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
-			Assert.False(LessonManager.Instance.IsActive);
-			Assert.False(LessonManager.Instance.ShowNextLesson(null));
-		}
-
-		[Fact]
 		public void ASpeedLevelIsCountedInAndRunsOnTheClock()
 		{
 			StartGameToMap();

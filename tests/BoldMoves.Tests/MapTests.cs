@@ -16,15 +16,15 @@ namespace BoldMoves.Tests
 		{
 		}
 
-		/// Publishes an event on the CDN: running today, three levels.
-		protected void PublishEvent(EpisodeType type, int eventId = 1)
+		/// Publishes an event on the CDN: running today, three levels, the lessons given.
+		protected void PublishEvent(EpisodeType type, int eventId = 1, params LessonType[] lessons)
 		{
 			var schedule = new EpisodeSchedule(eventId, TimeKeeper.UtcDay) { Duration = 2, LevelCount = 3, LevelIndexOffset = 10000 };
 			var episodes = new EpisodesData { Version = 2 };
 			episodes.InitializeLists();
 			episodes.Calendar.Add(schedule);
 			Publish("Episodes.json", episodes);
-			var details = new EpisodeDetailsData(eventId) { Name = "Spring^Event", Type = type, UpperTextColor = "FFFFFF", MidTextColor = "333333", ButtonColor = "FF8800" };
+			var details = new EpisodeDetailsData(eventId) { Name = "Spring^Event", Type = type, UpperTextColor = "FFFFFF", MidTextColor = "333333", ButtonColor = "FF8800", Lessons = lessons.ToList() };
 			Publish("Episodes_Episode" + eventId + ".json", details);
 			var pack = new LevelsPackData { Version = 1 };
 			for (int i = 1; i <= 3; i++)

@@ -88,10 +88,11 @@ namespace BoldMoves.Tests
 		}
 
 		// On the event map, an open level's marker opens the pre-game dialog for that event level.
+		// L7: the event's lesson shows, page by page, before its first level begins; once seen, not again.
 		[Fact]
-		public void AnEventLevelsPreGameDialogComesFromTheEventMap()
+		public void AnEventLevelsPreGameDialogComesFromTheEventMapAndItsLessonShowsOnce()
 		{
-			PublishEvent(EpisodeType.Completion);
+			PublishEvent(EpisodeType.Completion, 1, LessonType.HowToPlay);
 			StartAndPlay();
 			EpisodeManager.Instance.TransitionToEpisode();
 			EpisodeMapManager map = Object.FindObjectOfType<EpisodeMapManager>();
@@ -103,8 +104,26 @@ namespace BoldMoves.Tests
 			Assert.Equal("SPRING^EVENT", pre.EventTitle.text);
 			Assert.True(RunRealTime(() => pre.IsEntered, 3f));
 			Assert.True(pre.ButtonPlay.Press());
-			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 20f));
+
+			Assert.True(RunRealTime(() => LessonManager.Instance.IsActive, 20f));
+			Lesson lesson = Object.FindObjectOfType<Lesson>();
+			Assert.Equal("Swipe a tile to match three or more of a colour.", lesson.Messages[1].text);
+			RunRealTime(() => false, 1f);
+			Assert.Equal(GameState.Transition, Game.Instance.CurrentState);
+			Assert.True(lesson.transform.Find("Panel/RightButton").GetComponent<UnityEngine.UI.Button>().Press());
+			Assert.Equal("Letters found on the board fill in the quote.\nSolve it to win!", lesson.Messages[1].text);
+			Assert.True(lesson.CancelButton.GetComponent<UnityEngine.UI.Button>().Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
 			Assert.Equal(LevelSource.Episode, Game.Instance.CurrentLevel.Source);
+
+			Game.Instance.CurrentLevel.LevelGiveUp(true);
+			Assert.True(RunRealTime(() => Object.FindObjectOfType<EpisodeMapManager>() != null, 10f));
+			Touch(Object.FindObjectOfType<EpisodeMapManager>().Levels[0]);
+			pre = DialogManager.Instance.GetActiveDialog<PreGameController>("PreGameDialog");
+			Assert.True(RunRealTime(() => pre.IsEntered, 3f));
+			Assert.True(pre.ButtonPlay.Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level || LessonManager.Instance.IsActive, 20f));
+			Assert.False(LessonManager.Instance.IsActive);
 		}
 	}
 }

@@ -193,13 +193,17 @@ public class ShowObjectivesAction : BaseAction
 }
 
 /// <summary>
-/// A lesson asked for and not seen yet is shown; the level waits until it is closed.
+/// A lesson asked for and not seen yet is shown (an event's level asks for the event's lessons);
+/// the level waits until it is closed.
 /// </summary>
 public class ShowLessonAction : BaseAction
 {
 	public override bool Start()
 	{
 		base.Start();
+		if (Globals.Level.Source == LevelSource.Episode && EpisodeManager.Instance.Current != null)
+			foreach (LessonType lesson in EpisodeManager.Instance.Current.Data.Lessons)
+				LessonManager.Instance.RequestLesson(lesson);
 		if (!LessonManager.Instance.ShowNextLesson(End))
 			End();
 		return true;
