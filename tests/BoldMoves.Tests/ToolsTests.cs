@@ -26,8 +26,9 @@ namespace BoldMoves.Tests
 			base.Dispose();
 		}
 
-		// The editor draws a level's moves, spawns and goals: the published levels carry them.
-		void CompleteTheLevels()
+		// The editor draws a level's moves, spawns and goals: the published levels carry them (and an
+		// event pack, when named, holds a copy of level 1).
+		void CompleteTheLevels(string eventPack = null)
 		{
 			JObject data = JObject.Parse(Shipped("Levels.json"));
 			foreach (JObject level in data["LevelsList"])
@@ -36,6 +37,14 @@ namespace BoldMoves.Tests
 				level["StarGoals"] = new JArray(0, 1000, 2000, 3000);
 				level["SpawnTiles"] = new JArray(new JObject { ["Type"] = "Red", ["Active"] = true, ["Weight"] = 10 }, new JObject { ["Type"] = "Blue", ["Active"] = true, ["Weight"] = 10 });
 				level["GamePlay"] = new JObject { ["Moves"] = 20 };
+			}
+			if (eventPack != null)
+			{
+				data["PackInfo"][eventPack] = new JObject { ["Version"] = 1, ["LevelCount"] = 1 };
+				JObject level = (JObject)data["LevelsList"][0].DeepClone();
+				level["ID"] = 501;
+				level["Name"] = eventPack + " 1";
+				Publish("Data/LevelsPack_" + eventPack + "_1.json", new JObject { ["Version"] = 1, ["LevelsList"] = new JArray(level) }.ToString());
 			}
 			Publish("Data/Levels.json", data.ToString());
 		}
@@ -294,6 +303,24 @@ namespace BoldMoves.Tests
 			DialogManager.Instance.Remove("ChapterEditorDialog");
 			FrameLoop.Run(0.5f);
 			Assert.Equal("Spring", Globals.LastChapterEditorChapter);
+		}
+
+		// T1: the events mode's choice lists the event packs of the levels data; the one picked opens.
+		[Fact]
+		public void ChooseEventListsTheEventPacksAndOpensThePickedOne()
+		{
+			CompleteTheLevels("Autumn");
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "EpisodeModeButton");
+			Press(editor, "EpisodeView/EpisodeButtons/ChooseEpisodeButton");
+			var choice = Active<SelectEventEditorController>("SelectEventEditorDialog");
+			Assert.Equal(new[] { "Autumn" }, choice.Content.GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text));
+
+			Press(choice, "Panel/Content/Autumn");
+			Assert.Null(DialogManager.Instance.GetActiveDialog("SelectEventEditorDialog"));
+			Assert.Equal("LevelsPack: Autumn", Areas(editor)[0].AreaTitle.text);
+			Assert.Equal(new[] { "Autumn 1" }, Names(Areas(editor)[0]));
 		}
 
 		// T4: levels touched in the editor's autoplay mode join the batch with the play count set in
