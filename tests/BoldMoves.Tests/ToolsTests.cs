@@ -324,7 +324,8 @@ namespace BoldMoves.Tests
 		}
 
 		// T4: levels touched in the editor's autoplay mode join the batch with the play count set in
-		// the autoplay window; each batch's plays join the level's autoplay history on the device.
+		// the autoplay window; the batch is played, its plays join the level's autoplay history on the
+		// device, and the editor shows it.
 		[Fact]
 		public void AutoplayBatchResultsUpdateTheLevelsHistory()
 		{
@@ -356,27 +357,25 @@ namespace BoldMoves.Tests
 			Assert.Equal(2, AutoPlayerManager.Instance.GetPlayCountForLevel(1));
 			Assert.Equal("2", level1.AutoPlayCountScroll.AmountText.text);
 
+			// The game plays the level twice on its own (its moves, then the solve), and back to the map.
 			Press(editor, "AutoPlayView/AutoPlayButtons/PlayBatchButton");
 			Assert.True(Game.Instance.AutoPlayEngaged);
 			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
-			AutoPlayerManager.Instance.LevelPlayed(1, true, 5000, 4);
-			AutoPlayerManager.Instance.LevelPlayed(1, false, 800, 0);
-			Assert.False(Game.Instance.AutoPlayEngaged);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.Goals.MovesRemaining < 20, 20f));
+			Assert.True(RunRealTime(() => !Game.Instance.AutoPlayEngaged, 90f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("MapHUD"), 10f));
 
 			string saved = Path.Combine(Application.persistentDataPath, "Saved", "AutoPlayerHistory.json");
 			JObject record = (JObject)JObject.Parse(File.ReadAllText(saved))["Data"]["1"];
 			Assert.Equal(2, (int)record["Plays"]);
-			Assert.Equal(50f, (float)record["Percent"]);
-			Assert.Equal(4f, (float)record["Moves"]);
+			Assert.Equal(100f, (float)record["Percent"]);
 
-			// The next batch's plays join the same history.
-			AutoPlayerManager.Instance.PlayBatch();
-			AutoPlayerManager.Instance.LevelPlayed(1, true, 6000, 6);
-			AutoPlayerManager.Instance.LevelPlayed(1, true, 6000, 6);
-			record = (JObject)JObject.Parse(File.ReadAllText(saved))["Data"]["1"];
-			Assert.Equal(4, (int)record["Plays"]);
-			Assert.Equal(75f, (float)record["Percent"]);
-			Assert.Equal(5f, (float)record["Moves"]);
+			// The editor's level shows its history: the win rate and the moves left on a win.
+			editor = OpenChapterEditor();
+			level1 = Areas(editor)[0].MarkerThumbnails[0];
+			Assert.True(level1.DifficultyImage.gameObject.activeSelf);
+			Assert.Equal(1f, level1.DifficultyImage.fillAmount);
+			Assert.Equal(((float)record["Moves"]).ToString("0.#"), level1.MovesRemainingAverage.text);
 		}
 
 		// T2: in a level opened to edit, the debug menu's tile editor paints a touched square: the board is

@@ -232,8 +232,19 @@ public class LevelThumbnailController : DialogController
 		}
 	}
 
+	// The level's autoplay history (of its version): the average moves left on a win, and the
+	// win rate as the difficulty bar's fill.
 	private void FindDifficultyData()
 	{
+		AutoPlayLevelData record;
+		AutoPlayerManager.Instance.History.Data.TryGetValue(Data.ID.ToString(), out record);
+		mDifficultyData = record != null && record.Ver == Data.Version ? record : null;
+		DifficultyImage.gameObject.SetActive(mDifficultyData != null);
+		MovesRemainingAverage.gameObject.SetActive(mDifficultyData != null);
+		if (mDifficultyData == null)
+			return;
+		DifficultyImage.fillAmount = mDifficultyData.Percent / 100f;
+		MovesRemainingAverage.text = mDifficultyData.Moves.ToString("0.#");
 	}
 
 	private GameTileType GetColor()

@@ -143,7 +143,7 @@ public class AutoPlayerManager
 			Logger.Log("Autoplay: batch of " + mSession.Count + " levels done.", LogLevel.Info, LogTag.AutoPlayer);
 			mPlaying = -1;
 			Game.Instance.AutoPlayEngaged = false;
-			Game.Instance.ExitToMain();
+			Game.Instance.TransitionToMap(false, Game.Instance.CurrentArea);
 			return;
 		}
 		LevelData data = Game.Instance.GetLevelDataByID(mBatch[mPlaying]);

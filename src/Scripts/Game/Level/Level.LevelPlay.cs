@@ -112,6 +112,28 @@ public partial class Level
 		Locked = false;
 		Board.StartInput();
 		Signal.Send(SigType.StartLevel, Data.ID);
+		AutoPlayTurn();
+	}
+
+	/// While the autoplayer is engaged the game plays the level itself, a turn a frame once the
+	/// board is still: a swap that makes a match; in the solve, a letter the quote still needs.
+	void AutoPlayTurn()
+	{
+		if (!Game.Instance.AutoPlayEngaged || Game.Instance.CurrentLevel != this || mState != kPlaying)
+			return;
+		Wait.NextFrame(AutoPlayTurn);
+		if (Locked || !Game.Instance.BoardSettled)
+			return;
+		int index;
+		Direction direction;
+		if (Solving)
+		{
+			SolveHudController hud = DialogManager.Instance.GetActiveDialog("SolveHUD") as SolveHudController;
+			if (hud != null)
+				hud.Guess(Quote.GetRandomAvailableLetter(true));
+		}
+		else if (!Goals.OutOfMoves && Board.FindPossibleMove(out index, out direction))
+			Board.TrySwap(index, direction);
 	}
 
 	/// The board takes input again after a dialog over it. A restarted clock gives a speed
@@ -256,7 +278,9 @@ public partial class Level
 			LifeManager.Instance.UseLife();
 		}
 		DialogManager.Instance.Remove("SolveHUD");
-		if (Source == LevelSource.Episode)
+		if (Game.Instance.AutoPlayEngaged)
+			AutoPlayerManager.Instance.LevelPlayed(Data.ID, false, CurrentScore, 0);
+		else if (Source == LevelSource.Episode)
 			SequenceManager.Instance.StartLevelToEpisodeSequence(false);
 		else
 			Game.Instance.TransitionToMap(false, Game.Instance.CurrentArea);

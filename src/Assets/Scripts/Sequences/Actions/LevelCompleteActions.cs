@@ -212,20 +212,34 @@ public class CheckRateAppAction : BaseAction
 }
 
 /// <summary>
-/// The next normal level after the one just won begins (the map when it was the last).
+/// The next normal level after the one just won begins (the map when it was the last); while the
+/// autoplayer plays, the won play is its record and its batch goes on.
 /// </summary>
 public class AutoPlayNextLevelAction : BaseAction
 {
 	readonly long mLevelId;
+	readonly int mScore;
+	readonly int mMovesLeft;
 
 	public AutoPlayNextLevelAction()
 	{
-		mLevelId = Globals.Level == null ? 0 : Globals.Level.Data.ID;
+		Level level = Globals.Level;
+		mLevelId = level == null ? 0 : level.Data.ID;
+		// The moves left at the win, turned into points since: the moves less those the play data counts.
+		PlayData play = level == null ? null : level.LevelScore.Data;
+		mScore = level == null ? 0 : level.CurrentScore;
+		mMovesLeft = play == null || play.Results == null ? 0 : level.Goals.StartingMoves - play.Results.MoveCount;
 	}
 
 	public override bool Start()
 	{
 		base.Start();
+		if (Game.Instance.AutoPlayEngaged)
+		{
+			End();
+			AutoPlayerManager.Instance.LevelPlayed(mLevelId, true, mScore, mMovesLeft);
+			return true;
+		}
 		int next = Game.Instance.Progress.GetLevelOrder(mLevelId);
 		End();
 		if (next > 0 && next < Game.Instance.LevelSequence.Count)

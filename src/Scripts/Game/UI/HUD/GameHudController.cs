@@ -55,12 +55,14 @@ public class GameHudController : DialogController
 		ScoreText.text = level.CurrentScore.ToString();
 	}
 
-	/// The level is won and its results are in: the player chooses the way on.
+	/// The level is won and its results are in: the player chooses the way on (the autoplayer, next).
 	public void ShowLevelComplete(Action onChosen)
 	{
 		mOnChosen = onChosen;
 		Refresh();
 		EndButtons.SetActive(true);
+		if (Game.Instance.AutoPlayEngaged)
+			HandleNext();
 	}
 
 	/// "Next": on to the next level.
