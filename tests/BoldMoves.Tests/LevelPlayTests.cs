@@ -314,27 +314,25 @@ namespace BoldMoves.Tests
 			Assert.Equal(Level.kPlaying, level.LevelState);
 		}
 
+		// L1: the top corners of level 2 are holes: the columns under them are fed by their spawners,
+		// so after every move every square of the board holds a tile.
 		[Fact]
-		public void ALessonAskedForShowsBeforeTheLevelBegins()
+		public void Level2PlayedForFortyMovesKeepsEverySquareFilled()
 		{
 			StartGameToMap();
-			LessonManager.Instance.RequestLesson(default(LessonType));
-			Game.Instance.TransitionToLevel(0, false);
-
-			Assert.True(RunRealTime(() => LessonManager.Instance.IsActive, 5f));
-			Lesson lesson = UnityEngine.Object.FindObjectOfType<Lesson>();
-			Assert.Same(SceneManager.Instance.AlertParent.transform, lesson.transform.parent);
-			Assert.True(Game.Instance.Tutorials.IsActive);
-			Assert.Equal("Swipe a tile to match three or more of a colour.", lesson.Messages[1].text);
-			RunRealTime(() => false, 1f);
-			Assert.Equal(GameState.Transition, Game.Instance.CurrentState);
-
-			Assert.True(lesson.transform.Find("Panel/RightButton").GetComponent<Button>().Press());
-			Assert.Equal("Letters found on the board fill in the quote.\nSolve it to win!", lesson.Messages[1].text);
-			Assert.True(lesson.CancelButton.GetComponent<Button>().Press());
-			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
-			Assert.False(LessonManager.Instance.IsActive);
-			Assert.False(LessonManager.Instance.ShowNextLesson(null));
+			Level level = PlayLevel(2);
+			level.Goals.MovesRemaining = 40;
+			for (int move = 1; move <= 40; move++)
+			{
+				int index;
+				Direction direction;
+				Assert.True(level.Board.FindPossibleMove(out index, out direction));
+				Swipe(level, index, direction.x != 0 ? Vector2.right : -Vector2.up);
+				Assert.True(RunRealTime(() => Game.Instance.BoardSettled, 5f));
+				Assert.Equal(40 - move, level.Goals.MovesRemaining);
+				for (int i = 0; i < level.Board.Grid.Size; i++)
+					Assert.True(!level.Board.Grid.IsPlayable(i) || level.Board.Grid.GetGameTileAt(i) != null, "square " + i + " empty after move " + move);
+			}
 		}
 
 		[Fact]

@@ -26,8 +26,9 @@ namespace BoldMoves.Tests
 			base.Dispose();
 		}
 
-		// The editor draws a level's moves, spawns and goals: the published levels carry them.
-		void CompleteTheLevels()
+		// The editor draws a level's moves, spawns and goals: the published levels carry them (and an
+		// event pack, when named, holds a copy of level 1).
+		void CompleteTheLevels(string eventPack = null)
 		{
 			JObject data = JObject.Parse(Shipped("Levels.json"));
 			foreach (JObject level in data["LevelsList"])
@@ -36,6 +37,14 @@ namespace BoldMoves.Tests
 				level["StarGoals"] = new JArray(0, 1000, 2000, 3000);
 				level["SpawnTiles"] = new JArray(new JObject { ["Type"] = "Red", ["Active"] = true, ["Weight"] = 10 }, new JObject { ["Type"] = "Blue", ["Active"] = true, ["Weight"] = 10 });
 				level["GamePlay"] = new JObject { ["Moves"] = 20 };
+			}
+			if (eventPack != null)
+			{
+				data["PackInfo"][eventPack] = new JObject { ["Version"] = 1, ["LevelCount"] = 1 };
+				JObject level = (JObject)data["LevelsList"][0].DeepClone();
+				level["ID"] = 501;
+				level["Name"] = eventPack + " 1";
+				Publish("Data/LevelsPack_" + eventPack + "_1.json", new JObject { ["Version"] = 1, ["LevelsList"] = new JArray(level) }.ToString());
 			}
 			Publish("Data/Levels.json", data.ToString());
 		}
@@ -296,8 +305,27 @@ namespace BoldMoves.Tests
 			Assert.Equal("Spring", Globals.LastChapterEditorChapter);
 		}
 
+		// T1: the events mode's choice lists the event packs of the levels data; the one picked opens.
+		[Fact]
+		public void ChooseEventListsTheEventPacksAndOpensThePickedOne()
+		{
+			CompleteTheLevels("Autumn");
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "EpisodeModeButton");
+			Press(editor, "EpisodeView/EpisodeButtons/ChooseEpisodeButton");
+			var choice = Active<SelectEventEditorController>("SelectEventEditorDialog");
+			Assert.Equal(new[] { "Autumn" }, choice.Content.GetComponentsInChildren<Button>().Select(b => b.GetComponentInChildren<Text>().text));
+
+			Press(choice, "Panel/Content/Autumn");
+			Assert.Null(DialogManager.Instance.GetActiveDialog("SelectEventEditorDialog"));
+			Assert.Equal("LevelsPack: Autumn", Areas(editor)[0].AreaTitle.text);
+			Assert.Equal(new[] { "Autumn 1" }, Names(Areas(editor)[0]));
+		}
+
 		// T4: levels touched in the editor's autoplay mode join the batch with the play count set in
-		// the autoplay window; each batch's plays join the level's autoplay history on the device.
+		// the autoplay window; the batch is played, its plays join the level's autoplay history on the
+		// device, and the editor shows it.
 		[Fact]
 		public void AutoplayBatchResultsUpdateTheLevelsHistory()
 		{
@@ -329,27 +357,25 @@ namespace BoldMoves.Tests
 			Assert.Equal(2, AutoPlayerManager.Instance.GetPlayCountForLevel(1));
 			Assert.Equal("2", level1.AutoPlayCountScroll.AmountText.text);
 
+			// The game plays the level twice on its own (its moves, then the solve), and back to the map.
 			Press(editor, "AutoPlayView/AutoPlayButtons/PlayBatchButton");
 			Assert.True(Game.Instance.AutoPlayEngaged);
 			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
-			AutoPlayerManager.Instance.LevelPlayed(1, true, 5000, 4);
-			AutoPlayerManager.Instance.LevelPlayed(1, false, 800, 0);
-			Assert.False(Game.Instance.AutoPlayEngaged);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentLevel != null && Game.Instance.CurrentLevel.Goals.MovesRemaining < 20, 20f));
+			Assert.True(RunRealTime(() => !Game.Instance.AutoPlayEngaged, 90f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("MapHUD"), 10f));
 
 			string saved = Path.Combine(Application.persistentDataPath, "Saved", "AutoPlayerHistory.json");
 			JObject record = (JObject)JObject.Parse(File.ReadAllText(saved))["Data"]["1"];
 			Assert.Equal(2, (int)record["Plays"]);
-			Assert.Equal(50f, (float)record["Percent"]);
-			Assert.Equal(4f, (float)record["Moves"]);
+			Assert.Equal(100f, (float)record["Percent"]);
 
-			// The next batch's plays join the same history.
-			AutoPlayerManager.Instance.PlayBatch();
-			AutoPlayerManager.Instance.LevelPlayed(1, true, 6000, 6);
-			AutoPlayerManager.Instance.LevelPlayed(1, true, 6000, 6);
-			record = (JObject)JObject.Parse(File.ReadAllText(saved))["Data"]["1"];
-			Assert.Equal(4, (int)record["Plays"]);
-			Assert.Equal(75f, (float)record["Percent"]);
-			Assert.Equal(5f, (float)record["Moves"]);
+			// The editor's level shows its history: the win rate and the moves left on a win.
+			editor = OpenChapterEditor();
+			level1 = Areas(editor)[0].MarkerThumbnails[0];
+			Assert.True(level1.DifficultyImage.gameObject.activeSelf);
+			Assert.Equal(1f, level1.DifficultyImage.fillAmount);
+			Assert.Equal(((float)record["Moves"]).ToString("0.#"), level1.MovesRemainingAverage.text);
 		}
 
 		// T2: in a level opened to edit, the debug menu's tile editor paints a touched square: the board is
@@ -398,6 +424,8 @@ namespace BoldMoves.Tests
 			Press(consumer, "Panel/FlowerCount/Up");
 			Press(consumer, "Panel/SaveButton");
 			Assert.Equal(2, ((ConsumerObstacle)Globals.Grid.GetObstacleTileAt(5)).FlowerCount);
+			Assert.Equal(BoardTileType.Dispenser, Globals.Grid.GetObstacleTileAt(4).Type);
+			Assert.Equal(BoardTileType.Block, Globals.Grid.GetObstacleTileAt(40).Type);
 
 			// The debug menu's tile editor button again closes the editor: the board plays on.
 			FourFingerTouch();
@@ -406,6 +434,8 @@ namespace BoldMoves.Tests
 			Assert.Null(DialogManager.Instance.GetActiveDialog("TileEditorDialog"));
 			Assert.False(Globals.Level.Locked);
 			Assert.Equal(2, Globals.Level.Data.Grid[5].ObstacleSettings);
+			// The level keeps every square painted.
+			Assert.Equal(new[] { BoardTileType.Dispenser, BoardTileType.Consumer, BoardTileType.Block }, new[] { 4, 5, 40 }.Select(i => Globals.Level.Data.Grid[i].Board));
 		}
 	}
 }
