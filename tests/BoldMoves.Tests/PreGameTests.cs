@@ -116,7 +116,7 @@ namespace BoldMoves.Tests
 			Assert.Equal(LevelSource.Episode, Game.Instance.CurrentLevel.Source);
 
 			Game.Instance.CurrentLevel.LevelGiveUp(true);
-			Assert.True(RunRealTime(() => Object.FindObjectOfType<EpisodeMapManager>() != null, 10f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD") is MapHudController hud && hud.BackToMap.activeSelf, 10f));
 			Touch(Object.FindObjectOfType<EpisodeMapManager>().Levels[0]);
 			pre = DialogManager.Instance.GetActiveDialog<PreGameController>("PreGameDialog");
 			Assert.True(RunRealTime(() => pre.IsEntered, 3f));
