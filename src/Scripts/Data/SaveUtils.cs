@@ -273,6 +273,7 @@ public static class SaveUtils
 	/// When the player last earned a life; now if never.
 	/// </summary>
 	public static DateTime GetLastTimeLifeEarned() { return GetTime(Static, "Lives", "LastTimeLifeEarned", DateTime.UtcNow); }
+	public static void SetLastTimeLifeEarned(DateTime time) { SetTime(Static, "Lives", "LastTimeLifeEarned", time); }
 
 	public static bool CollectedFacebookLoginReward() { return GetFlag(Static, "Rewards", "FacebookLogin"); }
 	public static void CollectFBReward() { SetFlag(Static, "Rewards", "FacebookLogin", true); }

@@ -123,12 +123,14 @@ public partial class Game
 		yield return null;
 	}
 
-	/// Server syncs that the log in could not finish: the local progress the server has not seen
-	/// yet goes up with the profile. False when there is no server to take it.
+	/// Server syncs that the log in could not finish: the server's gem count (the log in set it
+	/// before the inventory was loaded), and the local progress the server has not seen yet goes up
+	/// with the profile. False when there is no server to take it.
 	public bool ResolveWilliamWorkaround()
 	{
 		if (!AccountManager.Instance.IsLoggedIn)
 			return false;
+		AccountManager.Instance.GetInventory();
 		Dictionary<string, int> unsent = Progress.GetScoresMissingOnServer();
 		if (unsent.Count > 0)
 		{

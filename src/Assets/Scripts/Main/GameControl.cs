@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The game's start: sits on the "Main" object beside the InitManager. Its Start begins the
 /// initialization; each frame it pumps what no other object drives (the account server's requests,
-/// the job queue's main-thread jobs, the touches); pausing and resuming the app reach the notifications,
-/// and back in the app the game logs in again, which refreshes its data when the server has newer.
+/// the job queue's main-thread jobs, the touches, the lives coming back); pausing and resuming the
+/// app reach the notifications, and back in the app the game logs in again, which refreshes its
+/// data when the server has newer.
 /// </summary>
 public class GameControl : MonoBehaviour
 {
@@ -55,6 +56,8 @@ public class GameControl : MonoBehaviour
 		AccountManager.Instance.Update();
 		JobQueue.Instance.Update();
 		InputManager.Instance.Update();
+		if (Init.Initialized)
+			LifeManager.Instance.Update();
 		if (!mSessionStarted && Init.Initialized)
 		{
 			// The session begins unpaused: the come-back notifications count from now.

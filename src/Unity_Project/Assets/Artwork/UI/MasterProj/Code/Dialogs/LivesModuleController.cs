@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// "LivesModule", the map HUD's lives: the lives held, or the time left of infinite lives; below
-/// the most lives there can be, its "+" offers more.
+/// "LivesModule", the map HUD's lives: the lives held and the time to the next one, or the time left
+/// of infinite lives; below the most lives there can be, its "+" offers more.
 /// </summary>
 public class LivesModuleController : DialogModule
 {
@@ -19,7 +19,7 @@ public class LivesModuleController : DialogModule
 			return;
 		}
 		LivesCount.text = Inventory.Instance.CountOf(RCRID.Life).ToString();
-		LivesTimer.text = string.Empty;
+		LivesTimer.text = Inventory.Instance.IsFull(RCRID.Life) ? string.Empty : Utils.GetTimeSpanAsString(LifeManager.Instance.TimeToNextLife);
 	}
 
 	public void AddLives()
