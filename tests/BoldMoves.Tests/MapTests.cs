@@ -243,13 +243,20 @@ namespace BoldMoves.Tests
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
 		}
 
-		// E2: without the gems the server refuses a refill of lives: the error shows and the lives stay as they were.
+		// E2: without the gems for a refill of lives, the shop opens on the gem packs that make up the
+		// difference (12 gems: not the 10-gem pack); closed, the lives stay as they were.
 		[Fact]
-		public void ARefillWithoutTheGemsIsRefused()
+		public void ARefillWithoutTheGemsOpensTheShopOnItsGemPacks()
 		{
 			OfferMoreLives();
 			ButtonAt("MoreLivesDialog", "Content/ButtonContainer/PurchaseButtonModule/ButtonBorder").Press();
-			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 10f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+			DialogController shop = DialogManager.Instance.GetActiveDialog("ShopDialog");
+			Assert.Equal(new[] { "30 Gems" }, shop.GetComponentsInChildren<SHOP_ModuleController>().Where(m => m.ItemName != null).Select(m => m.ItemName.text));
+
+			Assert.True(RunRealTime(() => shop.IsEntered, 5f));
+			Assert.True(ButtonAt("ShopDialog", "TopPanel/CancelButtonArea/CancelButton").Press());
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("ShopDialog"), 5f));
 			Assert.Equal(2, Inventory.Instance.CountOf(RCRID.Life));
 			Assert.True(DialogManager.Instance.IsActiveUI("MoreLivesDialog"));
 		}

@@ -20,12 +20,12 @@ namespace BoldMoves.Tests
 			return item;
 		}
 
-		// The player reads the purchase error and closes it; the buyer hears the result once it is gone.
-		static void CloseErrorDialog()
+		// The player reads the purchase error (or failure) and closes it; the buyer hears the result once it is gone.
+		static void CloseErrorDialog(string dialog = "PurchaseErrorDialog", string button = "Contents/CloseButton")
 		{
-			DialogController error = DialogManager.Instance.GetActiveDialog("PurchaseErrorDialog");
+			DialogController error = DialogManager.Instance.GetActiveDialog(dialog);
 			Assert.NotNull(error);
-			error.transform.Find("Contents/CloseButton").GetComponent<UnityEngine.UI.Button>().Press();
+			error.transform.Find(button).GetComponent<UnityEngine.UI.Button>().Press();
 			FrameLoop.Run(1f);
 		}
 
@@ -41,7 +41,7 @@ namespace BoldMoves.Tests
 
 			PurchaseManager.Instance.RequestPurchase(item, SpendPath.PlainGemStore, (i, r) => { heardItem = i; heard = r; });
 			Assert.Null(heard);
-			CloseErrorDialog();
+			CloseErrorDialog("PurchaseFailDialog", "Content/CloseButton");
 
 			Assert.Same(item, heardItem);
 			Assert.Equal(PurchaseRequestResult.PaymentDeclined, heard);
@@ -104,7 +104,7 @@ namespace BoldMoves.Tests
 		}
 
 		// E2: the HUD's gems open the shop, which loads its pack and lists its items; a gem pack sold
-		// for money is declined by the app store and the shop stays open.
+		// for money is declined by the app store: the failure names it, and the shop stays open.
 		[Fact]
 		public void TheShopListsItsItemsAndTheAppStoreDeclinesAGemPack()
 		{
@@ -115,10 +115,10 @@ namespace BoldMoves.Tests
 			Assert.Equal("$0.99", Find("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/Price").GetComponent<Text>().text);
 
 			Assert.True(Press("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/BuyButton"));
-			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 5f));
-			Assert.Equal(Translator.Instance.GetCopy("purchase_error_declined"), Find("PurchaseErrorDialog", "Contents/Details").GetComponent<Text>().text);
-			Assert.True(Press("PurchaseErrorDialog", "Contents/CloseButton"));
-			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 5f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseFailDialog"), 5f));
+			Assert.Equal("10 Gems", Find("PurchaseFailDialog", "Content/DisplayedItemName").GetComponent<Text>().text);
+			Assert.True(Press("PurchaseFailDialog", "Content/CloseButton"));
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("PurchaseFailDialog"), 5f));
 			Assert.True(DialogManager.Instance.IsActiveUI("ShopDialog"));
 			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.Gem));
 		}

@@ -7,7 +7,10 @@ using Billing;
 /// goes to the game server, which checks it and gives the gems. The server's answer comes back
 /// through PurchaseValidator (AccountManager). The caller hears how it ended through its
 /// PurchaseDelegate: UnableToFindProduct for a purchase that went through (as every caller reads it),
-/// a failure otherwise. "PurchaseWaitDialog" is up while the purchase is under way.
+/// a failure otherwise. "PurchaseWaitDialog" is up while the purchase is under way. With too few gems
+/// for a gem-priced item, the shop ("ShopDialog") offers the gem packs that make up the difference and
+/// buys the item once one is bought. An item the app store declines shows "PurchaseFailDialog" with
+/// its name; the other failures show "PurchaseErrorDialog".
 /// </summary>
 public class PurchaseManager
 {
@@ -50,6 +53,20 @@ public class PurchaseManager
         if (!gemPriced && string.IsNullOrEmpty(item.ProductID))
         {
             Fail(item, callback, PurchaseRequestResult.InvalidStoreItemID, PurchaseRequestFlags.PreRequest);
+            return;
+        }
+
+        if (gemPriced && !Inventory.CanMakeTransaction(item))
+        {
+            Logger.Log("Too few gems for " + item.UniqueName + ": the shop offers gem packs", 1, LogTag.Store);
+            ShopController shop = DialogManager.Instance.Show<ShopController>("ShopDialog");
+            shop.SetData(item, () => RequestPurchase(item, path, callback), () =>
+            {
+                if (callback != null)
+                {
+                    callback(item, PurchaseRequestResult.PaymentDeclined);
+                }
+            }, path);
             return;
         }
 
@@ -141,6 +158,16 @@ public class PurchaseManager
                 callback(item, result);
             }
         };
+        if (result == PurchaseRequestResult.PaymentDeclined && flags == PurchaseRequestFlags.None)
+        {
+            // The app store declined the item.
+            PurchaseFailController failed = DialogManager.Instance.Show<PurchaseFailController>("PurchaseFailDialog");
+            if (failed != null)
+            {
+                failed.SetData(item, () => end());
+                return;
+            }
+        }
         PurchaseErrorController error = DialogManager.Instance.Show<PurchaseErrorController>("PurchaseErrorDialog");
         if (error == null)
         {
