@@ -155,22 +155,29 @@ namespace BoldMoves.Tests
 			Assert.Equal(2, Game.Instance.Progress.CurrentActiveLevel);
 		}
 
-		// E4: the rate data asks after a won level: the player likes the game and is sent to rate it
-		// in the store; then the way back to the map goes on.
+		// E4: the shipped rate data asks once a few levels are won (two): the player likes the game and
+		// is sent to rate it in the store; then the way back to the map goes on.
 		[Fact]
-		public void AWonLevelThatMeetsARateConditionAsksForARating()
+		public void WinningAFewLevelsAsksForARating()
 		{
-			Publish("Data/Rate.json", "{ \"Version\": 1, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"BeatLevel\": 1 } } ] }");
 			StartGameToMap();
-			Level level = PlayLevel(1);
-			TouchSolveButton(level);
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
-			foreach (LetterType letter in GameUtils.GetUniqueLetters(level.Quote.Data))
-				Assert.True(PressKey(letter));
-			Assert.True(RunRealTime(() => FindButton("GameHUD/EndButtons/MapButton").gameObject.activeInHierarchy, 10f));
-			Assert.True(FindButton("GameHUD/EndButtons/MapButton").Press());
+			// Level 2, to be solved with no objectives first.
+			int index = Game.Instance.FullLevelsData.LevelsList.FindIndex(l => l.ID == 2);
+			LevelData solveOnly = new LevelData(Game.Instance.FullLevelsData.LevelsList[index]);
+			solveOnly.Objectives.Clear();
+			Game.Instance.FullLevelsData.LevelsList[index] = solveOnly;
+			for (long id = 1; id <= 2; id++)
+			{
+				Level level = PlayLevel(id);
+				TouchSolveButton(level);
+				Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
+				foreach (LetterType letter in GameUtils.GetUniqueLetters(level.Quote.Data))
+					Assert.True(PressKey(letter));
+				Assert.True(RunRealTime(() => FindButton("GameHUD/EndButtons/MapButton").gameObject.activeInHierarchy, 10f));
+				Assert.True(FindButton("GameHUD/EndButtons/MapButton").Press());
+				Assert.Equal(id == 2, RunRealTime(() => DialogManager.Instance.GetActiveDialog("RateFirstDialog") != null, id == 2 ? 10f : 3f));
+			}
 
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("RateFirstDialog") != null, 10f));
 			Assert.True(FindButton("RateFirstDialog/Content/YesButton").Press());
 			Assert.Equal(Translator.Instance.GetCopy("rate_ask_store"), SceneManager.Instance.UIParent.transform.Find("RateSecondDialog/Content/Message").GetComponent<Text>().text);
 			Assert.True(FindButton("RateSecondDialog/Content/YesButton").Press());
@@ -429,27 +436,6 @@ namespace BoldMoves.Tests
 			Assert.NotNull(again.Board.Grid.GetObstacleTileAt(11));
 			Assert.Same(scene, GameObject.Find("GrassEnvironment"));
 			Assert.NotNull(DialogManager.Instance.GetActiveDialog<GameHudController>("GameHUD"));
-		}
-
-		[Fact]
-		public void AChosenPreGameBoosterStartsOnTheBoardAndIsSpent()
-		{
-			StartGameToMap();
-			Inventory.Add(RCRID.PGBomb, 1);
-			Game.Instance.PowerUps.PregamePowerups.Add(PowerUpType.PGBomb);
-			Game.Instance.PowerUps.PregamePowerups.Add(PowerUpType.PGPurge);
-			Level level = PlayLevel(1);
-
-			int bombs = 0, purges = 0;
-			for (int i = 0; i < level.Board.Grid.Size; i++)
-			{
-				bombs += level.Board.Grid.GetGameTileAt(i).Boost == BoostType.Bomb ? 1 : 0;
-				purges += level.Board.Grid.GetGameTileAt(i).Boost == BoostType.ColorPurge ? 1 : 0;
-			}
-			Assert.Equal(1, bombs);
-			Assert.Equal(0, purges);
-			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.PGBomb));
-			Assert.False(Game.Instance.PowerUps.IsPregamePowerupPrepped);
 		}
 
 		[Fact]

@@ -47,6 +47,30 @@ namespace BoldMoves.Tests
 			Assert.Equal(1, Game.Instance.CurrentLevel.Data.ID);
 		}
 
+		// A tap on an open booster the player holds chooses it for the level, again no longer; the level
+		// starts with the chosen booster on the board and spends it.
+		[Fact]
+		public void AChosenBoosterStartsOnTheBoardAndIsSpent()
+		{
+			StartAndPlay();
+			Game.Instance.UnlockAllLevels();
+			Inventory.Add(RCRID.PGBomb, 1);
+			PreGameController pre = OpenPreGame(3);
+			PG_BoosterController bomb = pre.GetComponentsInChildren<PG_BoosterController>()[GameUtils.GetPreGamePowerUpList().IndexOf(PowerUpType.PGBomb)];
+			UnityEngine.UI.Button tap = bomb.Icon.GetComponent<UnityEngine.UI.Button>();
+			Assert.True(tap.Press());
+			Assert.True(bomb.Selected.activeSelf);
+			Assert.True(tap.Press());
+			Assert.False(Game.Instance.PowerUps.IsPregamePowerupPrepped);
+			Assert.True(tap.Press());
+
+			Assert.True(pre.ButtonPlay.Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level && !Globals.Level.Locked, 20f));
+			Grid grid = Game.Instance.CurrentLevel.Board.Grid;
+			Assert.Single(Enumerable.Range(0, grid.Size).Where(i => grid.GetGameTileAt(i)?.Boost == BoostType.Bomb));
+			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.PGBomb));
+		}
+
 		// In the level, QUIT asks first: the back key keeps playing, giving up costs a life and goes
 		// back to the map.
 		[Fact]
