@@ -143,5 +143,32 @@ namespace BoldMoves.Tests
 			Assert.False(Game.Instance.Retention.HasPendingReward);
 			Assert.True(RunRealTime(() => !tap.gameObject.activeSelf, 5f));
 		}
+
+		// E3: online, a broken streak of days says so once; today's present shows its reward, and its
+		// claim counts no offline strike.
+		[Fact]
+		public void ABrokenStreakSaysSoThenTodaysPresentIsClaimedOnline()
+		{
+			StartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
+			SaveUtils.SetRetTutSeen(true);
+			SaveUtils.SetDaySteak(3);
+			SaveUtils.SetLastClaimDay(TimeKeeper.LocalDay - 3);
+			SaveUtils.SetLastCheckedDay(TimeKeeper.LocalDay - 3);
+			RestartGame();
+			Game.Instance.ShowMap(0);
+			Assert.True(Press("MenuPanelDialog", "OtherTabs/RetentionTab"));
+			Assert.True(Press("RetentionLostDialog", "CloseButton"));
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("RetentionLostDialog"), 5f));
+
+			RCR gift = Game.Instance.Retention.GetPresentForToday().Goodies[0];
+			string today = "Content/ModulePanel/MP_RetentionModule/Scroller/ScrollContent/RET_TodayRewardModule/";
+			Assert.Equal("+" + gift.Quantity, Find("MenuPanelDialog", today + "Reward/RCRUIModule/Badge/BadgeCount").GetComponent<Text>().text);
+			Assert.True(Press("MenuPanelDialog", "Content/ModulePanel/MP_RetentionModule/MainButton"));
+			Assert.True(Press("MenuPanelDialog", "Content/ModulePanel/MP_RetentionModule/MainButton"));
+			Assert.True(Find("MenuPanelDialog", today + "Reward").gameObject.activeSelf);
+			Assert.False(Game.Instance.Retention.HasPendingReward);
+			Assert.Equal(0, Game.Instance.Retention.mStrikes);
+		}
 	}
 }

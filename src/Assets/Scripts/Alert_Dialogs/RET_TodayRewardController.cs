@@ -1,15 +1,37 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// "RET_TodayRewardModule", today's row of the daily-reward calendar: the gift appears, then opens
-/// to show today's reward (with a burst when the player skips ahead).
+/// "RET_TodayRewardModule", today's row of the daily-reward calendar: today's present (its image
+/// named by the retention data) appears, then opens to show today's reward (with a burst when the
+/// player skips ahead).
 /// </summary>
 public class RET_TodayRewardController : DialogController
 {
+	private const float kRewardSpacing = 120f;
+
 	public GameObject Gift;
 	public GameObject Reward;
 	public GameObject Burst;
+
+	public override bool Initialize(string name)
+	{
+		base.Initialize(name);
+		string present = Game.Instance.Retention.GetPresentNameForToday();
+		Gift.GetComponent<Image>().sprite = ResourceManager.GetSprite("Present_" + present);
+		Gift.transform.localPosition = new Vector3(0f, Game.Instance.Retention.GetPresentOffset(present) * 0.8f, 0f);
+
+		List<RCR> goodies = Game.Instance.Retention.GetPresentForToday().Goodies;
+		for (int i = 0; i < goodies.Count; i++)
+		{
+			RCRUIController item = (RCRUIController)DialogManager.Instance.AddModuleOld("RCRUIModule", this, Reward);
+			item.SetData(goodies[i], true, 100);
+			item.SetPosition(new Vector2((i - (goodies.Count - 1) / 2f) * kRewardSpacing, 0f));
+		}
+		return true;
+	}
 
 	public override void Enter()
 	{

@@ -31,10 +31,10 @@ public static class TimeKeeper
 	/// Server time of the last log in.
 	public static DateTime LastLogin { get; private set; }
 
+	/// Runs after the log in (InitManager): what the log in set stays.
 	public static bool Initialize()
 	{
 		mSessionStart = DateTime.UtcNow;
-		AreYouSure = false;
 		OfflineOffset = TimeSpan.FromTicks(ReadTicks(kOfflineOffsetKey));
 		LastLogin = new DateTime(ReadTicks(kLastLoginKey), DateTimeKind.Utc);
 		mPreviousPlayTime = TimeSpan.FromTicks(ReadTicks(kTotalPlayTimeKey));

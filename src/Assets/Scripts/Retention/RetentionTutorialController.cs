@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// "RetentionTutorialDialog": explains the daily rewards the first time; what to do once the
-/// player closes it is given by OnExit.
+/// player closes it is given by OnExit. "RetentionLostDialog" (a streak of days broken) is the
+/// same message and OK.
 /// </summary>
 public class RetentionTutorialController : DialogController
 {
