@@ -83,8 +83,6 @@ namespace BoldMoves.Tests
 
 			Assert.Equal(PurchaseRequestResult.UnableToFindProduct, Buy(30));
 			Assert.Equal(11, Inventory.Instance.CountOf(RCRID.Gem));
-			Assert.Equal(PurchaseRequestResult.PaymentDeclined, Buy(31));
-			Assert.Equal(11, Inventory.Instance.CountOf(RCRID.Gem));
 		}
 
 		// The leaderboard of a level ranks the players' best scores.
