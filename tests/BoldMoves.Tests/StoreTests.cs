@@ -20,12 +20,12 @@ namespace BoldMoves.Tests
 			return item;
 		}
 
-		// The player reads the purchase error and closes it; the buyer hears the result once it is gone.
-		static void CloseErrorDialog()
+		// The player reads the purchase error (or failure) and closes it; the buyer hears the result once it is gone.
+		static void CloseErrorDialog(string dialog = "PurchaseErrorDialog", string button = "Contents/CloseButton")
 		{
-			DialogController error = DialogManager.Instance.GetActiveDialog("PurchaseErrorDialog");
+			DialogController error = DialogManager.Instance.GetActiveDialog(dialog);
 			Assert.NotNull(error);
-			error.transform.Find("Contents/CloseButton").GetComponent<UnityEngine.UI.Button>().Press();
+			error.transform.Find(button).GetComponent<UnityEngine.UI.Button>().Press();
 			FrameLoop.Run(1f);
 		}
 
@@ -41,7 +41,7 @@ namespace BoldMoves.Tests
 
 			PurchaseManager.Instance.RequestPurchase(item, SpendPath.PlainGemStore, (i, r) => { heardItem = i; heard = r; });
 			Assert.Null(heard);
-			CloseErrorDialog();
+			CloseErrorDialog("PurchaseFailDialog", "Content/CloseButton");
 
 			Assert.Same(item, heardItem);
 			Assert.Equal(PurchaseRequestResult.PaymentDeclined, heard);
@@ -104,7 +104,7 @@ namespace BoldMoves.Tests
 		}
 
 		// E2: the HUD's gems open the shop, which loads its pack and lists its items; a gem pack sold
-		// for money is declined by the app store and the shop stays open.
+		// for money is declined by the app store: the failure names it, and the shop stays open.
 		[Fact]
 		public void TheShopListsItsItemsAndTheAppStoreDeclinesAGemPack()
 		{
@@ -115,10 +115,10 @@ namespace BoldMoves.Tests
 			Assert.Equal("$0.99", Find("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/Price").GetComponent<Text>().text);
 
 			Assert.True(Press("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/BuyButton"));
-			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 5f));
-			Assert.Equal(Translator.Instance.GetCopy("purchase_error_declined"), Find("PurchaseErrorDialog", "Contents/Details").GetComponent<Text>().text);
-			Assert.True(Press("PurchaseErrorDialog", "Contents/CloseButton"));
-			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("PurchaseErrorDialog"), 5f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PurchaseFailDialog"), 5f));
+			Assert.Equal("10 Gems", Find("PurchaseFailDialog", "Content/DisplayedItemName").GetComponent<Text>().text);
+			Assert.True(Press("PurchaseFailDialog", "Content/CloseButton"));
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("PurchaseFailDialog"), 5f));
 			Assert.True(DialogManager.Instance.IsActiveUI("ShopDialog"));
 			Assert.Equal(0, Inventory.Instance.CountOf(RCRID.Gem));
 		}
@@ -159,6 +159,33 @@ namespace BoldMoves.Tests
 			Assert.True(tap.Press());
 			Assert.False(Game.Instance.Retention.HasPendingReward);
 			Assert.True(RunRealTime(() => !tap.gameObject.activeSelf, 5f));
+		}
+
+		// E3: online, a broken streak of days says so once; today's present shows its reward, and its
+		// claim counts no offline strike.
+		[Fact]
+		public void ABrokenStreakSaysSoThenTodaysPresentIsClaimedOnline()
+		{
+			StartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
+			SaveUtils.SetRetTutSeen(true);
+			SaveUtils.SetDaySteak(3);
+			SaveUtils.SetLastClaimDay(TimeKeeper.LocalDay - 3);
+			SaveUtils.SetLastCheckedDay(TimeKeeper.LocalDay - 3);
+			RestartGame();
+			Game.Instance.ShowMap(0);
+			Assert.True(Press("MenuPanelDialog", "OtherTabs/RetentionTab"));
+			Assert.True(Press("RetentionLostDialog", "CloseButton"));
+			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("RetentionLostDialog"), 5f));
+
+			RCR gift = Game.Instance.Retention.GetPresentForToday().Goodies[0];
+			string today = "Content/ModulePanel/MP_RetentionModule/Scroller/ScrollContent/RET_TodayRewardModule/";
+			Assert.Equal("+" + gift.Quantity, Find("MenuPanelDialog", today + "Reward/RCRUIModule/Badge/BadgeCount").GetComponent<Text>().text);
+			Assert.True(Press("MenuPanelDialog", "Content/ModulePanel/MP_RetentionModule/MainButton"));
+			Assert.True(Press("MenuPanelDialog", "Content/ModulePanel/MP_RetentionModule/MainButton"));
+			Assert.True(Find("MenuPanelDialog", today + "Reward").gameObject.activeSelf);
+			Assert.False(Game.Instance.Retention.HasPendingReward);
+			Assert.Equal(0, Game.Instance.Retention.mStrikes);
 		}
 	}
 }
