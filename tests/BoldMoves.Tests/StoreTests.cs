@@ -173,7 +173,7 @@ namespace BoldMoves.Tests
 			SaveUtils.SetLastClaimDay(TimeKeeper.LocalDay - 3);
 			SaveUtils.SetLastCheckedDay(TimeKeeper.LocalDay - 3);
 			RestartGame();
-			Game.Instance.ShowMap(0);
+			ShowMap(0);
 			Assert.True(Press("MenuPanelDialog", "OtherTabs/RetentionTab"));
 			Assert.True(Press("RetentionLostDialog", "CloseButton"));
 			Assert.True(RunRealTime(() => !DialogManager.Instance.IsActiveUI("RetentionLostDialog"), 5f));
