@@ -207,6 +207,9 @@ namespace BoldMoves.Tests
 			Assert.True(map == null);
 			Assert.True(DialogManager.Instance.IsActiveUI("MenuPanelDialog"));
 			Assert.False(Game.Instance.CurrentMapManager.Locked);
+			// The HUD come back takes a new alert, which leads to the event map again.
+			Assert.True(hud.EpisodeAlertButton.GetComponent<Button>().Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Episode, 3f));
 		}
 
 		[Fact]

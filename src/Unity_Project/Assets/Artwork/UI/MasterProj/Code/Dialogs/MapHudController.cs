@@ -198,8 +198,6 @@ public class MapHudController : DialogController
 	
 	public override void Exited()
 	{
-		base.Exited();
-
 		if ( Alert != null )
 		{
 			Destroy( Alert.gameObject );
@@ -207,6 +205,8 @@ public class MapHudController : DialogController
 		}
 		
 		mActiveDialogs.Clear();
+		// Last: it runs what waits for the exit (the HUD shown again takes a new alert).
+		base.Exited();
 	}
 	
 	private void FillInventory()
