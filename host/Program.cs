@@ -275,13 +275,16 @@ static class Program
 		}
 	}
 
-	/// The map's markers the Game camera shows, by the names `tap` takes.
+	/// The map's markers the Game camera shows, by the names `tap` takes, and the player's picture.
 	static void DescribeMarkers(StringBuilder screen)
 	{
 		if (Game.Instance == null || (Game.Instance.CurrentState != GameState.Map && Game.Instance.CurrentState != GameState.Episode))
 			return;
 		var markers = UnityEngine.Object.FindObjectsOfType<BaseMapMarker>().Where(m => m.gameObject.activeInHierarchy)
 			.Select(m => m.name + (m.Locked ? " (locked)" : m.Completed ? " (done)" : "")).ToList();
+		PlayerMarker player = UnityEngine.Object.FindObjectsOfType<PlayerMarker>().FirstOrDefault(p => p.gameObject.activeInHierarchy && p.Picture.sprite != null);
+		if (player != null)
+			markers.Add("PlayerMarker (" + player.Picture.sprite.texture.name + ")");
 		if (markers.Count > 0)
 			screen.AppendLine("[Map] " + string.Join(", ", markers));
 	}

@@ -24,6 +24,8 @@ namespace UnityEngine.Events
 		public List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
 		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+		public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
+		public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
 
 		/// A call "Method" or "Method(argument)".
 		internal void AddPersistentListener(KeyValuePair<Component, string> call)

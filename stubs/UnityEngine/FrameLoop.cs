@@ -29,18 +29,15 @@ namespace UnityEngine
 				SynchronizationContext.SetSynchronizationContext(sContext);
 			Time.Advance(dt);
 			sContext.Pump();
-			foreach (Component c in LiveBehaviours())
-				if (!c.mStarted && c.mEnableCalled && ((Behaviour)c).isActiveAndEnabled)
-				{
-					c.mStarted = true;
-					Messages.Send(c, "Start");
-				}
+			StartNew();
 			foreach (Component c in LiveBehaviours())
 				if (c.mStarted && ((Behaviour)c).isActiveAndEnabled)
 					Messages.Send(c, "Update");
 			foreach (Coroutine co in sCoroutines.ToArray())
 				co.Step();
 			sCoroutines.RemoveAll(co => co.mDone);
+			// As in Unity, what was made during Update starts before LateUpdate, so the frame shows it started.
+			StartNew();
 			foreach (Component c in LiveBehaviours())
 				if (c.mStarted && ((Behaviour)c).isActiveAndEnabled)
 					Messages.Send(c, "LateUpdate");
@@ -49,6 +46,16 @@ namespace UnityEngine
 				{
 					sDestroyQueue.Remove(pair);
 					DestroyNow(pair.Key);
+				}
+		}
+
+		static void StartNew()
+		{
+			foreach (Component c in LiveBehaviours())
+				if (!c.mStarted && c.mEnableCalled && ((Behaviour)c).isActiveAndEnabled)
+				{
+					c.mStarted = true;
+					Messages.Send(c, "Start");
 				}
 		}
 

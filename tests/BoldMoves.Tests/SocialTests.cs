@@ -236,11 +236,12 @@ namespace BoldMoves.Tests
 		}
 
 		// A4: the settings' help and account dialogs open and close, the privacy policy opens and the
-		// arrows turn the player's picture.
+		// arrows turn the player's picture, on the map's player marker too.
 		[Fact]
 		public void SettingsShowHelpAndAccountOpenThePolicyAndTurnThePicture()
 		{
 			StartGame();
+			ShowMap(0);
 			MP_SettingsController settings = OpenSettings();
 			Press(settings, "HelpButton");
 			Press(DialogManager.Instance.GetActiveDialog("InstructionDialog"), "Panel/CloseButton");
@@ -259,6 +260,7 @@ namespace BoldMoves.Tests
 			Press(settings, "Profile/NextPicButton");
 			Press(settings, "Profile/NextPicButton");
 			Assert.Equal("Picture2", settings.ProfilePicture.sprite.texture.name);
+			Assert.Equal("Picture2", Game.Instance.CurrentMapManager.GetComponentInChildren<PlayerMarker>().Picture.sprite.texture.name);
 		}
 
 		// A3: a new player's topics are subscribed; leaving the app schedules the lives-full, the

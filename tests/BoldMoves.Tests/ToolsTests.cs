@@ -122,6 +122,15 @@ namespace BoldMoves.Tests
 			Assert.True((TimeKeeper.SafeUtcTime - DateTime.UtcNow - TimeKeeper.OfflineOffset - new TimeSpan(2, 1, 0, 0)).Duration() < TimeSpan.FromSeconds(1));
 			Assert.Null(DialogManager.Instance.GetActiveDialog("DebugTimeDialog"));
 			Assert.Null(DialogManager.Instance.GetActiveDialog("DebugMainMenu"));
+
+			// Opened again, its counters show the offset set and step from it.
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/DebugTimeButton");
+			time = Active<DebugTimeController>("DebugTimeDialog");
+			Assert.Equal("2", time.transform.Find("ContentBackground/DaysScroll/AmountText").GetComponent<Text>().text);
+			Press(time, "ContentBackground/HoursScroll/Up");
+			Press(time, "ContentBackground/SetButton");
+			Assert.Equal(new TimeSpan(2, 2, 0, 0), TimeKeeper.DebugOffset);
 		}
 
 		// T3: the level jump beats the levels before the one chosen.
@@ -412,9 +421,16 @@ namespace BoldMoves.Tests
 			Assert.Null(DialogManager.Instance.GetActiveDialog("DispenserOptionsDialog"));
 			Signal.Send(SigType.TileSelect, 4);
 			FrameLoop.Run(0.5f);
-			Press(Active<DispenserOptionsController>("DispenserOptionsDialog"), "Panel/SaveButton");
+			// Its pickers open at the dispenser's settings (a new one: interval 3, 1 at once) and step from them.
+			var dispenser = Active<DispenserOptionsController>("DispenserOptionsDialog");
+			Assert.Equal("3", dispenser.transform.Find("Panel/Interval/AmountText").GetComponent<Text>().text);
+			Assert.Equal("1", dispenser.transform.Find("Panel/Payload/AmountText").GetComponent<Text>().text);
+			Press(dispenser, "Panel/Interval/Up");
+			Press(dispenser, "Panel/Interval/Up");
+			Press(dispenser, "Panel/SaveButton");
+			Assert.Equal(5, tiles.GetDispenserAt(4).GrossTileInterval);
 
-			// The consumer (button 13) on square 5, then again: its options set the waterings a flower takes.
+			// The consumer (button 13) on square 5, then again: its options step the waterings a flower takes from 1.
 			Assert.True(palette.GetChild(13).GetComponent<Button>().Press());
 			Signal.Send(SigType.TileSelect, 5);
 			Signal.Send(SigType.TileSelect, 5);
@@ -423,7 +439,7 @@ namespace BoldMoves.Tests
 			Press(consumer, "Panel/FlowerCount/Up");
 			Press(consumer, "Panel/FlowerCount/Up");
 			Press(consumer, "Panel/SaveButton");
-			Assert.Equal(2, ((ConsumerObstacle)Globals.Grid.GetObstacleTileAt(5)).FlowerCount);
+			Assert.Equal(3, ((ConsumerObstacle)Globals.Grid.GetObstacleTileAt(5)).FlowerCount);
 			Assert.Equal(BoardTileType.Dispenser, Globals.Grid.GetObstacleTileAt(4).Type);
 			Assert.Equal(BoardTileType.Block, Globals.Grid.GetObstacleTileAt(40).Type);
 
@@ -433,7 +449,7 @@ namespace BoldMoves.Tests
 			FrameLoop.Run(0.5f);
 			Assert.Null(DialogManager.Instance.GetActiveDialog("TileEditorDialog"));
 			Assert.False(Globals.Level.Locked);
-			Assert.Equal(2, Globals.Level.Data.Grid[5].ObstacleSettings);
+			Assert.Equal(3, Globals.Level.Data.Grid[5].ObstacleSettings);
 			// The level keeps every square painted.
 			Assert.Equal(new[] { BoardTileType.Dispenser, BoardTileType.Consumer, BoardTileType.Block }, new[] { 4, 5, 40 }.Select(i => Globals.Level.Data.Grid[i].Board));
 		}

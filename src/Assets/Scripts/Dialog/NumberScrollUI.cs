@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -19,8 +20,18 @@ public class NumberScrollUI : MonoBehaviour
 
 	private int mAmount;
 
+	// Opens at the value of the property that the prefab binds it to (the getter of its setter), as
+	// the dialog holds it once set up.
 	void Start()
 	{
+		if (OnAmountChanged.GetPersistentEventCount() > 0)
+		{
+			UnityEngine.Object target = OnAmountChanged.GetPersistentTarget(0);
+			string method = OnAmountChanged.GetPersistentMethodName(0);
+			PropertyInfo bound = target != null && method.StartsWith("set_") ? target.GetType().GetProperty(method.Substring(4)) : null;
+			if (bound != null && bound.PropertyType == typeof(int))
+				mAmount = (int)bound.GetValue(target, null);
+		}
 		ShowAmount();
 	}
 

@@ -9,7 +9,6 @@ public partial class MapManager : MonoBehaviour
 {
 	private int mModalLocks;
 	private bool mLocked;
-	private Sprite mPlayerPicture;
 
 	/// The marker the map is centred on.
 	public BaseMapMarker CurrentFocus { get; private set; }
@@ -61,7 +60,7 @@ public partial class MapManager : MonoBehaviour
 	/// The player's marker takes the player's current picture.
 	public void UpdatePlayerMarkerPicture()
 	{
-		Texture2D face = SaveUtils.GetCurrentPictureTexture(true);
-		mPlayerPicture = Sprite.Create(face, new Rect(0, 0, face.width, face.height), new Vector2(0.5f, 0.5f));
+		if (mPlayer != null)
+			mPlayer.Initialize();
 	}
 }
