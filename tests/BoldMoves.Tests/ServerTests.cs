@@ -127,6 +127,7 @@ namespace BoldMoves.Tests
 		public void PurchaseRefusedAfterTheReLoginFails()
 		{
 			StartGame();
+			Assert.True(RunRealTime(() => Inventory.Instance.CountOf(RCRID.Gem) == 20, 10f)); // start-up's inventory sync is over
 			ServerLosesItsAccounts();
 			Assert.Equal(PurchaseRequestResult.PaymentDeclined, Buy(30));
 		}
@@ -136,6 +137,7 @@ namespace BoldMoves.Tests
 		public void PurchaseAnswered002Fails()
 		{
 			StartGame();
+			Assert.True(RunRealTime(() => Inventory.Instance.CountOf(RCRID.Gem) == 20, 10f)); // start-up's inventory sync is over
 			using (var refuser = new Refuser("{ \"code\": \"002\", \"error\": \"refused\" }", 403))
 			{
 				Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, refuser.Url);
