@@ -77,11 +77,6 @@ namespace BoldMoves.Tests
 		{
 			return DialogManager.Instance.GetActiveDialog(dialog).transform.Find(path).GetComponent<Button>();
 		}
-
-		protected static string TextAt(DialogController dialog, string path)
-		{
-			return dialog.transform.Find(path).GetComponent<Text>().text;
-		}
 	}
 
 	/// M1/M2: the map, its HUD and menu panel, and the event map.

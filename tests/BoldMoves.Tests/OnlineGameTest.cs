@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace BoldMoves.Tests
@@ -92,6 +93,12 @@ namespace BoldMoves.Tests
 			typeof(Facebook.Unity.FB).GetProperty("IsInitialized").SetValue(null, false);
 			typeof(Facebook.Unity.AccessToken).GetProperty("CurrentAccessToken").SetValue(null, null);
 			return StartGame();
+		}
+
+		/// The text of a dialog's Text at a path.
+		protected static string TextAt(DialogController dialog, string path)
+		{
+			return dialog.transform.Find(path).GetComponent<Text>().text;
 		}
 
 		/// Shows the map of a chapter and runs the game until its load sequence has brought it up.

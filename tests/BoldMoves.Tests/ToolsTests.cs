@@ -127,7 +127,7 @@ namespace BoldMoves.Tests
 			FourFingerTouch();
 			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/DebugTimeButton");
 			time = Active<DebugTimeController>("DebugTimeDialog");
-			Assert.Equal("2", time.transform.Find("ContentBackground/DaysScroll/AmountText").GetComponent<Text>().text);
+			Assert.Equal("2", TextAt(time, "ContentBackground/DaysScroll/AmountText"));
 			Press(time, "ContentBackground/HoursScroll/Up");
 			Press(time, "ContentBackground/SetButton");
 			Assert.Equal(new TimeSpan(2, 2, 0, 0), TimeKeeper.DebugOffset);
@@ -423,8 +423,8 @@ namespace BoldMoves.Tests
 			FrameLoop.Run(0.5f);
 			// Its pickers open at the dispenser's settings (a new one: interval 3, 1 at once) and step from them.
 			var dispenser = Active<DispenserOptionsController>("DispenserOptionsDialog");
-			Assert.Equal("3", dispenser.transform.Find("Panel/Interval/AmountText").GetComponent<Text>().text);
-			Assert.Equal("1", dispenser.transform.Find("Panel/Payload/AmountText").GetComponent<Text>().text);
+			Assert.Equal("3", TextAt(dispenser, "Panel/Interval/AmountText"));
+			Assert.Equal("1", TextAt(dispenser, "Panel/Payload/AmountText"));
 			Press(dispenser, "Panel/Interval/Up");
 			Press(dispenser, "Panel/Interval/Up");
 			Press(dispenser, "Panel/SaveButton");
