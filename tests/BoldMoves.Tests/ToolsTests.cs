@@ -184,6 +184,22 @@ namespace BoldMoves.Tests
 			Assert.Null(DialogManager.Instance.GetActiveDialog("ManifestViewerDialog"));
 		}
 
+		// T3, E4: the play time an earlier run kept still counts after this start's log in, and the
+		// console shows it; a pause keeps this run's too.
+		[Fact]
+		public void TotalPlayTimeGoesOnFromTheRunBefore()
+		{
+			PlayerPrefs.SetString("TimeKeeper_TotalPlayTime", TimeSpan.FromHours(1).Ticks.ToString());
+			StartGame();
+			FourFingerTouch();
+			Press(Active<DebugMainController>("DebugMainMenu"), "MainPanel/ToolButtons/ConsoleButton");
+			FrameLoop.Run(1.2f);
+			Assert.Contains("Total: 01:00:", Active<MinInfoController>("MinInfoDialog").TopRightLabel.text);
+
+			FrameLoop.Pause(true);
+			Assert.True(long.Parse(PlayerPrefs.GetString("TimeKeeper_TotalPlayTime")) > TimeSpan.FromHours(1).Ticks);
+		}
+
 		// T1: the chapter editor opens on the chapter last edited, with its levels' thumbnails and the
 		// unassigned levels; the chapter jump takes it to another chapter.
 		[Fact]

@@ -90,7 +90,10 @@ public class GameControl : MonoBehaviour
 		if (!Init.Initialized)
 			return;
 		if (paused)
+		{
 			NotificationManager.Instance.DoYourThing();
+			TimeKeeper.SavePlayTime();
+		}
 		else
 		{
 			NotificationManager.Instance.SetUnpausedTime();

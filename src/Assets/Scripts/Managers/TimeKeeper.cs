@@ -51,6 +51,11 @@ public static class TimeKeeper
 		AreYouSure = true;
 		PlayerPrefs.SetString(kOfflineOffsetKey, OfflineOffset.Ticks.ToString(CultureInfo.InvariantCulture));
 		PlayerPrefs.SetString(kLastLoginKey, LastLogin.Ticks.ToString(CultureInfo.InvariantCulture));
+	}
+
+	/// Keeps the play time so far (GameControl, when the app pauses: a device pauses it before closing it).
+	public static void SavePlayTime()
+	{
 		PlayerPrefs.SetString(kTotalPlayTimeKey, TotalPlayTime.Ticks.ToString(CultureInfo.InvariantCulture));
 	}
 
@@ -117,7 +122,7 @@ public static class TimeKeeper
 		get { return DateTime.UtcNow - mSessionStart; }
 	}
 
-	/// Play time over every session; saved at each log in.
+	/// Play time over every session; saved when the app pauses.
 	public static TimeSpan TotalPlayTime
 	{
 		get { return mPreviousPlayTime + SessionTime; }
