@@ -65,7 +65,7 @@ public class Downloader : MonoBehaviour
         for (int i = ActiveDownloads.Count - 1; i >= 0; i--) 
         {
             ActiveDownloads[i].Time += Time.unscaledDeltaTime;
-            if(ActiveDownloads[i].Time > ActiveDownloads[i].TimeOut)
+            if(ActiveDownloads[i].Time > ActiveDownloads[i].TimeOut && !ActiveDownloads[i].Complete)
                 TimeOutDownload( ActiveDownloads[i] );
         }
 
@@ -102,6 +102,7 @@ public class Downloader : MonoBehaviour
             if(ActiveDownloads[i].URL == path + fileName)
             {
                  ActiveDownloads[i].AddCallback(callback);
+                 return;
             }
         }
 
@@ -146,6 +147,7 @@ public class Downloader : MonoBehaviour
             {
                 Logger.Log("Warning: Error downlaoding [" + request.URL +  "] exception: " + ex.Message + "\n" + ex.ToString(), 2, LogTag.Data);
                 EndRequest(false, null, request);
+                ActiveDownloads.Remove(request);
             }
         }
     }

@@ -60,7 +60,7 @@ public static class BitUtil
         int bits = container & mask;
 
         // Apply a shift
-        int val = bits >> startBit;
+        int val = (int)((uint)bits >> startBit);
         T result = (T)System.Enum.ToObject(typeof(T), val);
         return result;
     }

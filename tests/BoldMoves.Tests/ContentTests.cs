@@ -1,4 +1,6 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +30,7 @@ namespace BoldMoves.Tests
 		// the player leaves the app and comes back: the game logs in again, hears of it and downloads
 		// the file; the next map load (PLAY) puts it in use. A later refresh calls back only its own
 		// caller; an older or equal version is no refresh; new levels wait for a chapter transition.
+		// A refresh one of whose files fails to download fails.
 		[Fact]
 		public void APublishedQuoteIsInUseAfterTheNextMapLoad()
 		{
@@ -57,6 +60,9 @@ namespace BoldMoves.Tests
 			Assert.True(Refresh());
 			Assert.False(RefreshManager.Instance.RefreshLevelsOnly());
 			Assert.True(RefreshManager.Instance.NeedsSystemsRefresh);
+
+			PublishManifest("Phrases.json", "Phrases_9.json");
+			Assert.False(Refresh());
 		}
 
 		// S5: a quote card is fetched with its pack, looked up from it, and kept: the pack's other
@@ -76,6 +82,29 @@ namespace BoldMoves.Tests
 			Assert.True(Preload("quotecard_sm_2.jpg"));
 			Assert.NotNull(bundles.GetPreloadedAsset<Sprite>("quotecard_sm_2.jpg"));
 			Assert.False(Preload("quotecard_lg_9.jpg"));
+		}
+
+		// S5: a pack download that stalls past its time-out fails; the pack queued behind it loads, even
+		// when the stalled one ends while it downloads.
+		[Fact]
+		public void APackQueuedBehindAStalledOneLoads()
+		{
+			StartGame();
+			var stalled = new TcpListener(IPAddress.Loopback, 0);
+			stalled.Start();
+			string cdn = Globals.AssetURL;
+			Globals.AssetURL = "http://127.0.0.1:" + ((IPEndPoint)stalled.LocalEndpoint).Port + "/AssetBundles/android_";
+			bool? first = null, second = null;
+			AssetBundleManager.Instance.PreLoadPack("store", () => first = true, () => first = false);
+			Globals.AssetURL = cdn;
+			AssetBundleManager.Instance.PreLoadPack("quotecards", () => second = true, () => second = false);
+
+			Assert.True(RunRealTime(() => first != null, 20f));
+			stalled.Stop();
+			Assert.True(RunRealTime(() => second != null, 20f));
+			Assert.False(first.Value);
+			Assert.True(second.Value);
+			Assert.True(AssetBundleManager.Instance.IsPackLoaded("quotecards"));
 		}
 
 		// S5: a pack published under another path than its name counts as loaded once fetched.

@@ -105,6 +105,56 @@ namespace BoldMoves.Tests
 			}
 		}
 
+		// S3: a download that cannot start (a malformed address) fails, and the file downloads once the
+		// address is right.
+		[Fact]
+		public void ADownloadThatCannotStartFailsAndLaterOnesRun()
+		{
+			string cdn = Globals.URL;
+			Globals.URL = "cdn/";
+			Assert.False(Download<LikesData>(DataType.Likes));
+			Globals.URL = cdn;
+			Assert.True(Download<LikesData>(DataType.Likes));
+		}
+
+		// S3: a file asked for again while it downloads is fetched once; each caller hears once.
+		[Fact]
+		public void AFileAskedForWhileItDownloadsCallsBackOnce()
+		{
+			int calls = 0;
+			Downloader.Instance.Download(Globals.URL, "Data/Likes.json", (success, bytes) => calls++);
+			FrameLoop.Step(FrameLoop.kFrameTime);
+			Downloader.Instance.Download(Globals.URL, "Data/Likes.json", (success, bytes) => calls++);
+			Assert.True(RunRealTime(() => GameObject.Find("Downloader") == null, 20f));
+			Assert.Equal(2, calls);
+		}
+
+		// T1: a lock file the CDN fails to send (a server error) is no empty lock table: the check-out
+		// fails and uploads nothing over the other editors' locks.
+		[Fact]
+		public void CheckOutFailsWhenTheLockFileCannotBeRead()
+		{
+			using var cdn = new HttpListener();
+			Globals.URL = "http://127.0.0.1:" + FreePort() + "/";
+			cdn.Prefixes.Add(Globals.URL);
+			cdn.Start();
+			bool uploaded = false;
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				for (;;)
+				{
+					HttpListenerContext context = cdn.GetContext();
+					uploaded |= context.Request.HttpMethod == "PUT";
+					context.Response.StatusCode = context.Request.HttpMethod == "PUT" ? 200 : 500;
+					context.Response.Close();
+				}
+			});
+
+			Assert.False(DataManager.Instance.CheckOutFile(DataType.Levels, out string user));
+			Assert.Equal("ERROR", user);
+			Assert.False(uploaded);
+		}
+
 		bool DownloadManifest()
 		{
 			bool? result = null;

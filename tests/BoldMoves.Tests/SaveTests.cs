@@ -25,6 +25,20 @@ namespace BoldMoves.Tests
 			Assert.Equal(2, SaveUtils.GetRetStrikes());
 		}
 
+		// A save cleared before the saves were read (a new run) leaves the static save as it was.
+		[Fact]
+		public void ClearingTheSaveBeforeLoadingKeepsTheStaticSave()
+		{
+			SaveUtils.SetRetStrikes(2);
+			ForgetSingletons();
+
+			SaveLoadManager.Instance.ClearSave();
+			SaveUtils.SaveLevelResults(12, 450, 2);
+			SaveLoadManager.Instance.Initialize();
+			Assert.Equal(2, SaveUtils.GetRetStrikes());
+			Assert.True(SaveUtils.GetAlreadyBeat(12));
+		}
+
 		// An unreadable save starts empty and is kept aside, not written over.
 		[Fact]
 		public void AnUnreadableSaveStartsEmptyAndIsKeptAside()

@@ -352,8 +352,13 @@ public class DataManager
 	private bool ChangeLock(DataType type, bool take, out string user)
 	{
 		string me = Environment.UserName + "@" + Environment.MachineName;
-		byte[] bytes = HttpGet(kLocksPath);
-		FileLockData locks = bytes == null ? new FileLockData() : JsonReader.Deserialize<FileLockData>(Encoding.UTF8.GetString(bytes));
+		byte[] bytes = HttpGet(kLocksPath, true);
+		if (bytes == null)
+		{
+			user = "ERROR";
+			return false;
+		}
+		FileLockData locks = bytes.Length == 0 ? new FileLockData() : JsonReader.Deserialize<FileLockData>(Encoding.UTF8.GetString(bytes));
 		if (locks.Locks == null)
 			locks.Locks = new Dictionary<string, string>();
 		string key = type.ToString();
@@ -475,13 +480,18 @@ public class DataManager
 		}
 	}
 
-	/// A file on the CDN, or null when it is missing or the CDN cannot be reached.
-	private static byte[] HttpGet(string path)
+	/// A file on the CDN, or null when it is missing or the CDN cannot be reached; when missingEmpty
+	/// is set, a missing file is an empty one.
+	private static byte[] HttpGet(string path, bool missingEmpty = false)
 	{
 		try
 		{
 			using (HttpResponseMessage response = sHttp.GetAsync(Globals.URL + path).GetAwaiter().GetResult())
+			{
+				if (missingEmpty && response.StatusCode == System.Net.HttpStatusCode.NotFound)
+					return new byte[0];
 				return response.IsSuccessStatusCode ? response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult() : null;
+			}
 		}
 		catch (Exception e)
 		{

@@ -63,7 +63,9 @@ public class SaveLoadManager
 	/// </summary>
 	public void RequestSave()
 	{
-		if (mSave == null) { Initialize(); }
+		// Load only what is not loaded yet: a save cleared before loading keeps the other one.
+		if (mSave == null) { mSave = Load(kSaveFile); }
+		if (mStaticSave == null) { mStaticSave = Load(kStaticSaveFile); }
 		Write(kSaveFile, mSave);
 		Write(kStaticSaveFile, mStaticSave);
 	}

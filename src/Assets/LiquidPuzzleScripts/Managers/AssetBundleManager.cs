@@ -77,7 +77,7 @@ public class AssetBundleManager : MonoBehaviour
 		mAssets = DataManager.Instance.GetData<AssetsData>(DataType.Assets, AccessLevel.StartAtServer);
 		
 		
-		if(mAssets.Source == DataSource.Resources || mAssets.Source == DataSource.None)
+		if(mAssets == null || mAssets.Source == DataSource.Resources || mAssets.Source == DataSource.None)
 		{
 			Logger.Log("AssetsData source was either resources or none!", LogSeverity.Error, LogTag.Data);
 			mInitialized = false;
@@ -229,10 +229,17 @@ public class AssetBundleManager : MonoBehaviour
 		
 		Logger.Log("waiting on www fetch for: " + url, LogSeverity.Normal, LogTag.AssetBundles);
 		
-		www = WWW.LoadFromCacheOrDownload(url, 0);
+		WWW request = www = WWW.LoadFromCacheOrDownload(url, 0);
 		
 		// Wait for download to complete & then cache the AssetBundle
-		yield return www;
+		yield return request;
+		
+		//this download timed out and a newer one took over: leave the newer one alone
+		if(request != www)
+		{
+			request.Dispose();
+			yield break;
+		}
 		
 		Logger.Log("www finished for " + url, LogSeverity.Normal, LogTag.AssetBundles);
 		
@@ -241,6 +248,8 @@ public class AssetBundleManager : MonoBehaviour
 		if(www == null || !string.IsNullOrEmpty(www.error))
 		{
 			Logger.Log("WWW error during " + url + " download: " + (www == null ? "null" : www.error), LogSeverity.Error, LogTag.AssetBundles);
+			request.Dispose();
+			www = null;
 			ShutItDown(url);
 			yield break;
 		}

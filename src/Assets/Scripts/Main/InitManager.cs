@@ -590,7 +590,7 @@ public class InitManager : MonoBehaviour
         mInitDataAllClear = true;
 
         float loadFromResourcesStartTime = TimeKeeper.GameSeconds;
-        if (forceProceed)
+        if (forceProceed || !mInitDataTypes.TrueForAll(DataManager.Instance.HasData)) // a download failed without a local copy
         {
             mInitDataAllClear = false;
             JobQueue.Instance.AddMainThreadJob(new DelegateJob(() =>
@@ -844,6 +844,9 @@ public class InitManager : MonoBehaviour
 
     private void StartUpJob(StartUpDelegate action, string jobName, bool critical=false)
     {
+        if (mFailed)
+        { return; }
+
         bool success = action();
 
         if (!success)

@@ -9,6 +9,7 @@ public class RefreshManager
     
     private        bool                                mRefreshingData = false;
     private        HashSet<DataType>                   mTypesToReload;
+    private        bool                                mReloadFailed;
 
     private Dictionary<DataType, DataFile>             mRefreshFiles;
     private ManifestData                               mFreshManifest;
@@ -118,6 +119,7 @@ public class RefreshManager
         catch (Exception e)
         {
             Logger.Log("Error Downloading Manifest: " + e, Logger.Level.ERROR, LogTag.Data);
+            RunRefreshCompleteCallbacks(false);
         }
     }
 
@@ -151,6 +153,7 @@ public class RefreshManager
             Logger.Log("Successfully Refreshed Manifest Data.", Logger.Level.INFO, LogTag.Data);
             mFreshManifest               = manifest;
             mTypesToReload               = new HashSet<DataType>();
+            mReloadFailed                = false;
             foreach (string manifestData in manifest.DataPaths.Keys)
             {
                 var type                 = Utils.ParseEnum<DataType>(manifestData, true);
@@ -189,6 +192,7 @@ public class RefreshManager
         if (!success)
         {
             Logger.Log("Refresh Download Failed for data type: " + type,Logger.Level.WARN,LogTag.Data);
+            mReloadFailed = true;
             if(mTypesToReload.Count == 0)
                 DataRefreshSuccess();
             return;
@@ -223,6 +227,11 @@ public class RefreshManager
 
     private void DataRefreshSuccess()
     {
+        if (mReloadFailed)
+        {
+            RunRefreshCompleteCallbacks(false); // the failed files stay due: the next log in refreshes again
+            return;
+        }
         ManifestManager.Instance.UpdateDownloadTimes();
         ManifestManager.Instance.UpdateManifestSource();
         RunRefreshCompleteCallbacks(true);

@@ -115,7 +115,8 @@ public class DownloadUtil : MonoBehaviour
 
         request.Client = client;
 
-        client.OpenReadCompleted += (object s, OpenReadCompletedEventArgs e) =>
+        // the client completes on a worker thread: ActiveDownloads belongs to the main thread
+        client.OpenReadCompleted += (object s, OpenReadCompletedEventArgs e) => JobQueue.Instance.AddMainThreadJob(new DelegateJob(() =>
         {
             if (request.Client != null)
             {
@@ -124,7 +125,7 @@ public class DownloadUtil : MonoBehaviour
             }
             Logger.Log("Web Client Download Complete Event.", 2, LogTag.Data);
             OpenReadCallback<T>(e, request);
-        };
+        }), true);
 
         using (client)
         {
@@ -135,6 +136,8 @@ public class DownloadUtil : MonoBehaviour
             catch (Exception e)
             {
                 Logger.Log("Warning: Error downlaoding [" + request.FileName + "] exception: " + e.Message + "\n" + e.ToString(), 2, LogTag.Data);
+                ActiveDownloads.Remove(request.FileName);
+                request.RunCallbacks(false, request.Type);
             }
         }
     }
