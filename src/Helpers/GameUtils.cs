@@ -142,7 +142,7 @@ public static class GameUtils
         else
             versionString.Append("NoLevelData.");
 
-        versionString.Append(".OW");
+        versionString.Append("OW");
 
         versionString.Append(".c");
 

@@ -5,7 +5,8 @@
 // the setting BOLDMOVES_FACEBOOK_DATA names, e.g.
 //   { "id": "1001", "first_name": "Ana", "name": "Ana Silva", "picture": "ana.png", "friends": ["1002"] }
 // where "picture" is a file in that folder or a URL, and friends are listed by id (those with a data
-// file are the friends who play). App requests and feed shares are printed. Callbacks run at once.
+// file are the friends who play); "declined": ["user_friends"] are permissions the user turns down in
+// the login dialog (without user_friends the user's node has no friends field). App requests and feed shares are printed. Callbacks run at once.
 // As the SDK keeps its access token, the log-in is kept in the device's persistent-data folder
 // (FacebookSession.json): Init in a later run restores it, LogOut forgets it.
 using System;
@@ -151,8 +152,9 @@ namespace Facebook.Unity
 			}
 			else
 			{
+				var declined = LoadUser(userId)["declined"] as JArray;
 				var token = new AccessToken(Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N"), userId,
-					DateTime.UtcNow.AddDays(60), permissions ?? new string[0]);
+					DateTime.UtcNow.AddDays(60), (permissions ?? new string[0]).Except(declined == null ? new string[0] : declined.Select(p => (string)p)));
 				AccessToken.CurrentAccessToken = token;
 				File.WriteAllText(SessionFile, JsonConvert.SerializeObject(token));
 				Print("logged in as " + userId + " with " + string.Join(",", token.Permissions));
@@ -350,7 +352,7 @@ namespace Facebook.Unity
 				{
 					node["picture"] = Picture(user, field.Args.TryGetValue("type", out string type) ? type : "normal");
 				}
-				else if (field.Name == "friends")
+				else if (field.Name == "friends" && AccessToken.CurrentAccessToken.Permissions.Contains("user_friends"))
 				{
 					node["friends"] = Friends(user, field);
 				}

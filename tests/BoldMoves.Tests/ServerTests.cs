@@ -122,6 +122,20 @@ namespace BoldMoves.Tests
 			Assert.Equal(11, Inventory.Instance.CountOf(RCRID.Gem));
 		}
 
+		// Two purchases queued behind another request are each sent: each spends its gems.
+		[Fact]
+		public void QueuedPurchasesAreEachSent()
+		{
+			StartGame();
+			Assert.True(RunRealTime(() => Inventory.Instance.CountOf(RCRID.Gem) == 20 && !AccountManager.Instance.InProgress, 10f));
+			var answers = new List<bool>();
+			AccountManager.Instance.GetProfileData();
+			AccountManager.Instance.PostPurchase(30, null, null, answers.Add);
+			AccountManager.Instance.PostPurchase(30, null, null, answers.Add);
+			Assert.True(RunRealTime(() => answers.Count == 2 && !AccountManager.Instance.InProgress, 10f));
+			Assert.Equal(2, Inventory.Instance.CountOf(RCRID.Gem));
+		}
+
 		// A purchase refused again after the re-login (the server lost the account) reports its failure.
 		[Fact]
 		public void PurchaseRefusedAfterTheReLoginFails()
@@ -191,6 +205,20 @@ namespace BoldMoves.Tests
 			Assert.False(AccountManager.Instance.IsLoggedIn);
 			Assert.Contains("Log In to RED Server Failed", init.GetLog());
 			Assert.Equal(GameState.Map, Game.Instance.CurrentState);
+		}
+
+		// A log in whose reply holds no profile: a level result is saved and sent all the same.
+		[Fact]
+		public void LevelResultIsSentAfterALogInWithoutAProfile()
+		{
+			using (var refuser = new Refuser("{ \"AccountId\": \"a1\", \"CSRFToken\": \"c1\", \"SessionId\": \"s1\", \"profile\": null }", 200))
+			{
+				Environment.SetEnvironmentVariable(Restful.kServerUrlSetting, refuser.Url);
+				StartGame();
+				Assert.True(AccountManager.Instance.IsLoggedIn);
+				Game.Instance.Progress.SaveLevelProgress(1, 900, 2, true);
+				Assert.True(RunRealTime(() => !AccountManager.Instance.InProgress, 10f));
+			}
 		}
 
 		/// A server that answers every request with the same reply.

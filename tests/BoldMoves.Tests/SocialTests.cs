@@ -194,6 +194,40 @@ namespace BoldMoves.Tests
 			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("PreGameDialog"), 5f));
 		}
 
+		// A2: a player who declines the friends permission is logged in, with no friends.
+		[Fact]
+		public void FacebookConnectWithoutTheFriendsPermission()
+		{
+			File.WriteAllText(Path.Combine(mFacebookFolder, "1003.json"), "{ \"id\": \"1003\", \"first_name\": \"Cid\", \"friends\": [\"1001\"], \"declined\": [\"user_friends\"] }");
+			Environment.SetEnvironmentVariable(FB.kUserSetting, "1003");
+			StartGame();
+			ConnectFacebook(OpenSettings());
+			Assert.Equal(0, FacebookManager.Instance.FriendsCount);
+		}
+
+		// A2: a profile Facebook does not give (no first name) fails the log-in and ends it: no friends are fetched.
+		[Fact]
+		public void FacebookProfileFailureEndsTheLogIn()
+		{
+			File.WriteAllText(Path.Combine(mFacebookFolder, "1003.json"), "{ \"id\": \"1003\", \"friends\": [\"1001\"] }");
+			Environment.SetEnvironmentVariable(FB.kUserSetting, "1003");
+			StartGame();
+			Press(OpenSettings(), "FacebookStatusArea/ConnectButton");
+			Assert.True(RunRealTime(() => DialogManager.Instance.IsActiveUI("GenericDialog"), 5f));
+			Assert.Equal(0, FacebookManager.Instance.FriendsCount);
+		}
+
+		// A2: updating a logged-in player's profile and friends (as the friends' scores do) reports its success.
+		[Fact]
+		public void FacebookProfileUpdateReportsWhenLoggedIn()
+		{
+			StartGame();
+			ConnectFacebook(OpenSettings());
+			bool updated = false;
+			FacebookManager.Instance.UpdateProfile(() => updated = true, null, false);
+			Assert.True(RunRealTime(() => updated, 5f));
+		}
+
 		// A2: Facebook data saved in the old format (BinaryFormatter) is read, friends and all.
 		[Fact]
 		public void OldFormatFacebookSaveLoads()

@@ -174,6 +174,7 @@ public class AccountManager
             {
                 request.FBID = FacebookManager.Instance.UserID;
                 request.LoginType = LoginType.NEW_FB;
+                request.AccessToken = FacebookManager.Instance.Token.TokenString;
                 request.FriendsCSV = FacebookManager.Instance.FriendCSVList;
             }
             else
@@ -261,6 +262,7 @@ public class AccountManager
                 {
                     request.FBID = FacebookManager.Instance.UserID;
                     request.LoginType = LoginType.NEW_FB;
+                    request.AccessToken = FacebookManager.Instance.Token.TokenString;
                     request.FriendsCSV = FacebookManager.Instance.FriendCSVList;
                 }
                 else
@@ -564,6 +566,7 @@ public class AccountManager
     {
 
         Logger.Log("GetProfileDataInternal", Logger.Level.RELEASE, LogTag.Server);
+        mLeaderboardDetails = new LeaderBoardResponse(request.StartLevel, request.EndLevel); // the levels of the request sent, not of one queued since
         Restful.Instance.GetLeaderboard(request.StartLevel, request.EndLevel, mLoginDetails.CSRFToken, mLoginDetails.SessionId);
         return true;
     }
@@ -634,7 +637,7 @@ public class AccountManager
 
     private void QueueRequest(ServerRequest request)
     {
-        if(mCurrentRequest != request && mCurrentRequest.Type == request.Type && request.Type != Restful.eRequestType.PURCHASE)
+        if(mCurrentRequest != request && mCurrentRequest.Type == request.Type && request.Type != Restful.eRequestType.PURCHASE && request.Type != Restful.eRequestType.MANIFEST && request.Type != Restful.eRequestType.LEADERBOARD)
         {
             Logger.Log("The current Request is of the same type.", Logger.Level.RELEASE, LogTag.Server);
             mCurrentRequest.AddCallbacks(request);
@@ -642,7 +645,7 @@ public class AccountManager
         }
         for(int i = 0; i < RequestQueue.Count; i++)
         {
-            if(request.Type == RequestQueue[i].Type)
+            if(request.Type == RequestQueue[i].Type && request.Type != Restful.eRequestType.PURCHASE && request.Type != Restful.eRequestType.MANIFEST && request.Type != Restful.eRequestType.LEADERBOARD)
             {
                 Logger.Log("A requst of " + request.Type + " is allready in the Queue.", Logger.Level.RELEASE, LogTag.Server);
                 RequestQueue[i].AddCallbacks(request);
@@ -1281,7 +1284,7 @@ public class AccountManager
         List<string> cleanKeys = new List<string>();
         foreach (KeyValuePair<string, int> kvp in mDirtyProfileData.level_scores)
         {
-            if (mLoginDetails.profile.level_scores.ContainsKey(kvp.Key) &&
+            if (HasProfileData && mLoginDetails.profile.level_scores.ContainsKey(kvp.Key) &&
                 mLoginDetails.profile.level_scores[kvp.Key] == kvp.Value)
             {
                 cleanKeys.Add(kvp.Key);
@@ -1296,7 +1299,7 @@ public class AccountManager
         cleanKeys.Clear();
         foreach (KeyValuePair<string, int> kvp in mDirtyProfileData.packs)
         {
-            if (mLoginDetails.profile.packs.ContainsKey(kvp.Key) &&
+            if (HasProfileData && mLoginDetails.profile.packs.ContainsKey(kvp.Key) &&
                 mLoginDetails.profile.packs[kvp.Key] == kvp.Value)
             {
                 cleanKeys.Add(kvp.Key);

@@ -396,7 +396,15 @@ public class FacebookManager : MonoBehaviour
 
 		mRequestDataFail = false;
 		yield return GetProfileData();
+		if (mRequestDataFail)
+		{
+			yield break;
+		}
 		yield return GetFriendsData();
+		if (mRequestDataFail)
+		{
+			yield break;
+		}
 		yield return DownloadAllAvatars();
 
 		Logger.Log("Finished Update Profile and Friends Data.", Logger.Level.INFO, LogTag.Social);
@@ -404,6 +412,11 @@ public class FacebookManager : MonoBehaviour
 		DataManager.Instance.SaveUnversionedData(DataType.Facebook, mFBData, false);
 
 		mLogInComplete = true;
+		if (!ProcessingLogIn)
+		{
+			// UpdateProfile of a logged in player: a log in reports after the server's (LazyLoginComplete)
+			ShowLoginSucessMessage();
+		}
 	}
 
 	#endregion
@@ -524,6 +537,7 @@ public class FacebookManager : MonoBehaviour
 		if (!FBConnectionTests())
 		{
 			Logger.Log("Unable to get FB profile - failure of FB connection test", Logger.Level.WARNING, LogTag.Default);
+			mRequestDataFail = true;
 			LoginFail();
 			yield break;
 		}
@@ -563,8 +577,8 @@ public class FacebookManager : MonoBehaviour
 			return;
 		}
 
-		Dictionary<string, object> friendList = (Dictionary<string, object>)resultDictionary["friends"];
-		List<object> friendListData = (List<object>)friendList["data"];
+		Dictionary<string, object> friendList = resultDictionary.ContainsKey("friends") ? (Dictionary<string, object>)resultDictionary["friends"] : null; // none: the friends permission was declined
+		List<object> friendListData = friendList == null ? new List<object>() : (List<object>)friendList["data"];
 
 		for (int i = 0; i < friendListData.Count; i++)
 		{
@@ -573,10 +587,10 @@ public class FacebookManager : MonoBehaviour
 			string id = user["id"] as string;
 			string name = user["first_name"] as string;
 
-			Dictionary<string, object> size = (Dictionary<string, object>)user["picture"];
-			Dictionary<string, object> data = (Dictionary<string, object>)size["data"];
+			Dictionary<string, object> size = user.ContainsKey("picture") ? (Dictionary<string, object>)user["picture"] : null;
+			Dictionary<string, object> data = size == null ? null : (Dictionary<string, object>)size["data"];
 
-			string url = data["url"] as string;
+			string url = data == null ? null : data["url"] as string;
 
 			if (mFBData.Friends.ContainsKey(id))
 			{

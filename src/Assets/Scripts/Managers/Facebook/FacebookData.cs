@@ -28,6 +28,7 @@ public class FacebookData : DataFile
 		ProfileName = "Profile";
 		Friends.Clear ();
 		AvatarImagesBytes.Clear ();
+		AvatarImagesURLs.Clear ();
 		mLastUpdated = 0;
 	}
 

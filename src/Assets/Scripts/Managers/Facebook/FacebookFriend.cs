@@ -53,8 +53,10 @@ public class FacebookFriend {
 			return null;
 
 		Texture2D tex = new Texture2D (200, 200);
-		if (!tex.LoadImage (ProfileImagesBytes [i_size.ToString ()], false))
+		if (!tex.LoadImage (ProfileImagesBytes [i_size.ToString ()], false)) {
+			UnityEngine.Object.Destroy (tex);
 			return null;
+		}
 		return tex;
 	}
 
@@ -99,6 +101,9 @@ public class FacebookFriend {
 						ImageURLs[keys[i]] = i_other.ImageURLs[keys[i]];
 						ProfileImagesBytes[keys[i].ToString()] = null;
 					}
+				} else
+				{
+					ImageURLs.Add(keys[i], i_other.ImageURLs[keys[i]]);
 				}
 			}
 		}

@@ -365,7 +365,7 @@ public class NotificationManager
 
         if (alertTime < soonestTime)
         {
-            alertTime = alertTime.AddMinutes(Globals.MinMinutesForGainLifeNotification);
+            alertTime = soonestTime;
         }
 
         if (Game.Instance.Notifications != null)
