@@ -13,7 +13,7 @@ public class InventoryItem
 	
 	public bool IsFull
 	{
-		get { return ((MaxCount > 0) && (MaxCount < Count)); }
+		get { return ((MaxCount > 0) && (MaxCount <= Count)); }
 	}
 	
 	public void Add(int qty)

@@ -186,6 +186,22 @@ namespace BoldMoves.Tests
 			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map, 5f));
 		}
 
+		// E4: a prompt shown without a check of the conditions takes the answer; a quote shared in an
+		// earlier run still counts for the prompt after a restart.
+		[Fact]
+		public void AQuoteSharedInAnEarlierRunCountsForTheRatePrompt()
+		{
+			Publish("Data/Rate.json", "{ \"Version\": 2, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"SharedQuotePersistent\": 1 } } ] }");
+			StartGameToMap();
+			RateAppManager.Instance.ShowRateAppPrompt();
+			Assert.True(FindButton("RateFirstDialog/Content/YesButton").Press());
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("RateFirstDialog") == null, 3f));
+			Signal.Send(SigType.SharedQuote, 6L);
+			RestartGame();
+			RateAppManager.Instance.CheckShowRatePrompt();
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("RateFirstDialog") != null, 5f));
+		}
+
 		[Fact]
 		public void AWrongLetterInTheSolveEndsTheLevelWhenThePlayerQuits()
 		{

@@ -36,5 +36,18 @@ namespace BoldMoves.Tests
 			Assert.Equal(0, SaveUtils.GetAttempts(12));
 			Assert.Equal("{ broken", File.ReadAllText(save + ".bad"));
 		}
+
+		// E1: the server's gems, added as the log in does before the inventory loads, are still there
+		// once it has loaded from the static save; an item at its maximum takes no more.
+		[Fact]
+		public void GemsAddedBeforeTheInventoryLoadsStayAndAFullItemTakesNoMore()
+		{
+			SaveLoadManager.Instance.Initialize();
+			Inventory.Add(RCRID.Gem, 20);
+			Inventory.Instance.Save();
+			Assert.True(Inventory.Instance.Initialize());
+			Assert.Equal(20, Inventory.Instance.CountOf(RCRID.Gem));
+			Assert.False(Inventory.Add(RCRID.Life, 1));
+		}
 	}
 }

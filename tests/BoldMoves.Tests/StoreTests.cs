@@ -86,6 +86,27 @@ namespace BoldMoves.Tests
 			FrameLoop.Step(FrameLoop.kFrameTime);
 			Assert.StartsWith("01:29:", module.Timer.text);
 		}
+
+		// E3: today's login, kept under the player's local day, is read back by that day where the
+		// UTC day is another one.
+		[Fact]
+		public void TodaysLoginIsReadByTheLocalDay()
+		{
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", TimeKeeper.SafeUtcTime.Hour < 12 ? "Etc/GMT+12" : "Etc/GMT-14");
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				var retention = new RetentionManager();
+				retention.Login();
+				Assert.Equal(1, retention.TodaysStreak);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
 	}
 
 	/// E2/E3 on the map, against the stand-in server and its CDN.
@@ -138,6 +159,34 @@ namespace BoldMoves.Tests
 			ShowMap(0);
 			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
 			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+		}
+
+		// E2: a shop whose items show no store art needs no pack: it fills at once.
+		[Fact]
+		public void AShopThatNeedsNoPackFills()
+		{
+			Publish("Data/Shop.json", Shipped("Shop.json").Replace("\"Version\": 1", "\"Version\": 2").Replace("shop_gems_10.png", "none").Replace("shop_gems_30.png", "none"));
+			StartGame();
+			ShowMap(0);
+			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 3f));
+		}
+
+		// E3: the daily gift's interrupt opens the menu where it is not up (before PLAY); what waits
+		// for it goes on once the player has closed the menu.
+		[Fact]
+		public void TheGiftInterruptGoesOnOnceTheMenuItOpenedCloses()
+		{
+			StartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
+			RestartGame();
+			bool finished = false;
+			Game.Instance.Retention.AllowToOpen();
+			Assert.True(Game.Instance.Retention.RetentionInterrupt(() => finished = true));
+			Assert.True(Press("RetentionTutorialDialog", "CloseButton"));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("MenuPanelDialog") is DialogController d && d.IsEntered, 5f));
+			Assert.True(Press("MenuPanelDialog", "MenuButton"));
+			Assert.True(RunRealTime(() => finished, 5f));
 		}
 
 		// E3: after level 1, the menu's gifts tab explains the daily gift once, then the calendar

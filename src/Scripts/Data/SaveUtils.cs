@@ -179,6 +179,7 @@ public static class SaveUtils
 	public static int GetNewLevelCount() { return GetInt(Static, "RateApp", "NewLevelCount"); }
 	public static void SetNewLevelCount(int count) { SetInt(Static, "RateApp", "NewLevelCount", count); }
 
+	public static bool GetSharedQuote() { return GetFlag(Static, "RateApp", "SharedQuote"); }
 	public static void SetSharedQuote() { SetFlag(Static, "RateApp", "SharedQuote", true); }
 
 	/// <summary>

@@ -49,6 +49,8 @@ public class RCRUIController : DialogController
     		gameObject.GetComponent<RectTransform>().sizeDelta = Vector2.one * squareSize;
     	}
     	
+    	Badge.SetActive( showCount );
+
     	RCRID id = rcr.ID;
 	    switch( id )
 	    {

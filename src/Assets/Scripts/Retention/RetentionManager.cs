@@ -26,16 +26,16 @@ public class RetentionManager {
 
 	public int TodaysStreak {
 		get {
-			if(_History.ContainsKey(TimeKeeper.UtcDay)) {
-				return _History[TimeKeeper.UtcDay].Streak;
+			if(_History.ContainsKey(TimeKeeper.LocalDay)) {
+				return _History[TimeKeeper.LocalDay].Streak;
 			}
 			return 0;
 		}
 	}
 	public LoginEvent TodaysLogin {
 		get {
-			if(_History.ContainsKey(TimeKeeper.UtcDay)) {
-				return _History[TimeKeeper.UtcDay];
+			if(_History.ContainsKey(TimeKeeper.LocalDay)) {
+				return _History[TimeKeeper.LocalDay];
 			}
 			return new LoginEvent();
 		}
@@ -43,7 +43,7 @@ public class RetentionManager {
 	public List<LoginEvent> LastMonthsHistory {
 		get {
 			List<LoginEvent> history = new List<LoginEvent>();
-			int day = TimeKeeper.UtcDay;
+			int day = TimeKeeper.LocalDay;
 			const int DAYS_TO_SHOW = 30;
 			for(int i=0; i<DAYS_TO_SHOW; ++i) {
 				int testDay = day - i;
@@ -300,7 +300,7 @@ public class RetentionManager {
 	}
 
 	private RetentionReward GetRewardForStreak (int streak) {
-		int tier = FindTier();
+		int tier = FindTier(streak);
 		var selectedReward = mData.TieredRewards [tier].Rewards [Random.Range (0, mData.TieredRewards [tier].Rewards.Count)];
 
 		selectedReward = Shuffle(selectedReward);
@@ -488,7 +488,7 @@ public class RetentionManager {
 			Logger.Log("A reward was already recorded for day # " + (DayStreak + 1), 1, LogTag.Data);
 			mTodaysReward = mRecord.Rewards[DayStreak.ToString()];
 		} else {
-			int tier = FindTier();
+			int tier = FindTier(DayStreak);
 			var selectedReward = mData.TieredRewards[tier].Rewards[Random.Range(0, mData.TieredRewards[tier].Rewards.Count)];
 			mTodaysReward = Shuffle(selectedReward);
 			mRecord.Rewards.Add(DayStreak.ToString(), mTodaysReward);
@@ -516,7 +516,7 @@ public class RetentionManager {
 		} else {
 			mAllowToOpen = false;
 			if(!DialogManager.Instance.IsActiveUI("MenuPanelDialog")) {
-				DialogManager.Instance.Show<MenuPanelController>("MenuPanelDialog",  (MenuPanelController ctrl) => { ctrl.SpecialInitialize();});
+				DialogManager.Instance.Show<MenuPanelController>("MenuPanelDialog",  (MenuPanelController ctrl) => { ctrl.SpecialInitialize(onClose);});
 			} else {
 				var ctrl = DialogManager.Instance.GetActiveDialog<MenuPanelController>("MenuPanelDialog");
 				ctrl.ForceOpen(onClose);
@@ -524,9 +524,9 @@ public class RetentionManager {
 		}
 	}
 
-	int FindTier() {
+	int FindTier(int streak) {
 		for(int r = mData.DayToUpgradeTier.Count - 1; r > 0; --r) {
-			if(DayStreak >= mData.DayToUpgradeTier[r]) {
+			if(streak >= mData.DayToUpgradeTier[r]) {
 				return r;
 			}
 		}

@@ -34,7 +34,7 @@ public class RateAppManager
     private DateTime mLastTimeRated;
     private bool mJustClosedQuoteBrowser              = false; //If the player has opened the quote browser, then this one likes it
     private System.Action             mCloseAction;
-    private List<int>                 mTriggeredCriteria;
+    private List<int>                 mTriggeredCriteria = new List<int>();
 
     public static RateAppManager Instance
     {
@@ -87,6 +87,7 @@ public class RateAppManager
     {
         mChoseNo     = SaveUtils.GetChoseRateNo();
         mChoseRateNow = SaveUtils.GetChoseRateNow();
+        mSharedQuotePersistent = SaveUtils.GetSharedQuote();
         if (SaveUtils.GetNewLevelCount() != 0)
             mNewLevelCount = SaveUtils.GetNewLevelCount();
     }
@@ -456,7 +457,7 @@ public class RateAppManager
                     return true;
                 return false;
             case "CompletedNewContentMoreThan":
-                if (mCompletedNewContentCount >= c.Value && mCompletedNewContentCount >= 0)
+                if (mCompletedNewContentCount > c.Value && mCompletedNewContentCount >= 0)
                     return true;
                 return false;
             case "CompletedNewContentLessThan":

@@ -436,6 +436,8 @@ public class Inventory
 		
 		mInventory[id].Count = mInventory[id].MaxCount;
 		
+		Save ();
+		
 		return true;
 	}
 
@@ -452,6 +454,7 @@ public class Inventory
 			if (saveLoadFile != null)
 			{
 				SaveUtils.SetHasConvertedInventorySave();
+				saveLoadFile = SaveLoadManager.Instance.GetStaticSaveLoadFile();
 			}
 		}
 		if (saveLoadFile == null)
@@ -516,7 +519,7 @@ public class Inventory
 			return false;
 		}
 		
-		return (mInventory[id].Count >= mInventory[id].MaxCount);
+		return mInventory[id].IsFull;
 	}
 	
 	public void PrintInventory()

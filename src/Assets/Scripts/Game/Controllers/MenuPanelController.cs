@@ -101,9 +101,10 @@ public class MenuPanelController : DialogController
 		return true;
 	}
 
-    public void SpecialInitialize()
+    public void SpecialInitialize(System.Action onClose = null)
     {
         DisplayOnOpen = true;
+        mOnOutComplete = onClose;
     }
 
 	public override void Terminate()
@@ -135,7 +136,9 @@ public class MenuPanelController : DialogController
 			SlideRight(Content, 75, 0.35f, Entered, 0.50f, EaseType.EaseOutExpo);
 		} else {
             DisplayOnOpen = false;
+            System.Action onClose = mOnOutComplete;
             SlideToShow();
+            mOnOutComplete = onClose;
         }
 
 	}

@@ -332,6 +332,11 @@ public class ShopController : DialogController
         {
             mPacksToLoad = packs.Count;
 
+            if (mPacksToLoad == 0)
+            {
+                PreLoadSuccess();
+            }
+
             for (int i = 0; i < packs.Count; ++i)
             {
                 Logger.Log("Pre-Loading Store Pack: " + packs[i], 1, LogTag.Store);
