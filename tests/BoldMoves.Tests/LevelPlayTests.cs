@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -7,7 +8,7 @@ using Xunit;
 namespace BoldMoves.Tests
 {
 	/// L1-L7: levels played as a player plays them, from the map, against the stand-in server.
-	public class LevelPlayTests : OnlineGameTest
+	public class LevelPlayTests : OnlineMapTest
 	{
 		// New accounts have gems enough for one more solve.
 		public LevelPlayTests() : base(30)
@@ -307,6 +308,29 @@ namespace BoldMoves.Tests
 			Assert.Equal(1, SaveUtils.GetAttempts(level.Data.ID));
 		}
 
+		// L1: a lost event level counts its try under its index in the event, not its level id.
+		[Fact]
+		public void ALostEventLevelCountsItsTryInTheEvent()
+		{
+			PublishEvent(EpisodeType.Completion);
+			StartGameToMap();
+			Game.Instance.TransitionToLevel(10001, true);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 10f));
+			Game.Instance.CurrentLevel.LevelGiveUp(true);
+			Assert.Equal(1, SaveUtils.GetAttempts(10001));
+			Assert.Equal(0, SaveUtils.GetAttempts(501));
+		}
+
+		// L5: with every fire fly lit from the start there is nothing to collect: the solve button is open.
+		[Fact]
+		public void WithEveryFireFlyLitTheSolveButtonIsOpen()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(Array.ConvertAll(kFireFlyBoard, r => r.Replace('F', 'f')), 10, new ObjectiveData { Type = ObjectiveType.FireFly, Amount = 2 });
+			TouchSolveButton(level);
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("SolveHUD") != null, 2f));
+		}
+
 		[Fact]
 		public void OutOfMovesWithTheObjectivesMetThePlayerSolvesWithNoWayBack()
 		{
@@ -458,6 +482,23 @@ namespace BoldMoves.Tests
 			for (int i = 0; i < level.Board.Grid.Size; i++)
 				Assert.NotEqual(GameTileType.Item, level.Board.Grid.GetGameTileAt(i).Type);
 			Assert.True(RunRealTime(() => level.Goals.Match3ObjectivesComplete, 3f));
+		}
+
+		// L3: a controlled drop stops at its total: three new tiles bring one item when its Max is one.
+		[Fact]
+		public void ControlledDropsStopAtTheirMax()
+		{
+			StartGameToMap();
+			Level level = PlayBoard(new[] { "RYGBP", "GBPRY", "PRYGB", "YGRPR", "BBRBG" }, 10);
+			level.Data.SpawnTiles.Add(new SpawnData { Type = GameTileType.Item, Active = true, Max = 1, MaxAtOnce = 3 });
+			Game.Instance.RestartLevel(null);
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Level, 5f));
+			level = Game.Instance.CurrentLevel;
+
+			Swipe(level, 22, Vector2.right);
+
+			Assert.True(RunRealTime(() => Game.Instance.BoardSettled, 3f));
+			Assert.Equal(1, Enumerable.Range(0, 25).Count(i => level.Board.Grid.GetGameTileAt(i).Type == GameTileType.Item));
 		}
 
 		[Fact]

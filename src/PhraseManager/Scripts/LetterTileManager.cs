@@ -84,7 +84,7 @@ public class LetterTileManager {
         }
 
         // Add the guarenteed color letters
-        for (int i = 0; i < mColorMax; i++) {
+        for (int i = 0; i < mColorMax && fillLetters.Count > 0; i++) {
             int index = UnityEngine.Random.Range(0, fillLetters.Count);
             mDistributionLists[DistributionListType.Color].Add(fillLetters[index]);
             fillLetters.RemoveAt(index);

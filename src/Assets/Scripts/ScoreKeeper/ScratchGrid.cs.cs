@@ -89,7 +89,7 @@ public class ScratchGrid
   // move a tile around the grid
   public void MoveTile( ScratchTile st, int source, int target )
   {
-    if ( mTiles[target].Board != BoardTileType.Normal && mTiles[source].Board != BoardTileType.Normal ) return;
+    if ( mTiles[target].Board != BoardTileType.Normal || mTiles[source].Board != BoardTileType.Normal ) return;
     mTiles[source] = new ScratchTile();
     mTiles[target] = st;
   }
@@ -97,7 +97,7 @@ public class ScratchGrid
   // move a tile around the grid
   public void MoveTile( int source, int target )
   {
-    if ( mTiles[target].Board != BoardTileType.Normal && mTiles[source].Board != BoardTileType.Normal ) return;
+    if ( mTiles[target].Board != BoardTileType.Normal || mTiles[source].Board != BoardTileType.Normal ) return;
     var temp = mTiles[source];
     mTiles[source] = new ScratchTile();
     mTiles[target] = temp;

@@ -274,7 +274,9 @@ public partial class Level
 		Board.StopInput();
 		if (Source != LevelSource.Editor)
 		{
-			SaveUtils.SaveLevelResults(Data.ID, 0, 0);
+			// An event's level keeps its results under its index in the event (as SaveResults does).
+			Episode episode = EpisodeManager.Instance.Current;
+			SaveUtils.SaveLevelResults(Source == LevelSource.Episode && episode != null ? episode.GetLevelIndexBySequence(episode.GetLevelSequenceById(Data.ID)) : Data.ID, 0, 0);
 			LifeManager.Instance.UseLife();
 		}
 		DialogManager.Instance.Remove("SolveHUD");

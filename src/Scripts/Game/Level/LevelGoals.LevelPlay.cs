@@ -80,6 +80,14 @@ public partial class LevelGoals
 			return;
 		objective.Target = Mathf.Max(0, amount);
 		ShowCount(objective);
+		if (!objective.Complete)
+			return;
+		// Nothing left to collect: the objective is met; before the solve button is made it holds no lock.
+		mLevel.DropItemManager.ObjectiveMet(type);
+		if (mLevel.SolveButton != null)
+			mLevel.SolveButton.ObjectiveComplete(type);
+		else
+			Objectives.Remove(type);
 	}
 
 	/// One of an objective was collected; the last one unlocks its lock on the solve button.
@@ -190,6 +198,9 @@ public partial class LevelGoals
 			mClock -= 1f;
 			SecondsLeft--;
 		}
+		// Time past the end is not kept for seconds given again (FillMoves, RestartClock).
+		if (SecondsLeft <= 0)
+			mClock = 0f;
 		if (SecondsLeft <= 0 && Game.Instance.BoardSettled)
 			mLevel.OutOfMoves();
 	}

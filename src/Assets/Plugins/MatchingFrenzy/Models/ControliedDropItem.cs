@@ -53,8 +53,8 @@ public class ControlledDropItem
 	{
 		this.GrossMovesCount = 0;
 		this.NetMovesCount = 0;
-		this.GrossMovesCount = 0;
-		this.NetMovesCount = 0;
+		this.GrossTilesCount = 0;
+		this.NetTilesCount = 0;
 		this.Count = 0;
 		this.TotalCount = 0;
 	}
@@ -145,7 +145,7 @@ public class ControlledDropItem
 			return;
 		}
 		bool itemsDropped = false;
-		for (int i = 0; i < newDropCount; i ++)
+		for (int i = 0; i < newDropCount && this.TotalCount < this.Data.Max; i ++)
 		{
 			if (this.DropNewItem())
 			{

@@ -96,7 +96,11 @@ public class ParticleSystemManager
                         ParticleSystem[] pSystems = player.mParticleSystem.gameObject.GetComponentsInChildren<ParticleSystem>();
                         for (int i = 0; i < pSystems.Length; ++i)
                         {
-                            ApplyAttractor(pSystems[i], attractor);
+                            // the root emitter is among its children here: it was pulled above
+                            if (pSystems[i] != player.mParticleSystem)
+                            {
+                                ApplyAttractor(pSystems[i], attractor);
+                            }
                         }
                     }
                 }
