@@ -118,6 +118,7 @@ namespace BoldMoves.Tests
 			Assert.False(first.activeSelf);
 			Assert.Equal("ResourcePool", first.transform.parent.name);
 			Assert.Same(first, ResourceManager.Create("GameTile"));
+			Assert.Equal(Vector3.one, ResourceManager.Create("GameTile", Vector3.one).transform.position);
 
 			GameObject loose = ResourceManager.Create("Default");
 			Assert.Equal("Default", loose.name);

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,6 +9,24 @@ namespace BoldMoves.Tests
 {
 	public class ScreenTests : EngineTest
 	{
+		public override void Dispose()
+		{
+			Environment.SetEnvironmentVariable(Resources.kResourcesSetting, null);
+			base.Dispose();
+		}
+
+		/// Resources of the test's own (pairs of path and text), read in place of the game's until the test ends.
+		void OwnResources(params string[] pathsAndTexts)
+		{
+			string root = Path.Combine(DataFolder, "Resources");
+			for (int i = 0; i < pathsAndTexts.Length; i += 2)
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, pathsAndTexts[i])));
+				File.WriteAllText(Path.Combine(root, pathsAndTexts[i]), pathsAndTexts[i + 1]);
+			}
+			Environment.SetEnvironmentVariable(Resources.kResourcesSetting, root);
+		}
+
 		// S2: a dialog opens from its prefab, its button hides it back to the pool, it shows again
 		// as the same object, and Remove destroys it.
 		[Fact]
@@ -29,6 +49,7 @@ namespace BoldMoves.Tests
 
 			Assert.Same(dialog, DialogManager.Instance.Show("GenericDialog"));
 			Assert.True(dialog.gameObject.activeSelf);
+			Assert.True(DialogManager.Instance.ModalActive);
 
 			bool removed = false;
 			DialogManager.Instance.Remove("GenericDialog", () => removed = true);
@@ -36,6 +57,41 @@ namespace BoldMoves.Tests
 			Assert.True(removed);
 			Assert.True(dialog == null);
 			Assert.Null(DialogManager.Instance.GetActiveDialog("GenericDialog"));
+		}
+
+		// A dialog and a module kept in a subfolder open by their path.
+		[Fact]
+		public void DialogAndModuleInASubfolderOpenByTheirPath()
+		{
+			MakeCanvases();
+			OwnResources("Dialogs/Sub/Box.prefab", "{ \"name\": \"Box\", \"components\": [ { \"type\": \"DialogController\" } ] }",
+				"Dialogs/Sub/Part.prefab", "{ \"name\": \"Part\", \"components\": [ { \"type\": \"DialogModule\" } ] }");
+
+			DialogController box = DialogManager.Instance.Show("Sub/Box");
+			Assert.True(DialogManager.Instance.IsActiveUI("Sub/Box"));
+			Assert.NotNull(box.AddModule("Sub/Part", box.gameObject, Vector2.zero));
+		}
+
+		// A dialog never shown is made, inactive, on the dialogs' canvas; Show brings that one up.
+		[Fact]
+		public void ForceGetDialogMakesADialogNeverLoaded()
+		{
+			Transform ui = MakeCanvases();
+			DialogController dialog = DialogManager.Instance.ForceGetDialog("GenericDialog");
+			Assert.False(dialog.gameObject.activeSelf);
+			Assert.Same(dialog, DialogManager.Instance.Show("GenericDialog"));
+			Assert.Same(ui, dialog.transform.parent);
+		}
+
+		// HideAll puts every dialog back in the pool; a modal one no longer counts.
+		[Fact]
+		public void HideAllPutsTheDialogsBackInThePool()
+		{
+			MakeCanvases();
+			DialogManager.Instance.Show("GenericDialog");
+			DialogManager.Instance.HideAll();
+			Assert.False(DialogManager.Instance.IsActiveUI("GenericDialog"));
+			Assert.False(DialogManager.Instance.ModalActive);
 		}
 
 		[Fact]
@@ -109,6 +165,17 @@ namespace BoldMoves.Tests
 			Assert.Equal("Level", item.GetText());
 			Assert.Equal("QUIT", quit.text);
 			Assert.Equal("#Missing Key#", unknown.text);
+		}
+
+		// A blank line in the translation CSV is passed over.
+		[Fact]
+		public void TranslationCsvWithABlankLineLoads()
+		{
+			OwnResources("Lines.csv", "Language,English\n\nui_quit,Quit\n");
+			var parser = new DataParser("Lines");
+			Assert.True(parser.LoadCSV());
+			parser.Language = "English";
+			Assert.Equal("Quit", parser.TokenFromKey("ui_quit"));
 		}
 
 		// S8: a binding copies a property of its dialog into the UI, on start and on refresh.

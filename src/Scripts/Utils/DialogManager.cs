@@ -153,7 +153,7 @@ public class DialogManager
             return false;
         }
 
-        mLoadedDialogs.Add( obj.name, obj );
+        mLoadedDialogs.Add( i_name, obj );
         return true;
     }
 
@@ -171,7 +171,7 @@ public class DialogManager
             return false;
         }
 
-        mLoadedModules.Add( obj.name, obj );
+        mLoadedModules.Add( name, obj );
         return true;
     }
 
@@ -269,6 +269,7 @@ public class DialogManager
             }
 
             mInactiveDialogs.Remove( name );
+            mModalCount += dialog.Modal ? 1 : 0;
             mActiveDialogs.Add( name, dialog );
             dialog.gameObject.SetActive( true );
 
@@ -553,9 +554,9 @@ public class DialogManager
     /// </summary>
     public void HideAll()
     {
-        foreach ( var item in mActiveDialogs.Values )
+        foreach ( string name in new List<string>( mActiveDialogs.Keys ) )
         {
-            item.Exit( false );
+            Hide( name );
         }
     }
 
@@ -564,9 +565,9 @@ public class DialogManager
     /// </summary>
     public void RemoveAll()
     {
-        foreach ( var item in mActiveDialogs.Values )
+        foreach ( string name in new List<string>( mActiveDialogs.Keys ) )
         {
-            item.Exit( true );
+            Remove( name );
         }
     }
 
@@ -712,9 +713,13 @@ public class DialogManager
         if ( mInactiveDialogs.ContainsKey( name ) )
             return mInactiveDialogs[name];
 
+        if ( !mLoadedDialogs.ContainsKey( name ) && !LoadDialogController( name ) )
+            return null;
+
         GameObject go = UnityEngine.Object.Instantiate<GameObject>( mLoadedDialogs[name] );
         go.name = name;
         go.SetActive( false );
+        go.transform.SetParent( UIParent, false );
 
         DialogController dc = go.GetComponent<DialogController>();
         if ( dc == null )

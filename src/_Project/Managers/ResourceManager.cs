@@ -234,7 +234,7 @@ public class ResourceManager
     void LoadDefaults()
     {
         mDefaultObject = Resources.Load("Game/Objects/Default") as GameObject;
-        mDefaultSprite = Resources.Load("Game/Sprites/Default") as Sprite;
+        mDefaultSprite = Resources.Load<Sprite>("Game/Sprites/Default");
         mDefaultMaterial = Resources.Load("Game/Materials/Default") as Material;
     }
 
@@ -328,7 +328,10 @@ public class ResourceManager
         // Instance is in the pool so grab it from there.
         if (mPools.ContainsKey(name))
         {
-            return mPools[name].GetItem();
+            GameObject pooled = mPools[name].GetItem();
+            if (pooled != null)
+                pooled.transform.position = pos;
+            return pooled;
         }
 
         // If we dont have it in the pool, but we have it loaded.

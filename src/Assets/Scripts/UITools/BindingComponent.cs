@@ -184,14 +184,14 @@ public class BindingComponent : MonoBehaviour
             case "Color":
                 {
                     Color color = (Color)DataProperty.GetValue(mViewModel, null);
-                    mStringValue = text.color.ToString();
+                    mStringValue = color.ToString();
                     if(text.color != color)
                         text.color = color;
                 }
                 break;
             case "Material":
                 {
-                    text.material = null;
+                    text.material = (Material)DataProperty.GetValue(mViewModel, null);
                 }
                 break;
             default:
@@ -270,7 +270,7 @@ public class BindingComponent : MonoBehaviour
                 {
                     float value = (float)DataProperty.GetValue(mViewModel, null);
                     mStringValue = value.ToString();
-                    if(value != trans.anchorMax.x)
+                    if(value != trans.anchorMax.x || value != trans.anchorMin.x)
                     {
                         trans.anchorMax = new Vector2(value, trans.anchorMax.y);
                         trans.anchorMin = new Vector2(value, trans.anchorMin.y);
@@ -316,7 +316,7 @@ public class BindingComponent : MonoBehaviour
                 break;
             case "Material":
                 {
-                    img.material = null;
+                    img.material = (Material)DataProperty.GetValue(mViewModel, null);
                 }
                 break;
             case "FillAmount":

@@ -81,8 +81,9 @@ public class DataParser {
 
 			if (mKeyValues.ContainsKey(languageKey)) {
 				Debug.LogError("Dic already contains Key: " + languageKey);
+			} else {
+				mKeyValues.Add(languageKey, valueData);
 			}
-			mKeyValues.Add(languageKey, valueData);
 		}
 	}
 
@@ -192,6 +193,9 @@ public class DataParser {
 			using (var stream = new StreamReader(new MemoryStream(asset.bytes))) {
 				while (!stream.EndOfStream) {
 					string line = stream.ReadLine();
+					if (line == string.Empty) {
+						continue;
+					}
 					string key = null;
 					List<string> row = new List<string>();
 
