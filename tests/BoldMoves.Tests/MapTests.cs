@@ -207,6 +207,58 @@ namespace BoldMoves.Tests
 			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Episode, 3f));
 		}
 
+		// The HUD shown again, back from the event's map, still hears of the event's end: its alert goes.
+		[Fact]
+		public void TheHudBackFromTheEventMapDropsTheAlertWhenTheEventEnds()
+		{
+			PublishEvent(EpisodeType.Completion);
+			StartAndPlay();
+			ShowEventMap();
+			Assert.True(ButtonAt("MapHUD", "TopContent/BackToMap").Press());
+			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map && DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD") is MapHudController h && h.EpisodeAlertButton.activeSelf, 10f));
+			MapHudController hud = DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD");
+			EpisodeManager.Instance.ForceEndCurrentEpisode();
+			Assert.False(hud.EpisodeAlertButton.activeSelf);
+		}
+
+		// M2: a past event's archive holds the quotes of its own levels, not of the level after them.
+		[Fact]
+		public void APastEventsArchiveHoldsOnlyItsLevelsQuotes()
+		{
+			var episodes = new EpisodesData { Version = 2 };
+			episodes.InitializeLists();
+			episodes.Calendar.Add(new EpisodeSchedule(1, TimeKeeper.UtcDay - 5) { Duration = 2, LevelCount = 3 });
+			episodes.Pairs.Add(new EpisodeQuotePairing(10003, 3, 1));
+			episodes.Pairs.Add(new EpisodeQuotePairing(10004, 4, 2));
+			Publish("Episodes.json", episodes);
+			StartGame();
+			Assert.Equal(new long[] { 3 }, EpisodeManager.Instance.Archive[1].Quotes.Keys);
+		}
+
+		// A beaten level replayed to no score stays beaten.
+		[Fact]
+		public void ABeatenLevelReplayedToNoScoreStaysBeaten()
+		{
+			StartGame();
+			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
+			Game.Instance.Progress.SaveLevelProgress(1, 0, 0, false);
+			Assert.True(Game.Instance.Progress.GetMarkerForLevel(1).Complete);
+		}
+
+		// The map's quote panel: quotes asked for while others fade in or out leave only the last one.
+		[Fact]
+		public void TheMapQuotePanelKeepsOnlyTheLastQuoteAskedFor()
+		{
+			StartGame();
+			var panel = (MapQuoteController)DialogManager.Instance.Show("MapQuoteDialog");
+			List<ProgressPoint> levels = Game.Instance.Progress.Markers.Where(m => m.Type == MapMarkerType.Normal).ToList();
+			foreach (int i in new[] { 0, 1, 0, 2 })
+				panel.ShowQuote(levels[i]);
+			RunRealTime(() => false, 1f);
+			Assert.Single(panel.Content.GetComponentsInChildren<MapQuoteModuleController>());
+			Assert.Equal(levels[2].Id, panel.Content.GetComponentInChildren<MapQuoteModuleController>().Level);
+		}
+
 		[Fact]
 		public void AMarathonLevelDoneInTheRunShowsItsResult()
 		{
@@ -234,13 +286,14 @@ namespace BoldMoves.Tests
 			RunRealTime(() => false, 1f);
 			Assert.False(DialogManager.Instance.IsActiveUI("MarathonLevelCompleteDialog"));
 
-			// The reward asks for the whole run; a lost level starts the run over.
+			// The reward asks for the whole run; a lost level starts the run over: none is its last done.
 			Touch(map.Reward);
 			EpisodeMessageController message = DialogManager.Instance.GetActiveDialog<EpisodeMessageController>("EpisodeMessageDialog");
 			Assert.Equal("Complete all the levels without losing a life to receive the reward!", message.Message.text);
 			Assert.Equal("SPRING\nEVENT", message.EventTitle.text);
 			EpisodeManager.Instance.ProcessLevelFail();
 			Assert.False(episode.GetLevel(10001).Complete);
+			Assert.Equal(0, episode.Progress.LastCompleted);
 		}
 
 		// M2: with every level of the event won, its map gives the prize once: the reward dialog shows

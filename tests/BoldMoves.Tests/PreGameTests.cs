@@ -72,7 +72,7 @@ namespace BoldMoves.Tests
 		}
 
 		// In the level, QUIT asks first: the back key keeps playing, giving up costs a life and goes
-		// back to the map.
+		// back to the map, once however often it is tapped.
 		[Fact]
 		public void QuittingALevelAsksFirstAndCostsALife()
 		{
@@ -94,9 +94,16 @@ namespace BoldMoves.Tests
 			Assert.True(ButtonAt("GameHUD", "Top/QuitButton").Press());
 			quit = DialogManager.Instance.GetActiveDialog<QuitConfirmController>("QuitConfirmDialog");
 			Assert.True(RunRealTime(() => quit.IsEntered, 3f));
-			Assert.True(quit.transform.Find("Content/QuitButton").GetComponent<UnityEngine.UI.Button>().Press());
+			// A second tap while the heart breaks gives up no more.
+			int gaveUp = 0;
+			System.Action giveUp = quit.GiveUpAction;
+			quit.GiveUpAction = () => { gaveUp++; giveUp(); };
+			UnityEngine.UI.Button giveUpButton = quit.transform.Find("Content/QuitButton").GetComponent<UnityEngine.UI.Button>();
+			Assert.True(giveUpButton.Press());
+			giveUpButton.Press();
 			Assert.True(RunRealTime(() => Game.Instance.CurrentState == GameState.Map && DialogManager.Instance.IsActiveUI("MapHUD"), 10f));
 			Assert.Equal(4, Inventory.Instance.CountOf(RCRID.Life));
+			Assert.Equal(1, gaveUp);
 		}
 
 		// Out of lives, PLAY offers more lives instead of the level.

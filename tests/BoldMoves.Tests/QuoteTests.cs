@@ -150,5 +150,18 @@ namespace BoldMoves.Tests
 			Assert.False(thumbnails[1].Loaded);
 			Assert.True(thumbnails[1].LoadingImage.activeSelf);
 		}
+
+		// A card given another quote while its picture loads gets the new quote's picture.
+		[Fact]
+		public void CardGivenAnotherQuoteWhileLoadingGetsItsPicture()
+		{
+			BeatLevelsAndRestart(1, 2);
+			var journal = (QuoteBrowserController)DialogManager.Instance.Show("QuoteBrowserDialog");
+			QB_ThumbnailController card = journal.ThumbnailContainer.GetComponentInChildren<QB_ThumbnailController>();
+			card.SetData(2L);
+			card.LoadCard();
+			Assert.True(RunRealTime(() => card.Loaded, 10f));
+			Assert.NotNull(card.CardImg.sprite);
+		}
 	}
 }

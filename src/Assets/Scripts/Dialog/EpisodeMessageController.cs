@@ -104,7 +104,7 @@ public class EpisodeMessageController : DialogController
         const float TITLE_MARGIN = 100f;
         float tm = TITLE_MARGIN; 
 
-        if (title.Contains("\n"))
+        if (FormatTitle(title).Contains("\n"))
         {
             tm += 40f;
             RectTransform textRect = Message.GetComponent<RectTransform>();

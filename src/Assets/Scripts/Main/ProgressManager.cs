@@ -220,7 +220,7 @@ public partial class ProgressManager
 		SaveUtils.SaveLevelResults(levelId, score, stars);
 		mUnsentScores[levelId.ToString()] = SaveUtils.GetLevelSaveData(levelId).Score;
 		if (mLevelMarkers.ContainsKey(levelId))
-			mLevelMarkers[levelId].Complete = score > 0;
+			mLevelMarkers[levelId].Complete = SaveUtils.GetAlreadyBeat(levelId);
 		// A beaten level's quote goes into the journal at once.
 		if (score > 0 && GetLevelPhrase(levelId) != 0)
 			QuoteManager.Instance.GetQuoteById(GetLevelPhrase(levelId)).Complete = true;

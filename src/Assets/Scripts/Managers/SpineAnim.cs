@@ -23,13 +23,15 @@ public class SpineAnim : MonoBehaviour
 		}
 	}
 
-	/// Plays an animation; a one-shot one calls onComplete when it ends. Speed is its time scale.
+	/// Plays an animation; a one-shot one calls onComplete when it ends (not when the one it replaces
+	/// ends). Speed is its time scale.
 	public void PlayAnimation(string animation, bool loop, Action onComplete = null, float speed = 1f)
 	{
-		mOnComplete = onComplete;
+		mOnComplete = null;
 		Skeleton.timeScale = speed;
 		Skeleton.loop = loop;
 		Skeleton.AnimationName = animation;
+		mOnComplete = onComplete;
 	}
 
 	private void HandleEnd(Spine.AnimationState state, int trackIndex)

@@ -45,7 +45,7 @@ public class EpisodeArchive
 
     void GetQuotesForOccurance(int IndexOfset, int levelCount)
     {
-        for (int i = (IndexOfset + 1); i <= (IndexOfset + 1 + levelCount); ++i)
+        for (int i = (IndexOfset + 1); i < (IndexOfset + 1 + levelCount); ++i)
         {
             long quote = EpisodeManager.Instance.GetQuoteForLevelIndex(i);
             if (quote == 0)

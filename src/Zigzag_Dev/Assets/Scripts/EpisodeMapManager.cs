@@ -77,6 +77,7 @@ public class EpisodeMapManager : MonoBehaviour
         Vector3 wPos = cam.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0));//screen to world
         for (int i= 0; i < Levels.Count; ++i)
         {
+            if (Levels[i] == null) { continue; }//a marker without its level was destroyed
             CircleCollider2D col  = Levels[i].CircCol;//get the bounds for this marker
             if (col.OverlapPoint(new Vector2(wPos.x, wPos.y)))
             {

@@ -283,6 +283,7 @@ public class MapQuoteModuleController : DialogController
 	public void Show()
 	{
 		if (mStates.CurrentState == "Hiding") {
+			mStates.ForceSetState("Showing");
 			foreach (AnimateAlpha anim in FadeContent.GetComponents<AnimateAlpha>()) {
 				Destroy(anim);
 			}
@@ -293,8 +294,6 @@ public class MapQuoteModuleController : DialogController
 			FadeContent.SetActive(true);
 			EndShow();
 		}
-
-		mStates.ForceSetState("Showing");
 	}
 
 	public void Hide()
@@ -321,7 +320,7 @@ public class MapQuoteModuleController : DialogController
 		mStates.ForceSetState("Hidden");
 		FadeContent.SetActive(false);
 
-		mParent.EndHide();
+		mParent.EndHide(this);
 	}
 
 	void EndShow()

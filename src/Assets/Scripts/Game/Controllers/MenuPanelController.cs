@@ -439,7 +439,9 @@ public class MenuPanelController : DialogController
 		if (!mLockInputs) {
 			SlideToHide();
 
-			Game.Instance.CurrentMapManager.ModalUnlock();
+			if (Game.Instance.CurrentMapManager != null) {
+				Game.Instance.CurrentMapManager.ModalUnlock();
+			}
 		}
 	}
 }

@@ -97,9 +97,9 @@ public class QB_QuoteCardController : DialogController
     public virtual void FinishedCardLoad(long quoteID) 
     {
         if (Loaded) {return;}
-        Loaded = true;
-
         if (LoadingImage == null || quoteID != QuoteID) {return;}
+
+        Loaded = true;
 
         string filename = "QuoteCard_" + pImageSize + "_" + QuoteID.ToString() + ".jpg";
 

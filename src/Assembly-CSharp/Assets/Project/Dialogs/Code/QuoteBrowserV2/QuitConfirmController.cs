@@ -11,6 +11,7 @@ public class QuitConfirmController : DialogController {
     public System.Action GiveUpAction;
 
     bool mRestarting;
+    bool mClosing;      // give up or keep playing was chosen: later taps do nothing
 
     public GameObject InfiniteLivesImg;
     bool mInfinite;
@@ -56,6 +57,7 @@ public class QuitConfirmController : DialogController {
     public override void Enter()
     {
         Logger.Log("Enter quit confirm");
+        mClosing = false;
         SlideUp(Content, 1100.0f, 0.75f, Entered, 0.2f, EaseType.EaseOutQuint);
         Fade(Darken, 0.0f, 0.75f, 0.3f, null, 0.2f, EaseType.EaseOutSine);
 
@@ -110,6 +112,11 @@ public class QuitConfirmController : DialogController {
     }
 
     public void HandleQuitButton(){
+        if (mClosing) {
+            return;
+        }
+        mClosing = true;
+
         if (mInfinite) {
             DialogManager.Instance.Remove("QuitConfirmDialog", GiveUpAction);
         }
@@ -143,6 +150,11 @@ public class QuitConfirmController : DialogController {
     }
 
     public void HandleContinueButton() {
+        if (mClosing) {
+            return;
+        }
+        mClosing = true;
+
         DialogManager.Instance.Remove("QuitConfirmDialog");
 
         if (mRestarting) {

@@ -30,7 +30,7 @@ public class EpisodeProgressData : DataFile
 			int last = 0; 
             foreach (EpisodeLevelRecord record in this.LevelProgress.Values)
             {
-                if (!LevelProgress.ContainsKey(last.ToString()))
+                if (record.Score > 0 && !LevelProgress.ContainsKey(last.ToString()))
                 {
                     last = record.Index;
                 }else if (record.Score > 0 && record.Index > last)

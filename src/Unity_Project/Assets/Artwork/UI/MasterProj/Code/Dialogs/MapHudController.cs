@@ -75,8 +75,6 @@ public class MapHudController : DialogController
 		EpisodeAlertButton.SetActive( false );
 		BackToMap.SetActive(false);
 		
-		Signal.AddListener( SigType.EpisodeRefresh , SetEpisodeContent );
-		
 		return true;
 	}
 	
@@ -84,6 +82,8 @@ public class MapHudController : DialogController
 	{
 		base.Enter();
 	
+		Signal.AddListener( SigType.EpisodeRefresh , SetEpisodeContent );
+		
 		SetSlices();
 			
 		Wait.For( 0.15f , () =>
@@ -289,6 +289,7 @@ public class MapHudController : DialogController
 		else
 		{
 			Logger.Log( "Error: The event Alert does not have its Alert Script attached." , Logger.Level.WARN , LogTag.Episodes );
+			Destroy( newEvent );
 			TerminateAlert();
 		}
 	}

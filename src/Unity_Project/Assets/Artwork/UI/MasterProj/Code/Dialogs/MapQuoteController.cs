@@ -65,8 +65,7 @@ public class MapQuoteController : DialogController
 			}
 			return;
 		}
-		else if ( CurrentQuote != null 
-			&& CurrentQuote.State == "Visible" )
+		else if ( ShowingQuote )
 		{
 			TransitionQuote = CurrentQuote;
 			TransitionQuote.Hide();
@@ -105,10 +104,13 @@ public class MapQuoteController : DialogController
 		TransitionQuote.Hide();
 	}
 	
-	public void EndHide()
+	public void EndHide( MapQuoteModuleController quote )
 	{
-		DialogManager.Instance.RemoveModuleOld( TransitionQuote, this );
-		TransitionQuote = null;
+		DialogManager.Instance.RemoveModuleOld( quote, this );
+		if ( TransitionQuote == quote )
+		{
+			TransitionQuote = null;
+		}
 	}
 	
 	public void EndShow()
