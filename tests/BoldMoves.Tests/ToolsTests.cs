@@ -296,6 +296,26 @@ namespace BoldMoves.Tests
 			Assert.False(DataManager.Instance.FileCheckedOut(DataType.Levels));
 		}
 
+		// T1: an upload that fails (the server gone) keeps the changes to upload, and the next one publishes them.
+		[Fact]
+		public void AFailedUploadKeepsTheChangesForTheNext()
+		{
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "CheckedOut");
+			Press(editor, "EditView/EditButtons/AddLevelButton");
+			Press(editor, "SaveButton");
+			StopServer();
+			Press(editor, "UploadButton");
+			Assert.Equal(ColorStatus.Warning, editor.SaveStatus);
+			Assert.Equal(new[] { "u" }, LevelEditor.Instance.DirtyPacks);
+
+			StartServer();
+			Press(editor, "UploadButton");
+			Assert.Equal(ColorStatus.Transparent, editor.SaveStatus);
+			Assert.Single(Directory.GetFiles(Path.Combine(ServerState, "cdn", "Data"), "LevelsPack_u_*.json"));
+		}
+
 		// T1: a new event pack needs a tag that is neither a number nor taken; made, the editor opens it
 		// and its levels go into it.
 		[Fact]
@@ -346,6 +366,37 @@ namespace BoldMoves.Tests
 			Assert.Null(DialogManager.Instance.GetActiveDialog("SelectEventEditorDialog"));
 			Assert.Equal("LevelsPack: Autumn", Areas(editor)[0].AreaTitle.text);
 			Assert.Equal(new[] { "Autumn 1" }, Names(Areas(editor)[0]));
+		}
+
+		// T1: the editor opens again on the event pack last opened: a level added goes into it; a level
+		// restored from its backup (kept when another is pasted over it) is a change to upload.
+		[Fact]
+		public void EditorOpensAgainOnTheEventPackWhereLevelsAreAddedAndRestored()
+		{
+			CompleteTheLevels("Autumn");
+			StartGame();
+			ChapterEditorController editor = OpenChapterEditor();
+			Press(editor, "CheckedOut");
+			Press(editor, "EpisodeModeButton");
+			Press(editor, "EpisodeView/EpisodeButtons/ChooseEpisodeButton");
+			Press(Active<SelectEventEditorController>("SelectEventEditorDialog"), "Panel/Content/Autumn");
+			Press(editor, "CloseButton");
+
+			editor = OpenChapterEditor();
+			Press(editor, "EpisodeView/EpisodeButtons/AddEpisodeLevelButton");
+			ChapterAreaModuleController pack = Areas(editor)[0];
+			Assert.Equal(new[] { "Autumn 1", "New" }, Names(pack));
+			Assert.Equal(2, LevelEditor.Instance.PacksInMemory["Autumn"].LevelsList.Count);
+
+			ChooseOption(pack.MarkerThumbnails[0], "Copy");
+			ChooseOption(pack.MarkerThumbnails[1], "Paste");
+			Press(editor, "SaveButton");
+			Press(editor, "UploadButton");
+			Assert.Equal(new[] { "Autumn 1", "Autumn 1" }, Names(pack));
+			ChooseOption(pack.MarkerThumbnails[1], "Restore");
+			Assert.Equal(new[] { "Autumn 1", "New" }, Names(pack));
+			Assert.Equal(new[] { "Autumn" }, LevelEditor.Instance.DirtyPacks);
+			Assert.Equal(ColorStatus.Error, editor.SaveStatus);
 		}
 
 		// T4: levels touched in the editor's autoplay mode join the batch with the play count set in

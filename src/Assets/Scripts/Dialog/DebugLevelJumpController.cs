@@ -47,7 +47,7 @@ public class DebugLevelJumpController : DialogController
     {
         base.Exit(terminate);
 
-        Fade(Darken.gameObject, 0, 0, .3f);
+        Fade(Darken.gameObject, .75f, 0, .3f);
         EpisodeManager.Instance.ParseCurrentAndUpcoming();
         if (Game.Instance.CurrentState == GameState.Map)
         {

@@ -65,7 +65,7 @@ public class DebugTimeController : DialogController
     {
         base.Exit(terminate);
 
-        Fade(Darken.gameObject, 0, 0, .3f);
+        Fade(Darken.gameObject, .75f, 0, .3f);
         EpisodeManager.Instance.ParseCurrentAndUpcoming();
         if (Game.Instance.CurrentState == GameState.Map)
         {

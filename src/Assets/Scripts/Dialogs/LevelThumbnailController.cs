@@ -249,6 +249,8 @@ public class LevelThumbnailController : DialogController
 
 	private GameTileType GetColor()
 	{
+		if (colors.Count == 0)
+			return GameTileType.None;
 		return colors[UnityEngine.Random.Range(0, colors.Count)];
 	}
 

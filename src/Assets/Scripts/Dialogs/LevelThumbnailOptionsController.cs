@@ -83,7 +83,7 @@ public class LevelThumbnailOptionsController : DialogController
 				buttons.Add(new LevelOption("Play", PlayLevel));
                 buttons.Add(new LevelOption("Edit", EditLevel));
                 buttons.Add(new LevelOption("Deselect", DeselectLevel));
-                buttons.Add(new LevelOption("Copy", PlaceHolder));
+                buttons.Add(new LevelOption("Copy", CopyLevel));
                 if (backupDataPack != null && backupDataPack.GetIndexByID(Id) >= 0)
                 {
                     buttons.Add(new LevelOption("Restore", PlaceHolder));

@@ -126,7 +126,7 @@ public class Globals {
               Logger.Log("Error! Pool is not returning the proper list of pooled tiles!", Logger.Level.WARN);
             else
               pooled[i].AddComponent<TileLockIndicator>();
-          } else {
+          } else if (pooled[i] != null) {
             var indicator = pooled[i].GetComponent<TileLockIndicator>();
             UnityEngine.Object.Destroy(indicator);
           }

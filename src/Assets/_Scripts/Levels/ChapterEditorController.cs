@@ -637,7 +637,9 @@ public class ChapterEditorController : DialogController
 		{
 			int index = LevelEditor.Instance.PacksInMemory[thumb.PackName].GetIndexByID(thumb.Data.ID);
 			LevelEditor.Instance.PacksInMemory[thumb.PackName].LevelsList[index] = Utils.CopySerializableObject<LevelData>(thumb.Data);
+			LevelEditor.Instance.MarkPackForDirty(thumb.PackName);
 		}
+		SaveStatus = ColorStatus.Error;
 	}
 
 	public void UpdateAllPlayCounts()
@@ -717,6 +719,7 @@ public class ChapterEditorController : DialogController
 		}
 
 		TearDownExistingAreas();
+		CurrentPack = tag;
 		float runningTotal = 0;
 		LevelsPackData data;
 		if(LevelEditor.Instance.PacksInMemory.ContainsKey(tag))
@@ -922,8 +925,15 @@ public class ChapterEditorController : DialogController
 				//For each dirty pack...
 				string pack = LevelEditor.Instance.DirtyPacks[i];
 				int version = Game.Instance.FullLevelsData.PackInfo[pack].Version;
-				DataManager.Instance.SerializeAndSaveInstance(DataType.LevelsPack, LevelEditor.Instance.PacksInMemory[pack], pack, version, true);
+				if(!DataManager.Instance.SerializeAndSaveInstance(DataType.LevelsPack, LevelEditor.Instance.PacksInMemory[pack], pack, version, true))
+				{
+					return;
+				}
 			}
+		}
+		else
+		{
+			return;
 		}
 
 		//Clear the dirty flag

@@ -110,6 +110,8 @@ public class MinInfoController : DialogController
         builder4.AppendLine("ID: " + GameUtils.AccountString() + (Globals.BadDeviceAccountFlag?" !BAD!":string.Empty));
         if (Globals.BadDeviceAccountFlag) {
             RightLabel.color = Color.red;
+        } else {
+            RightLabel.color = Color.white;
         }
         RightLabel.text = builder4.ToString();
         RightShadow.text = builder4.ToString();
