@@ -192,7 +192,7 @@ namespace BoldMoves.Tests
 		[Fact]
 		public void AQuoteSharedInAnEarlierRunCountsForTheRatePrompt()
 		{
-			Publish("Data/Rate.json", "{ \"Version\": 2, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"SharedQuotePersistent\": 1 } } ] }");
+			Publish("Rate.json", Newtonsoft.Json.Linq.JObject.Parse("{ \"Version\": 2, \"Conditions\": [ { \"ID\": 3, \"Criteria\": { \"SharedQuotePersistent\": 1 } } ] }"));
 			StartGameToMap();
 			RateAppManager.Instance.ShowRateAppPrompt();
 			Assert.True(FindButton("RateFirstDialog/Content/YesButton").Press());
