@@ -124,6 +124,13 @@ namespace BoldMoves.Tests
 			return Find(dialog, path).GetComponent<Button>().Press();
 		}
 
+		/// The HUD's gems open the shop; true once it lists its items within the seconds given.
+		static bool ShopOpensAndFills(float seconds)
+		{
+			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
+			return RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, seconds);
+		}
+
 		// E2: the HUD's gems open the shop, which loads its pack and lists its items; a gem pack sold
 		// for money is declined by the app store: the failure names it, and the shop stays open.
 		[Fact]
@@ -131,8 +138,7 @@ namespace BoldMoves.Tests
 		{
 			StartGame();
 			ShowMap(0);
-			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+			Assert.True(ShopOpensAndFills(10f));
 			Assert.Equal("$0.99", Find("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/Price").GetComponent<Text>().text);
 
 			Assert.True(Press("ShopDialog", "Content/Scroll/ScrollContent/SHOP_Item/BuyButton"));
@@ -151,14 +157,12 @@ namespace BoldMoves.Tests
 		{
 			StartGame();
 			ShowMap(0);
-			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+			Assert.True(ShopOpensAndFills(10f));
 
 			StopServer();
 			RestartGame();
 			ShowMap(0);
-			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 10f));
+			Assert.True(ShopOpensAndFills(10f));
 		}
 
 		// E2: a shop whose items show no store art needs no pack: it fills at once.
@@ -168,8 +172,7 @@ namespace BoldMoves.Tests
 			Publish("Data/Shop.json", Shipped("Shop.json").Replace("\"Version\": 1", "\"Version\": 2").Replace("shop_gems_10.png", "none").Replace("shop_gems_30.png", "none"));
 			StartGame();
 			ShowMap(0);
-			Assert.True(Press("MapHUD", "TopContent/TopRight/GemsModule/AddGems"));
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog("ShopDialog")?.GetComponentInChildren<SHOP_ModuleController>() != null, 3f));
+			Assert.True(ShopOpensAndFills(3f));
 		}
 
 		// E3: the daily gift's interrupt opens the menu where it is not up (before PLAY); what waits

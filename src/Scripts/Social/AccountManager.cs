@@ -637,7 +637,9 @@ public class AccountManager
 
     private void QueueRequest(ServerRequest request)
     {
-        if(mCurrentRequest != request && mCurrentRequest.Type == request.Type && request.Type != Restful.eRequestType.PURCHASE && request.Type != Restful.eRequestType.MANIFEST && request.Type != Restful.eRequestType.LEADERBOARD)
+        // a purchase, a manifest file or a leaderboard range is a request of its own: it is never merged
+        bool mergeable = request.Type != Restful.eRequestType.PURCHASE && request.Type != Restful.eRequestType.MANIFEST && request.Type != Restful.eRequestType.LEADERBOARD;
+        if(mergeable && mCurrentRequest != request && mCurrentRequest.Type == request.Type)
         {
             Logger.Log("The current Request is of the same type.", Logger.Level.RELEASE, LogTag.Server);
             mCurrentRequest.AddCallbacks(request);
@@ -645,7 +647,7 @@ public class AccountManager
         }
         for(int i = 0; i < RequestQueue.Count; i++)
         {
-            if(request.Type == RequestQueue[i].Type && request.Type != Restful.eRequestType.PURCHASE && request.Type != Restful.eRequestType.MANIFEST && request.Type != Restful.eRequestType.LEADERBOARD)
+            if(mergeable && request.Type == RequestQueue[i].Type)
             {
                 Logger.Log("A requst of " + request.Type + " is allready in the Queue.", Logger.Level.RELEASE, LogTag.Server);
                 RequestQueue[i].AddCallbacks(request);

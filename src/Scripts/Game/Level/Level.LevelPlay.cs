@@ -254,12 +254,18 @@ public partial class Level
 		{
 			// The event keeps its levels' results under their index in the event (EpisodeLevel).
 			Episode episode = EpisodeManager.Instance.Current;
-			int index = episode.GetLevelIndexBySequence(episode.GetLevelSequenceById(Data.ID));
+			int index = IndexInEvent(episode);
 			SaveUtils.SaveLevelResults(index, CurrentScore, stars);
 			if (episode.IsMarathon)
 				episode.RecordMarathonLevel(index, CurrentScore, stars);
 		}
 		Signal.Send(SigType.LevelComplete, Data.ID);
+	}
+
+	/// This level's index in the event, which its results are kept under.
+	int IndexInEvent(Episode episode)
+	{
+		return episode.GetLevelIndexBySequence(episode.GetLevelSequenceById(Data.ID));
 	}
 
 	/// The level is lost: the player quit (quit) or failed. The try counts, a life is spent and
@@ -276,7 +282,7 @@ public partial class Level
 		{
 			// An event's level keeps its results under its index in the event (as SaveResults does).
 			Episode episode = EpisodeManager.Instance.Current;
-			SaveUtils.SaveLevelResults(Source == LevelSource.Episode && episode != null ? episode.GetLevelIndexBySequence(episode.GetLevelSequenceById(Data.ID)) : Data.ID, 0, 0);
+			SaveUtils.SaveLevelResults(Source == LevelSource.Episode && episode != null ? IndexInEvent(episode) : Data.ID, 0, 0);
 			LifeManager.Instance.UseLife();
 		}
 		DialogManager.Instance.Remove("SolveHUD");
