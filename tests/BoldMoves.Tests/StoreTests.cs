@@ -221,7 +221,7 @@ namespace BoldMoves.Tests
 			StartGame();
 			Game.Instance.Progress.SaveLevelProgress(1, 500, 2, false);
 			SaveUtils.SetRetTutSeen(true);
-			SaveUtils.SetDaySteak(3);
+			SaveUtils.SetDayStreak(3);
 			SaveUtils.SetLastClaimDay(TimeKeeper.LocalDay - 3);
 			SaveUtils.SetLastCheckedDay(TimeKeeper.LocalDay - 3);
 			RestartGame();

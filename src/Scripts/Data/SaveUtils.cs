@@ -209,7 +209,7 @@ public static class SaveUtils
 
 	#region Retention
 	public static int GetDayStreak() { return GetInt(Static, "Retention", "DayStreak"); }
-	public static void SetDaySteak(int streak) { SetInt(Static, "Retention", "DayStreak", streak); }
+	public static void SetDayStreak(int streak) { SetInt(Static, "Retention", "DayStreak", streak); }
 	public static int GetRetStrikes() { return GetInt(Static, "Retention", "Strikes"); }
 	public static void SetRetStrikes(int strikes) { SetInt(Static, "Retention", "Strikes", strikes); }
 	public static int GetLastCheckedDay() { return GetInt(Static, "Retention", "LastCheckedDay"); }

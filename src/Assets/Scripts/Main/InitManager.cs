@@ -87,7 +87,7 @@ public class InitManager : MonoBehaviour
             if(mInitComplete)
             {
                 Game.Instance.FinishInitialization();
-                mLoadScreen.AllowInteractible();
+                mLoadScreen.AllowInteractable();
                 PrintLog();
                 mInitializing = false;
             }
@@ -177,7 +177,7 @@ public class InitManager : MonoBehaviour
         while ( mLogInComplete == false)
         { yield return null; }
 
-        StartCoroutine(InitializeDataAndResouces());
+        StartCoroutine(InitializeDataAndResources());
 
         while (mDataAndResourcesInitialized == false)
         { yield return null; }
@@ -238,7 +238,7 @@ public class InitManager : MonoBehaviour
         yield return null;
     }
 
-    private IEnumerator InitializeDataAndResouces()
+    private IEnumerator InitializeDataAndResources()
     {
         Logger.Log("Initializing Data and Resources.");
         mDataAndResourcesInitialized = false;

@@ -114,7 +114,7 @@ public class RetentionManager {
 	private int pDayStreak = -1;
 	public int DayStreak {
 		get { if(pDayStreak == -1) { pDayStreak = SaveUtils.GetDayStreak(); } return pDayStreak; }
-		private set { pDayStreak = value; SaveUtils.SetDaySteak(pDayStreak); }
+		private set { pDayStreak = value; SaveUtils.SetDayStreak(pDayStreak); }
 	}
 
 	private bool mStartedSessionOnLevel1 = false;

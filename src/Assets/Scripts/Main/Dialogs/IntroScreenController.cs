@@ -53,7 +53,7 @@ public class IntroScreenController : DialogController
 	}
 
 	/// Start-up is over: the bar is full and the player may go in.
-	public void AllowInteractible()
+	public void AllowInteractable()
 	{
 		mPoints = TotalPoints;
 		ShowProgress();
