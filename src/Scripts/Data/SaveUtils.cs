@@ -341,8 +341,8 @@ public static class SaveUtils
 	}
 
 	/// <summary>
-	/// The chosen profile picture (the game's default picture while there are none). allowFacebook: the
-	/// Facebook picture may stand in for it — not yet, FacebookManager does not build.
+	/// The chosen profile picture (the game's default picture while there are none). allowFacebook is
+	/// not used: the chosen picture shows.
 	/// </summary>
 	public static Texture2D GetCurrentPictureTexture(bool allowFacebook)
 	{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The colours and gradient materials of the themed UI: one entry per theme (LifeFocusType) or save status.
-/// Materials are art in Resources (Materials/...); missing art loads as a blank placeholder.
+/// Materials are art in Resources (Materials/...).
 /// </summary>
 public static class ColorUtils
 {

@@ -114,9 +114,9 @@ public class CameraManager : MonoBehaviour
 	private void AttachDefaultBehaviors()
 	{
 		GameObject gameCamObj = GetCameraObject("Game");
-		gameCamObj.transform.position = new Vector3(0.0f, 0.0f, -3.0f);
+		gameCamObj.transform.position = new Vector3(0.0f, 0.0f, CameraZ);
 		GameObject alertCamObj = GetCameraObject("Alert");
-		alertCamObj.transform.position = new Vector3(0.0f, 0.0f, -3.0f);
+		alertCamObj.transform.position = new Vector3(0.0f, 0.0f, CameraZ);
 	}
 	
 	public CameraBehavior AttachBehavior(CBType behavior, string camera, int priority)
@@ -196,7 +196,7 @@ public class CameraManager : MonoBehaviour
 	
 	public void ResetCamera(string cam)
 	{
-		mCameras[cam].Cam.transform.position = new Vector3(0.0f, 0.0f, -3.0f);
+		mCameras[cam].Cam.transform.position = new Vector3(0.0f, 0.0f, CameraZ);
 	}
 	
 	public Vector3 ScreenToWorldPos(Vector2 pos, string cam)
@@ -279,8 +279,7 @@ public class CameraManager : MonoBehaviour
     public Vector3 FromCameraToCamera(Vector3 pos, Camera source, Camera dest)
     {
         Vector3 sourcePos = source.WorldToViewportPoint(pos);
-        Vector3 destPos = dest.ViewportToWorldPoint(sourcePos);
-        return destPos;
+        return dest.ViewportToWorldPoint(sourcePos);
     }
     
     public Transform GetCameraTransform(string cam)

@@ -33,8 +33,7 @@ public class RefreshManager
     {
         get
         {
-            bool downloadedNewContent = mRefreshFiles.Count > 0;
-            return downloadedNewContent;
+            return mRefreshFiles.Count > 0;
         }
     }
 
@@ -57,8 +56,7 @@ public class RefreshManager
     {
         get
         {
-            var isInTransitionState = Game.Instance.CurrentState == GameState.Transition;
-            return isInTransitionState;
+            return Game.Instance.CurrentState == GameState.Transition;
         }
     }
 

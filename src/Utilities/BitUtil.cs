@@ -61,8 +61,7 @@ public static class BitUtil
 
         // Apply a shift
         int val = (int)((uint)bits >> startBit);
-        T result = (T)System.Enum.ToObject(typeof(T), val);
-        return result;
+        return (T)System.Enum.ToObject(typeof(T), val);
     }
 
 
