@@ -9,7 +9,7 @@ namespace REST
 {
 	/// <summary>
 	/// The client of the game's own server ("RED server"). One request at a time runs in the background;
-	/// Update (pumped every frame) notices its end and sets Finisihed, ResponseCode and Details.
+	/// Update (pumped every frame) notices its end and sets Finished, ResponseCode and Details.
 	/// ResponseCode is "200" on success, the server's own code ("001" not logged in, "003" no such account)
 	/// or the HTTP status otherwise, "000" when the server cannot be reached or the request timed out, and
 	/// "700" when a success reply is not JSON. The server's address is the setting BOLDMOVES_SERVER_URL.
@@ -49,7 +49,7 @@ namespace REST
 		private Task<Reply> mRequest;
 		private CancellationTokenSource mCancel;
 
-		public bool Finisihed { get; private set; } = true;
+		public bool Finished { get; private set; } = true;
 		public string ResponseCode { get; private set; } = string.Empty;
 		public string Details { get; private set; } = string.Empty;
 		public eRequestType RequestType { get; private set; }
@@ -75,7 +75,7 @@ namespace REST
 			mCancel = null;
 			ResponseCode = reply.Code;
 			Details = reply.Details;
-			Finisihed = true;
+			Finished = true;
 			Logger.Log("REST " + RequestType + " answered " + ResponseCode, Logger.Level.INFO, LogTag.Server);
 		}
 
@@ -163,7 +163,7 @@ namespace REST
 
 			Logger.Log("REST " + type + ": " + method + " " + message.RequestUri, Logger.Level.INFO, LogTag.Server);
 			RequestType = type;
-			Finisihed = false;
+			Finished = false;
 			ResponseCode = string.Empty;
 			Details = string.Empty;
 			mCancel = new CancellationTokenSource(TimeSpan.FromSeconds(kTimeoutSeconds));

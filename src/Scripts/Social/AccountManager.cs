@@ -114,7 +114,7 @@ public class AccountManager
 	{
         Restful.Instance.Update(Time.unscaledDeltaTime);
 
-        if (mInProgress && Restful.Instance.Finisihed)
+        if (mInProgress && Restful.Instance.Finished)
         {
             Logger.Log("REST finished", Logger.Level.RELEASE, LogTag.Server);
 
@@ -328,7 +328,7 @@ public class AccountManager
 
 	}
 
-    public bool IsProccessingType(Restful.eRequestType type)
+    public bool IsProcessingType(Restful.eRequestType type)
     {
         if (null == mCurrentRequest) { return false; }
         if (mCurrentRequest.Type == type) { Logger.Log("The current Request is of the same type.", Logger.Level.RELEASE, LogTag.Server); return true; }
@@ -868,8 +868,7 @@ public class AccountManager
 		{
             Logger.Log("Player was not logged in before attemtping to get data. Log In now and queue the get data request for later.", Logger.Level.ERROR, LogTag.Server);
 			// We were denied, because we are not logged in, we should log in, then try again.
-			ServerRequest request = mCurrentRequest;
-			LogInFirst(request);
+			LogInFirst(mCurrentRequest);
 			return;
 		}
         else
@@ -886,8 +885,7 @@ public class AccountManager
                 {
                     Logger.Log("Player was not logged in before attemtping to get data. Log In now and queue the get data request for later.", Logger.Level.ERROR, LogTag.Server);
                     // We were denied, because we are not logged in, we should log in, then try again.
-                    ServerRequest request = mCurrentRequest;
-                    LogInFirst(request);
+                    LogInFirst(mCurrentRequest);
                     break;
                 }
             case "002": 
@@ -1177,7 +1175,7 @@ public class AccountManager
 			return false;
 		}
 		try {
-			string datastring = (string)PlayerPrefs.GetString("fileString");
+			string datastring = PlayerPrefs.GetString("fileString");
 			o_userData = JsonUtility.FromJson<ServerManager.UserSaveData>(datastring);
 		}catch (Exception e){
 			Logger.Log("Warning: Expection: " + e.Message + " -- unable to deserialize UserSaveData", Logger.Level.WARNING, LogTag.Server);

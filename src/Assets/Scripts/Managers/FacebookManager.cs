@@ -229,7 +229,7 @@ public class FacebookManager : MonoBehaviour
 	{
 		if (FB.IsLoggedIn)
 		{
-			LoginSucess(i_result);
+			LoginSuccess(i_result);
 		}
 		else
 		{
@@ -246,7 +246,7 @@ public class FacebookManager : MonoBehaviour
 		ShowLoginFailMessage();
 	}
 
-	private void LoginSucess(ILoginResult i_result)
+	private void LoginSuccess(ILoginResult i_result)
 	{
 		PrintPermissions();
 		mAccessToken = i_result.AccessToken;
@@ -292,7 +292,7 @@ public class FacebookManager : MonoBehaviour
 	{
 		if (result)
 		{
-			ShowLoginSucessMessage();
+			ShowLoginSuccessMessage();
 		}
 
 		if (!result)
@@ -415,7 +415,7 @@ public class FacebookManager : MonoBehaviour
 		if (!ProcessingLogIn)
 		{
 			// UpdateProfile of a logged in player: a log in reports after the server's (LazyLoginComplete)
-			ShowLoginSucessMessage();
+			ShowLoginSuccessMessage();
 		}
 	}
 
@@ -587,8 +587,8 @@ public class FacebookManager : MonoBehaviour
 			string id = user["id"] as string;
 			string name = user["first_name"] as string;
 
-			Dictionary<string, object> size = user.ContainsKey("picture") ? (Dictionary<string, object>)user["picture"] : null;
-			Dictionary<string, object> data = size == null ? null : (Dictionary<string, object>)size["data"];
+			Dictionary<string, object> picture = user.ContainsKey("picture") ? (Dictionary<string, object>)user["picture"] : null;
+			Dictionary<string, object> data = picture == null ? null : (Dictionary<string, object>)picture["data"];
 
 			string url = data == null ? null : data["url"] as string;
 
@@ -923,7 +923,7 @@ public class FacebookManager : MonoBehaviour
 		GameCenterManager.Instance.UnlockAchievement("YOUR_FACEBOOK_CONNECT_ACHIEVEMENT_ID");
 	}
 
-	private void ShowLoginSucessMessage()
+	private void ShowLoginSuccessMessage()
 	{
 		if (mOnSuccess != null)
 		{

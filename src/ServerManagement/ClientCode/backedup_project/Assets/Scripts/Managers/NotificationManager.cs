@@ -374,9 +374,9 @@ public class NotificationManager
                 NotificationType.LivesFull).Message);
 
             long ticksDifference = alertTime.Ticks - DateTime.UtcNow.Ticks;
-            TimeSpan TS2 = new TimeSpan(ticksDifference);
+            TimeSpan timeToAlert = new TimeSpan(ticksDifference);
 
-            SetLocalNotification(NotificationType.LivesFull, (int)TS2.TotalSeconds, "BoldMoves", message, false);
+            SetLocalNotification(NotificationType.LivesFull, (int)timeToAlert.TotalSeconds, "BoldMoves", message, false);
         }
     }
 
@@ -402,9 +402,9 @@ public class NotificationManager
                 NotificationType.InfLives2Hour).Message);
 
             long ticksDifference = twoHourWarning.Ticks - DateTime.UtcNow.Ticks;
-            TimeSpan TS2 = new TimeSpan(ticksDifference);
+            TimeSpan timeToAlert = new TimeSpan(ticksDifference);
 
-            SetLocalNotification(NotificationType.InfLives2Hour, (int)TS2.TotalSeconds, "BoldMoves", message, false);
+            SetLocalNotification(NotificationType.InfLives2Hour, (int)timeToAlert.TotalSeconds, "BoldMoves", message, false);
         }
         else if (oneHourWarning > now)
         {
@@ -412,9 +412,9 @@ public class NotificationManager
                 NotificationType.InfLives1Hour).Message);
 
             long ticksDifference = oneHourWarning.Ticks - DateTime.UtcNow.Ticks;
-            TimeSpan TS2 = new TimeSpan(ticksDifference);
+            TimeSpan timeToAlert = new TimeSpan(ticksDifference);
 
-            SetLocalNotification(NotificationType.InfLives1Hour, (int)TS2.TotalSeconds, "BoldMoves", message, false);
+            SetLocalNotification(NotificationType.InfLives1Hour, (int)timeToAlert.TotalSeconds, "BoldMoves", message, false);
         }
         else if (thirtyMinuteWarning > now)
         {
@@ -422,9 +422,9 @@ public class NotificationManager
                 NotificationType.InfLives30Min).Message);
 
             long ticksDifference = thirtyMinuteWarning.Ticks - DateTime.UtcNow.Ticks;
-            TimeSpan TS2 = new TimeSpan(ticksDifference);
+            TimeSpan timeToAlert = new TimeSpan(ticksDifference);
 
-            SetLocalNotification(NotificationType.InfLives30Min, (int)TS2.TotalSeconds, "BoldMoves", message, false);
+            SetLocalNotification(NotificationType.InfLives30Min, (int)timeToAlert.TotalSeconds, "BoldMoves", message, false);
         }
         else if (fifteenMinWarning > now)
         {
@@ -432,9 +432,9 @@ public class NotificationManager
                 NotificationType.InfLives15Min).Message);
 
             long ticksDifference = fifteenMinWarning.Ticks - DateTime.UtcNow.Ticks;
-            TimeSpan TS2 = new TimeSpan(ticksDifference);
+            TimeSpan timeToAlert = new TimeSpan(ticksDifference);
 
-            SetLocalNotification(NotificationType.InfLives15Min, (int)TS2.TotalSeconds, "BoldMoves", message, false);
+            SetLocalNotification(NotificationType.InfLives15Min, (int)timeToAlert.TotalSeconds, "BoldMoves", message, false);
         }
     }
 
@@ -445,8 +445,8 @@ public class NotificationManager
         {
             rollingTime = rollingTime + Globals.TimeBetweenComeBackNotifications;
             long ticksDifference = rollingTime.Ticks - DateTime.UtcNow.Ticks;
-            TimeSpan TS2 = new TimeSpan(ticksDifference);
-            SetLocalNotificationInt((int)NotificationType.ComeBack + i, (int)TS2.TotalSeconds, "BoldMoves",
+            TimeSpan timeToAlert = new TimeSpan(ticksDifference);
+            SetLocalNotificationInt((int)NotificationType.ComeBack + i, (int)timeToAlert.TotalSeconds, "BoldMoves",
                 Game.Instance.Notifications.GetRandomNotification(NotificationType.ComeBack).Message, false);
         }
     }
@@ -470,8 +470,8 @@ public class NotificationManager
         }
 
         long ticksDifference = dt.Ticks - DateTime.UtcNow.Ticks;
-        TimeSpan TS2 = new TimeSpan(ticksDifference);
+        TimeSpan timeToAlert = new TimeSpan(ticksDifference);
 
-        SetLocalNotification(NotificationType.NextLife, (int)TS2.TotalSeconds, "BoldMoves", message, false);
+        SetLocalNotification(NotificationType.NextLife, (int)timeToAlert.TotalSeconds, "BoldMoves", message, false);
     }
 }
