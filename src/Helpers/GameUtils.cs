@@ -85,7 +85,7 @@ public static class GameUtils
 
     public static string GetManifestGameVersion()
     {
-        return 1.ToString() + "." + 19.ToString();
+        return Globals.MainVersion.ToString() + "." + Globals.DataVersion.ToString();
     }
 
 
@@ -134,8 +134,8 @@ public static class GameUtils
     {
         var versionString = new System.Text.StringBuilder();
 
-        versionString.Append(1.ToString() + ".");
-        versionString.Append(19.ToString() + ".");
+        versionString.Append(Globals.MainVersion.ToString() + ".");
+        versionString.Append(Globals.DataVersion.ToString() + ".");
         
         if (Game.Instance.FullLevelsData != null)
             versionString.Append(Game.Instance.FullLevelsData.Version.ToString() + ".");
@@ -221,7 +221,7 @@ public static class GameUtils
         };
 
         float sum = vals[0] + vals[1] + vals[2] + vals[3];
-        return vals[(int)which] / sum;
+        return vals[which] / sum;
     }
 
     /// <summary>
@@ -266,8 +266,7 @@ public static class GameUtils
 
                 if (!group.Contains(newIndex))
                 {
-                    Line line = GetLineBetweenIndices(group[i], newIndex, d);
-                    outline.Add(line);
+                    outline.Add(GetLineBetweenIndices(group[i], newIndex, d));
                 }
             }
         }
@@ -286,8 +285,7 @@ public static class GameUtils
             float x = position.x + Globals.Grid.SquareDimensions.x * d.x * 0.5f;
             float yBottom = position.y - Globals.Grid.SquareDimensions.y * 0.5f;
             float yTop = position.y + Globals.Grid.SquareDimensions.y * 0.5f;
-            Line line = new Line(new Vector3(x, yBottom, position.z), new Vector3(x, yTop, position.z));
-            return line;
+            return new Line(new Vector3(x, yBottom, position.z), new Vector3(x, yTop, position.z));
         }
         else // horz
         {
@@ -295,8 +293,7 @@ public static class GameUtils
             float y = position.y + Globals.Grid.SquareDimensions.y * -d.y * 0.5f;
             float xLeft = position.x - Globals.Grid.SquareDimensions.x * 0.5f;
             float xRight = position.x + Globals.Grid.SquareDimensions.x * 0.5f;
-            Line line = new Line(new Vector3(xLeft, y, position.z), new Vector3(xRight, y, position.z));
-            return line;
+            return new Line(new Vector3(xLeft, y, position.z), new Vector3(xRight, y, position.z));
         }      
     }
 

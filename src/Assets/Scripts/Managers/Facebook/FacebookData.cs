@@ -34,8 +34,7 @@ public class FacebookData : DataFile
 
 	public FacebookFriend[] GetFriends()
 	{
-		List<FacebookFriend> list = new List<FacebookFriend> (Friends.Values);
-		return list.ToArray ();
+		return new List<FacebookFriend> (Friends.Values).ToArray ();
 	}
 
 	public string FriendsCSVList()

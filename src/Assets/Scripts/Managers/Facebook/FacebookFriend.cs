@@ -99,7 +99,7 @@ public class FacebookFriend {
 					if(ImageURLs[keys[i]] != i_other.ImageURLs[keys[i]])
 					{
 						ImageURLs[keys[i]] = i_other.ImageURLs[keys[i]];
-						ProfileImagesBytes[keys[i].ToString()] = null;
+						ProfileImagesBytes[keys[i]] = null;
 					}
 				} else
 				{
