@@ -51,8 +51,7 @@ public class RCRUIController : DialogController
     	
     	Badge.SetActive( showCount );
 
-    	RCRID id = rcr.ID;
-	    switch( id )
+	    switch( rcr.ID )
 	    {
 	    case RCRID.NewId19:
 	    	Item.sprite = ResourceManager.GetSprite( GameUtils.RCRIDToImageName( rcr.ID ) );

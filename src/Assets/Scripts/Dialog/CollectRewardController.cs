@@ -107,8 +107,7 @@ public class CollectRewardController : DialogController
         
         for (int i = 0; i < mRewardsToRecieve; ++i)
         {
-            CollectRewardModuleController wic = (CollectRewardModuleController)DialogManager.Instance.AddModuleOld("CollectRewardModule", this, Container);            
-            Rewards.Add(wic);
+            Rewards.Add((CollectRewardModuleController)DialogManager.Instance.AddModuleOld("CollectRewardModule", this, Container));
         }
     }
 
@@ -118,8 +117,8 @@ public class CollectRewardController : DialogController
 
         Vector3 destination = GetTargetForType(Data.Reward.ID);
         Vector3 localSpawnPoint = Game.Instance.CurrentMapManager.ProgressSequence.Present.GameObj.transform.position;
-        Vector3 veiwportPoint = CameraManager.Instance.GetCamera("Game").WorldToViewportPoint(localSpawnPoint);
-        Vector3 uiPoint = CameraManager.Instance.GetCamera("UI").ViewportToWorldPoint(veiwportPoint);
+        Vector3 viewportPoint = CameraManager.Instance.GetCamera("Game").WorldToViewportPoint(localSpawnPoint);
+        Vector3 uiPoint = CameraManager.Instance.GetCamera("UI").ViewportToWorldPoint(viewportPoint);
         
         uiPoint = new Vector3(uiPoint.x, -uiPoint.y, 0);
                                                    

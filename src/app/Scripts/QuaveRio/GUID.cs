@@ -25,8 +25,6 @@ public class GUID
 	{
 		int bitmask = (int) Type;
 		int shifted = bitmask << 10;
-		int newid = shifted + Count;
-		
-		return newid;
+		return shifted + Count;
 	}
 }

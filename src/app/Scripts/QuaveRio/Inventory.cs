@@ -98,7 +98,7 @@ public class Inventory
 			
 			for(int i = 0; i < items.Count; i++)
 			{				
-				int levelId = 10100+(int)items[i];
+				int levelId = Globals.INVENTORY_OFFSET+(int)items[i];
 				LevelSaveData data = SaveUtils.GetLevelSaveData(levelId);
 				int score = data.Score;
 				
@@ -361,8 +361,7 @@ public class Inventory
 				Game.Instance.PowerUps.UnlockPowerUp(powerUp);
 			}
 			
-			InventoryItem add = new InventoryItem(id, qty, GetMaximum(id));
-			mInventory.Add(id, add);
+			mInventory.Add(id, new InventoryItem(id, qty, GetMaximum(id)));
 
 			return true;
 		}

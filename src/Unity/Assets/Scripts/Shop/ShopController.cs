@@ -317,7 +317,7 @@ public class ShopController : DialogController
 
         Logger.Log(log.ToString(), 1, LogTag.Store);
 
-        _ = DialogManager.Instance.Show("LoadingLightDialog");
+        DialogManager.Instance.Show("LoadingLightDialog");
 
         Wait.For(5.0f, HandleTimeout);
 
