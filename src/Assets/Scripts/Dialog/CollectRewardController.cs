@@ -23,8 +23,8 @@ public class CollectRewardController : DialogController
 
     System.Action End;
     RewardData Data;
-    int mRewardsToRecieve = 0;
-    int mRewardsRecieved = 0;
+    int mRewardsToReceive = 0;
+    int mRewardsReceived = 0;
 
     public Text GemAmount;
 
@@ -64,7 +64,7 @@ public class CollectRewardController : DialogController
         BurstRewards();
     }
 
-    public void RecieveReward(CollectRewardModuleController reward)
+    public void ReceiveReward(CollectRewardModuleController reward)
     {
         Rewards.Remove(reward);
         if (Rewards.Count == 0)
@@ -78,8 +78,8 @@ public class CollectRewardController : DialogController
             }, true);
         }
 
-        ++mRewardsRecieved;
-        if (mRewardsRecieved == 1)
+        ++mRewardsReceived;
+        if (mRewardsReceived == 1)
         {
             if (Data.Reward.ID == RCRID.Gem)
             {
@@ -103,9 +103,9 @@ public class CollectRewardController : DialogController
 
     void CreateRewardModules(RewardData reward, Vector3 origin)
     {
-        mRewardsToRecieve = Mathf.Min(reward.Reward.Quantity,25);
+        mRewardsToReceive = Mathf.Min(reward.Reward.Quantity,25);
         
-        for (int i = 0; i < mRewardsToRecieve; ++i)
+        for (int i = 0; i < mRewardsToReceive; ++i)
         {
             Rewards.Add((CollectRewardModuleController)DialogManager.Instance.AddModuleOld("CollectRewardModule", this, Container));
         }

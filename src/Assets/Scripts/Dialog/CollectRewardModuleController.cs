@@ -97,7 +97,7 @@ public class CollectRewardModuleController : DialogController
     public void Arrive()
     {    
         Reward.gameObject.SetActive(false);
-        Parent.RecieveReward(this);
+        Parent.ReceiveReward(this);
     }
 
     string GetGemImage()
