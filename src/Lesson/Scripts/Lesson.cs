@@ -166,7 +166,6 @@ public class Lesson : MonoBehaviour {
     void MoveMessages(bool right, string newMessage) {
 
         newMessage = newMessage.Replace("\\n", "\n");
-        float distance = 850;
 
         if (right) {
             Text oldText = Messages[0];
@@ -178,12 +177,12 @@ public class Lesson : MonoBehaviour {
 
             // Adjust to match
             Vector2 pos = rect.anchoredPosition;
-            pos.x += distance * 3;
+            pos.x += mMessageDistance * 3;
             rect.anchoredPosition = pos;
 
             // Move set
             Set rightSet = RedTween.RedTween.CreateSet("textRight", null);
-            rightSet.Track(0).AddUIMoveBy(MessageArea, new Vector2(-distance, 0), 0.5f, EaseType.EaseInOutQuart);
+            rightSet.Track(0).AddUIMoveBy(MessageArea, new Vector2(-mMessageDistance, 0), 0.5f, EaseType.EaseInOutQuart);
 
             rightSet.SetEndAction(delegate {
                 mSets.Remove(rightSet);
@@ -202,12 +201,12 @@ public class Lesson : MonoBehaviour {
 
             // Adjust to match
             Vector2 pos = rect.anchoredPosition;
-            pos.x -= distance * 3;
+            pos.x -= mMessageDistance * 3;
             rect.anchoredPosition = pos;
 
             // Move set
             Set leftSet = RedTween.RedTween.CreateSet("textLeft", null);
-            leftSet.Track(0).AddUIMoveBy(MessageArea, new Vector2(distance, 0), 0.5f, EaseType.EaseInOutQuart);
+            leftSet.Track(0).AddUIMoveBy(MessageArea, new Vector2(mMessageDistance, 0), 0.5f, EaseType.EaseInOutQuart);
 
             leftSet.SetEndAction(delegate {
                 mSets.Remove(leftSet);
@@ -261,17 +260,17 @@ public class Lesson : MonoBehaviour {
         }
 
         Set fadeOut = RedTween.RedTween.CreateSet("fadeOutBlip", null);
-        int dot1 = mActiveDot;
+        int oldDot = mActiveDot;
         fadeOut.Track(0).AddStepFunction(delegate (float f) {
             float c = (1f-f);
-            mPageDots[dot1].color = new Color(c, c, c, 1f - (f * 0.5f));
+            mPageDots[oldDot].color = new Color(c, c, c, 1f - (f * 0.5f));
         }, 0.3f, EaseType.Linear);
 
         mActiveDot = index;
-        int dot2 = mActiveDot;
+        int newDot = mActiveDot;
         fadeOut.Track(1).AddStepFunction(delegate (float f) {
 
-            mPageDots[dot2].color = new Color(f, f, f, (f * 0.5f) + 0.5f);
+            mPageDots[newDot].color = new Color(f, f, f, (f * 0.5f) + 0.5f);
         }, 0.3f, EaseType.Linear);
 
         // On end

@@ -24,7 +24,7 @@ public class LetterTileManager {
     List<GameTile> mLetterTiles = new List<GameTile>();
 
     // Public functions
-    public int TotalGuarenteedLetterCount {
+    public int TotalGuaranteedLetterCount {
         get { return mColorMax; }
     }
 
@@ -40,7 +40,7 @@ public class LetterTileManager {
 
         // Possible error with level design if number of colored letter tiles is higher or equal to
         // the number of unique letters in the level
-        if (TotalGuarenteedLetterCount >= mUniqueLetters.Count && Game.Instance.Progress.GetLevelOrder(data.ID) > 5) {
+        if (TotalGuaranteedLetterCount >= mUniqueLetters.Count && Game.Instance.Progress.GetLevelOrder(data.ID) > 5) {
             Logger.Log("Error - This letter gives more letters that the number of Unique letters.", LogType.Assert, LogTag.Default);
         }
 
@@ -102,7 +102,7 @@ public class LetterTileManager {
             mReservedLetters.Add(LetterType.E);
             return;
         }
-        int reserveMax = mUniqueLetters.Count - (TotalGuarenteedLetterCount + mFillMax);
+        int reserveMax = mUniqueLetters.Count - (TotalGuaranteedLetterCount + mFillMax);
 
         // Pull reserved letters
         List<int> indexList = new List<int>();
@@ -114,17 +114,17 @@ public class LetterTileManager {
         LevelSaveData levelSave = SaveUtils.GetLevelSaveData(level);
 
         // Only get this quote's reserves if it has no saved score and if we are on that level
-        bool getSavedReserves = false;
+        bool pickRandomReserves = false;
         if (levelSave.Score > 0) {
-            getSavedReserves = true;
+            pickRandomReserves = true;
         }
         else if (Game.Instance.Progress.CurrentActiveLevel != level) {
-            getSavedReserves = true;
+            pickRandomReserves = true;
         }
         else {
             List<LetterType> savedReserves = SaveUtils.GetQuoteReserves(level);
             if (savedReserves.Count == 0) {
-                getSavedReserves = true;
+                pickRandomReserves = true;
             }
             else {
                 mReservedLetters.AddRange(savedReserves);
@@ -133,7 +133,7 @@ public class LetterTileManager {
 
         // get randomly, if we either dont have a save for this quote or
         // if the save was empty for some reason...
-        if (getSavedReserves) {
+        if (pickRandomReserves) {
             for (int i = 0; i < reserveMax; i++) {
                 int index = UnityEngine.Random.Range(0, indexList.Count);
                 mReservedLetters.Add(mUniqueLetters[indexList[index]]);
@@ -443,7 +443,7 @@ public class LetterTileManager {
         for (int i = 0; i < mUniqueLetters.Count; i++) {
             sb.Append("     " + mUniqueLetters[i] + "\n");
         }
-        sb.Append("Guarenteed Letter Drops = " + TotalGuarenteedLetterCount.ToString() + "\n");
+        sb.Append("Guarenteed Letter Drops = " + TotalGuaranteedLetterCount.ToString() + "\n");
         sb.Append("Maximum Fill Letter Drops = " + mFillMax.ToString() + "\n");
         sb.Append("Reserved Letters:\n");
         for (int i = 0; i < mReservedLetters.Count; i++) {

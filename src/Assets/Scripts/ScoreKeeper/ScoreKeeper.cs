@@ -144,8 +144,7 @@ public class ScoreKeeper
   void ScoreFeedback( int score, Vector3 pos, GameTileType color )
   {
     GameObject fx = ResourceManager.Create( "StarDustIndicator" );
-    StarDustCountEffect ff = fx.GetComponent<StarDustCountEffect>();
-    ff.Initialize( score, pos, color );
+    fx.GetComponent<StarDustCountEffect>().Initialize( score, pos, color );
   }
 
   // a letter tile was found or solved
@@ -202,7 +201,7 @@ public class ScoreKeeper
   {
     mTotalScore += s.Value;
     mScores.Add(s);
-    Game.Instance.CurrentLevel.Goals.ProcessStarAchievments();
+    Game.Instance.CurrentLevel.Goals.ProcessStarAchievements();
   }
 
   // called when the level target is met to the level manager
@@ -240,8 +239,7 @@ public class ScoreKeeper
     if ( m.Awards.Count > 0 )
     {
       // there is an award
-      Vector3 pos = Globals.Grid.GetPositionOf( m.Awards[0].Index );
-      return pos;
+      return Globals.Grid.GetPositionOf( m.Awards[0].Index );
     }
 
     // no award, add up all the positions match then divide average for center

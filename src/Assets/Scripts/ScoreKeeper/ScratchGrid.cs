@@ -132,8 +132,7 @@ public class ScratchGrid
   public bool IsOnBoard( int index )
   {
     if ( index < 0 || index >= mTiles.Length ) return false;
-    var tile = mTiles[index];
-    return ( tile.Board != BoardTileType.Empty );
+    return ( mTiles[index].Board != BoardTileType.Empty );
   }
 
   // return the tile one row below, an empty tile if none

@@ -27,16 +27,16 @@ public class SequenceManager
 
   public void Initialize( GameObject gameActions )
   {
-    GameObject o1 = new GameObject( "LevelInitActions" );
-    o1.transform.position = Vector3.zero;
-    o1.transform.SetParent( gameActions.transform , false);
-    LevelTransitionActions = o1.AddComponent<ActionManager>();
+    GameObject levelActions = new GameObject( "LevelInitActions" );
+    levelActions.transform.position = Vector3.zero;
+    levelActions.transform.SetParent( gameActions.transform , false);
+    LevelTransitionActions = levelActions.AddComponent<ActionManager>();
     LevelTransitionActions.Initialize();
 
-    GameObject o2 = new GameObject( "ChapterTransActions" );
-    o2.transform.position = Vector3.zero;
-    o2.transform.SetParent( gameActions.transform, false );
-    ChapterTransitionActions = o2.AddComponent<ActionManager>();
+    GameObject chapterActions = new GameObject( "ChapterTransActions" );
+    chapterActions.transform.position = Vector3.zero;
+    chapterActions.transform.SetParent( gameActions.transform, false );
+    ChapterTransitionActions = chapterActions.AddComponent<ActionManager>();
     ChapterTransitionActions.Initialize();
   }
 
@@ -56,8 +56,7 @@ public class SequenceManager
     if (!AssetBundleManager.Instance.Initialized)
     {
       var reinit = group.AddActionSetToBack(String.Empty);
-      var reInitAbmAction = new ReInitializeAssetBundleManagerAction();
-      reinit.AddAction(reInitAbmAction);
+      reinit.AddAction(new ReInitializeAssetBundleManagerAction());
     }
 
     var setDownloadMapAction = group.AddActionSetToBack(String.Empty);
@@ -267,21 +266,17 @@ public class SequenceManager
       // we do this to allow revival of the download manager which may have shutdown due to network failures
       // if its still running nothing happens
       var reinit = group.AddActionSetToBack(String.Empty);
-      var reInitAbmAction = new ReInitializeAssetBundleManagerAction();
-      reinit.AddAction(reInitAbmAction);
+      reinit.AddAction(new ReInitializeAssetBundleManagerAction());
 
       var setDownloadChapter = group.AddActionSetToBack(String.Empty);
-      var downloadChapterAction = new DownloadChapterAction( mapScene );
-      setDownloadChapter.AddAction( downloadChapterAction );
+      setDownloadChapter.AddAction( new DownloadChapterAction( mapScene ) );
 
       var setLoadingScreenOut = group.AddActionSetToBack( String.Empty );
-      var removeScreenAction = new RemoveLoadingScreenAction();
-      setLoadingScreenOut.AddAction( removeScreenAction );
+      setLoadingScreenOut.AddAction( new RemoveLoadingScreenAction() );
     }
 
     var setLoadBundle = group.AddActionSetToBack(String.Empty);
-    var loadChapterData = new LoadChapterAction( mapScene );
-    setLoadBundle.AddAction( loadChapterData );
+    setLoadBundle.AddAction( new LoadChapterAction( mapScene ) );
 
 
     group.SetCallback( onComplete );
@@ -312,33 +307,27 @@ public class SequenceManager
         // we do this to allow revival of the download manager which may have shutdown due to network failures
         // if its still running nothing happens
         var reinit = group.AddActionSetToBack(String.Empty);
-        var reInitAbmAction = new ReInitializeAssetBundleManagerAction();
-        reinit.AddAction(reInitAbmAction);
+        reinit.AddAction(new ReInitializeAssetBundleManagerAction());
 
         var setDownloadChapter = group.AddActionSetToBack(String.Empty);
-        var downloadChapterAction = new DownloadChapterAction( mapScene );
-        setDownloadChapter.AddAction( downloadChapterAction );
+        setDownloadChapter.AddAction( new DownloadChapterAction( mapScene ) );
 
         var setDownloadOffer = group.AddActionSetToBack(String.Empty);
-        var downloadOfferAction = new DownloadOfferAction( chapter );
-        setDownloadOffer.AddAction( downloadOfferAction );
+        setDownloadOffer.AddAction( new DownloadOfferAction( chapter ) );
       }
 
       if(needsSystemsRefresh)
       {
         var setFullRefresh = group.AddActionSetToBack(String.Empty);
-        var fullRefreshAction = new FullSystemsRefreshAction();
-        setFullRefresh.AddAction( fullRefreshAction );
+        setFullRefresh.AddAction( new FullSystemsRefreshAction() );
       }
 
       var setLoadingScreenOut = group.AddActionSetToBack( String.Empty );
-      var removeScreenAction = new RemoveLoadingScreenAction();
-      setLoadingScreenOut.AddAction( removeScreenAction );
+      setLoadingScreenOut.AddAction( new RemoveLoadingScreenAction() );
     }
 
     var setLoadBundle = group.AddActionSetToBack(String.Empty);
-    var loadChapterData = new LoadChapterAction( mapScene );
-    setLoadBundle.AddAction( loadChapterData );
+    setLoadBundle.AddAction( new LoadChapterAction( mapScene ) );
 
     group.SetCallback( onComplete );
     group.Play();

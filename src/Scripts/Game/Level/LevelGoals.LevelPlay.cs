@@ -119,7 +119,7 @@ public partial class LevelGoals
 	}
 
 	/// The score changed: the stars it reaches, and the earn-stars objective.
-	public void ProcessStarAchievments()
+	public void ProcessStarAchievements()
 	{
 		mLevel.CurrentScore = mLevel.LevelScore.TotalScore;
 		int stars = StarsFor(mLevel.CurrentScore);

@@ -68,14 +68,14 @@ public class WaveBreakEffect : MonoBehaviour
 		TweenSequence sequence = WaveAnimation.AddSequence (ControlObject);
 		sequence.AddClip (Tween.LocalMoveTo (new Vector3 (end, 0f, 0f), duration, EaseType.Linear));
 
-		TweenSequence seqnence2 = WaveAnimation.AddSequence (FillControlObject);
-		seqnence2.AddClip (Tween.LocalMoveTo (new Vector3 (end, 0f, 0f), duration, EaseType.EaseInOutQuad));
+		TweenSequence sequence2 = WaveAnimation.AddSequence (FillControlObject);
+		sequence2.AddClip (Tween.LocalMoveTo (new Vector3 (end, 0f, 0f), duration, EaseType.EaseInOutQuad));
 
-		TweenSequence seqnence3 = WaveAnimation.AddSequence (gameObject);
+		TweenSequence sequence3 = WaveAnimation.AddSequence (gameObject);
 
-		seqnence3.AddClip (Tween.OnUpdate (UpdateGrowParticles, .75f, EaseType.EaseOutQuad));
-		seqnence3.AddClip (Tween.OnUpdate (UpdateFullParticles, duration - 1.5f, EaseType.Linear));
-		seqnence3.AddClip (Tween.OnUpdate (UpdateReduceParticles, .75f, EaseType.EaseInQuad));
+		sequence3.AddClip (Tween.OnUpdate (UpdateGrowParticles, .75f, EaseType.EaseOutQuad));
+		sequence3.AddClip (Tween.OnUpdate (UpdateFullParticles, duration - 1.5f, EaseType.Linear));
+		sequence3.AddClip (Tween.OnUpdate (UpdateReduceParticles, .75f, EaseType.EaseInQuad));
 
 
 

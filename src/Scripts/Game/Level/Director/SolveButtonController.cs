@@ -151,7 +151,7 @@ public class SolveButtonController : MonoBehaviour
 
     public bool InsideButtonBounds(Vector3 pos)
     {
-        if (mHidden || Globals.Level.LevelState == "Locked" || Game.Instance.Tutorials.IsActive)
+        if (mHidden || Globals.Level.LevelState == Level.kLocked || Game.Instance.Tutorials.IsActive)
         {
             if (!mOverride)
             {
@@ -225,8 +225,7 @@ public class SolveButtonController : MonoBehaviour
     {
         if (mDarken == null)
         {
-            GameObject darkenImage = GameUtils.CreateWhiteFadeAt750();
-            mDarken = darkenImage.GetComponent<SpriteRenderer>();
+            mDarken = GameUtils.CreateWhiteFadeAt750().GetComponent<SpriteRenderer>();
         }
 
         TweenComp darkenTween = Tween.CreateComp("Darken");
@@ -236,7 +235,7 @@ public class SolveButtonController : MonoBehaviour
         Highlight(true);
     }
 
-    public void UnHighlightWithBackgound()
+    public void UnHighlightWithBackground()
     {
         if (mDarken != null)
         {
