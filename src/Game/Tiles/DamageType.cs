@@ -1,5 +1,5 @@
 /// <summary>
-/// The kind of hit that damages an obstacle. No caller names a value yet (FireFlyCollectAction only
+/// The kind of hit that damages an obstacle. No caller names a value (FireFlyCollectAction only
 /// declares a field of it).
 /// </summary>
 public enum DamageType

@@ -43,8 +43,7 @@ public class ControlledDropItemManager
 				continue;
 			}
 		
-			ControlledDropItem item = new ControlledDropItem(list[i]);
-			this.mDropItems.Add(list[i].Type, item);
+			this.mDropItems.Add(list[i].Type, new ControlledDropItem(list[i]));
 			this.mControlledTypes.Add(list[i].Type);
 		}
 		SpawnData res = new SpawnData();
@@ -56,8 +55,7 @@ public class ControlledDropItemManager
 		res.GrossTileInterval = level.GamePlay.LetterSpawnGrossTileInterval;
 		res.NetInterval = level.GamePlay.LetterSpawnNetMovesInterval;
 		res.GrossInterval = level.GamePlay.LetterSpawnGrossMovesInterval;
-		ControlledDropItem item1 = new ControlledDropItem(res);
-		this.mColorLetters = item1;
+		this.mColorLetters = new ControlledDropItem(res);
 		SpawnData hintsRes = new SpawnData();
 		hintsRes.Type = GameTileType.ColorLetter;
 		hintsRes.Active = level.GamePlay.ColorLetterDrop;

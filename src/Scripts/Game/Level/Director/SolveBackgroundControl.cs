@@ -137,8 +137,7 @@ public class SolveBackgroundControl : MonoBehaviour
 
             for (int j = 0; j < count; j++)
             {
-                float lifetime = parts[j].lifetime * (1.0f - f);
-                parts[j].lifetime = lifetime;
+                parts[j].lifetime = parts[j].lifetime * (1.0f - f);
             }
 
             mDots[i].SetParticles(parts, count);

@@ -166,15 +166,13 @@ public class SolveButtonLockController : MonoBehaviour
     public void FadeInText(float f)
     {
         Color col = Count.color;
-        Color final = new Color(col.r, col.g, col.b, f);
-        Count.color = final;
+        Count.color = new Color(col.r, col.g, col.b, f);
     }
 
     public void FadeOutText(float f)
     {
         Color col = Count.color;
-        Color final = new Color(col.r, col.g, col.b, 1.0f - f);
-        Count.color = final;
+        Count.color = new Color(col.r, col.g, col.b, 1.0f - f);
     }
 
     public void SetCount(int i)

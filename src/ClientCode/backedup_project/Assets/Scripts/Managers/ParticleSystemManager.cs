@@ -181,7 +181,7 @@ public class ParticleSystemManager
                 GameObject obj = Resources.Load<GameObject>(sb.ToString());
                 if (obj != null)
                 {
-                    GameObject replacement = MonoBehaviour.Instantiate(obj) as GameObject;
+                    GameObject replacement = MonoBehaviour.Instantiate(obj);
 
                     replacement.transform.parent = mParentObject;
                     replacement.name = obj.name;
@@ -208,8 +208,7 @@ public class ParticleSystemManager
 
     private void ReturnParticleSystem(ParticleSystem particleSystem)
     {
-        List<ParticleSystem> sys = mParticleSystems[particleSystem.name];
-        sys.Add(particleSystem);
+        mParticleSystems[particleSystem.name].Add(particleSystem);
     }
 
     private ParticlePlayer GetInactivePlayer()
