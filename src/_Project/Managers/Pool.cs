@@ -117,7 +117,7 @@ public class Pool
 
     int AddItem()
     {
-        GameObject go = GameObject.Instantiate(mPrefab) as GameObject;
+        GameObject go = GameObject.Instantiate(mPrefab);
         go.name = Name;
         Park(go);
 

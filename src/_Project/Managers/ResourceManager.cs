@@ -242,7 +242,7 @@ public class ResourceManager
 
     #region Unload Resources
 
-    public void UnlaodAll()
+    public void UnloadAll()
     {
         mPrefabs.Clear();
         mMaterials.Clear();
@@ -338,7 +338,7 @@ public class ResourceManager
         // This will cause us to generate infinite objects and should be used sparingly.
         if (mPrefabs.ContainsKey(name))
         {
-            GameObject go = GameObject.Instantiate(mPrefabs[name], pos, Quaternion.identity) as GameObject;
+            GameObject go = GameObject.Instantiate(mPrefabs[name], pos, Quaternion.identity);
             go.name = name;
             Game.Instance.AddRemoveableObject(go);
             return go;
@@ -348,7 +348,7 @@ public class ResourceManager
             GameObject newGO = Resources.Load("Game/Objects/" + name) as GameObject;
             if (newGO != null)
             {
-                GameObject go = GameObject.Instantiate(newGO, pos, Quaternion.identity) as GameObject;
+                GameObject go = GameObject.Instantiate(newGO, pos, Quaternion.identity);
                 go.name = name;
                 Game.Instance.AddRemoveableObject(go);
                 return go;
@@ -357,7 +357,7 @@ public class ResourceManager
 
         // If for some reason the object is missing, return a default object and log an error.
         Logger.Log("Error - The game object: " + name + " could not be found.", 3, LogTag.Default);
-        GameObject def = GameObject.Instantiate(mDefaultObject, pos, Quaternion.identity) as GameObject;
+        GameObject def = GameObject.Instantiate(mDefaultObject, pos, Quaternion.identity);
         Game.Instance.AddRemoveableObject(def);
         return def;
     }
@@ -469,15 +469,15 @@ public class ResourceManager
         }
 
         output += " --------------- Loaded Sprites ------------------- \n";
-        foreach (Sprite go in _instance.mSprites.Values)
+        foreach (Sprite sprite in _instance.mSprites.Values)
         {
-            output += "     " + go.name + "\n";
+            output += "     " + sprite.name + "\n";
         }
 
         output += " --------------- Loaded Materials ------------------- \n";
-        foreach (Material go in _instance.mMaterials.Values)
+        foreach (Material material in _instance.mMaterials.Values)
         {
-            output += "     " + go.name + "\n";
+            output += "     " + material.name + "\n";
         }
 
         output += "\n\n ----------------- Pools -------------------------\n";

@@ -13,7 +13,7 @@ public class FontStabilizer : MonoBehaviour
 	// Use this for initialization
 	void Start () 
     {
-        mHorzRes = (int)Screen.width;
+        mHorzRes = Screen.width;
         Text[] texts = gameObject.GetComponentsInChildren<Text>();
         for (int i = 0; i < texts.Length; i++)
             SetFontSize(texts[i]);
@@ -23,8 +23,8 @@ public class FontStabilizer : MonoBehaviour
     void SetFontSize(Text t)
     {
         int oldFontSize = t.fontSize;
-        float sizeFactr = (float)mHorzRes / mDefaultScreenWidth;
-        mAdjustedFontSize = (int)Mathf.Floor(((float)oldFontSize) * sizeFactr);
+        float sizeFactor = (float)mHorzRes / mDefaultScreenWidth;
+        mAdjustedFontSize = (int)Mathf.Floor(((float)oldFontSize) * sizeFactor);
         t.fontSize = mAdjustedFontSize;
     } 
 }

@@ -76,8 +76,7 @@ public class InputBindingComponent : MonoBehaviour
 
     public void InputChange(string s)
     {
-        string inputData = mInput.text;
-        DataProperty.SetValue(mViewModel, inputData, null);
+        DataProperty.SetValue(mViewModel, mInput.text, null);
     }
 
 

@@ -31,21 +31,19 @@ public class TextTranslator : MonoBehaviour {
         }
 
         if (SpecialKeys) {
-            string s = mTextToTranslate.text;
-
-            string[] tmp = SplitAndKeepSeparators(s, SPECIALKEYS, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = SplitAndKeepSeparators(mTextToTranslate.text, SPECIALKEYS, System.StringSplitOptions.RemoveEmptyEntries);
 
             string result = null;
 
-            for (int i = 0; i < tmp.Length; i++) {
-                if (tmp[i].Length > 1) {
+            for (int i = 0; i < parts.Length; i++) {
+                if (parts[i].Length > 1) {
                     if (ToUpperCase) {
-                        tmp[i] = Translator.Instance.GetCopy(tmp[i]).ToUpper();
+                        parts[i] = Translator.Instance.GetCopy(parts[i]).ToUpper();
                     } else {
-                        tmp[i] = Translator.Instance.GetCopy(tmp[i]);
+                        parts[i] = Translator.Instance.GetCopy(parts[i]);
                     }
                 }
-                result += tmp[i];
+                result += parts[i];
             }
 
             mTextToTranslate.text = result;
