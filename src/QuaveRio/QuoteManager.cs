@@ -189,20 +189,20 @@ public class QuoteManager
 	{
 		for(int i = 0; i < EpisodeManager.Instance.Data.Pairs.Count; i++)
 		{
-			int levelId = EpisodeManager.Instance.Data.Pairs[i].LevelIndex;
+			int levelIndex = EpisodeManager.Instance.Data.Pairs[i].LevelIndex;
 			
-			if(levelId < 10000 )
+			if(levelIndex < Globals.EpisodeBaseOffset )
 			{
 				continue;
 			}
 			
-			if(LevelIndices.ContainsKey(levelId))
+			if(LevelIndices.ContainsKey(levelIndex))
 			{
-				LevelIndices[levelId] = EpisodeManager.Instance.Data.Pairs[i].QuoteId;
+				LevelIndices[levelIndex] = EpisodeManager.Instance.Data.Pairs[i].QuoteId;
 			}
 			else
 			{
-				LevelIndices.Add(levelId, EpisodeManager.Instance.Data.Pairs[i].QuoteId);
+				LevelIndices.Add(levelIndex, EpisodeManager.Instance.Data.Pairs[i].QuoteId);
 			}
 			
 			if(Quotes.ContainsKey(EpisodeManager.Instance.Data.Pairs[i].QuoteId))
@@ -237,7 +237,7 @@ public class QuoteManager
 		}
 	}
 	
-	public List<Quote> GetQuotes(LifeFocusType includeType = LifeFocusType.None, LifeFocusType excludeType = LifeFocusType.None, FavoriteFilter favorite = 0, bool includeIncomplete = false, int chapter = -1, QuoteSort sortBy = 0, bool ascending = true)
+	public List<Quote> GetQuotes(LifeFocusType includeType = LifeFocusType.None, LifeFocusType excludeType = LifeFocusType.None, FavoriteFilter favorite = FavoriteFilter.None, bool includeIncomplete = false, int chapter = -1, QuoteSort sortBy = QuoteSort.Level, bool ascending = true)
 	{
 		List<Quote> returnList = new List<Quote>();
 		
@@ -354,7 +354,7 @@ public class QuoteManager
 		return returnList;
 	}
 	
-	public List<long> GetQuoteIds(LifeFocusType includeType = LifeFocusType.None, LifeFocusType excludeType = LifeFocusType.None, FavoriteFilter favorite = 0, bool includeIncomplete = false, int chapter = -1, QuoteSort sortBy = 0, bool ascending = true)
+	public List<long> GetQuoteIds(LifeFocusType includeType = LifeFocusType.None, LifeFocusType excludeType = LifeFocusType.None, FavoriteFilter favorite = FavoriteFilter.None, bool includeIncomplete = false, int chapter = -1, QuoteSort sortBy = QuoteSort.Level, bool ascending = true)
 	{
 		List<Quote> qList = GetQuotes(includeType, excludeType, favorite, includeIncomplete, chapter, sortBy, ascending);
 		

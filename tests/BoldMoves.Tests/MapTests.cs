@@ -316,7 +316,7 @@ namespace BoldMoves.Tests
 			RestartGame();
 			ShowEventMap();
 			Assert.False(DialogManager.Instance.IsActiveUI("EpisodeRewardDialog"));
-			Assert.True(EpisodeManager.Instance.Current.RewardRecieved);
+			Assert.True(EpisodeManager.Instance.Current.RewardReceived);
 		}
 
 		// An event whose art cannot be had (no alert for event 7 in the asset packs) is dropped: the

@@ -40,7 +40,7 @@ public class EpisodeRewardController : DialogController
 	public void Collect()
 	{
 		Episode episode = EpisodeManager.Instance.Current;
-		if (episode != null && !episode.RewardRecieved)
+		if (episode != null && !episode.RewardReceived)
 		{
 			foreach (RCR prize in Prizes(episode))
 				Inventory.GiveBonusReward(prize.ID, prize.Quantity, ItemSource.Episode, "Episode" + episode.Id);

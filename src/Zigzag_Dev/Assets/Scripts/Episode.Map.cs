@@ -94,7 +94,7 @@ public partial class Episode
 		}
 	}
 
-	public bool RewardRecieved
+	public bool RewardReceived
 	{
 		get { return Progress.RewardCollected; }
 	}

@@ -10,12 +10,12 @@ public class EpisodeArchive
     public int EventId;
 
     private bool Participated;
-    private List<EpisodeSchedule> Occurances;
+    private List<EpisodeSchedule> Occurrences;
     private Dictionary<int,int> LevelProgress;//level index:score
 
     public EpisodeArchive(EpisodeSchedule schedule)
     {
-        Occurances = new List<EpisodeSchedule>();
+        Occurrences = new List<EpisodeSchedule>();
         Quotes = new Dictionary<long, bool>();
         LevelProgress = new Dictionary<int, int>();
 
@@ -24,28 +24,28 @@ public class EpisodeArchive
         AddSchedule(schedule);
     }
 
-    public EpisodeSchedule LastOccurance { get { return Occurances[0]; } }
+    public EpisodeSchedule LastOccurrence { get { return Occurrences[0]; } }
 
     public void AddSchedule(EpisodeSchedule schedule)
     {
         int index = 0;
-        for (int i = 0; i < Occurances.Count; ++i)
+        for (int i = 0; i < Occurrences.Count; ++i)
         {
-            if (schedule.StartDay > Occurances[i].StartDay)
+            if (schedule.StartDay > Occurrences[i].StartDay)
                 break;
 
             index = i+1;
         }
-        Occurances.Insert(index, schedule);
+        Occurrences.Insert(index, schedule);
 
-        GetQuotesForOccurance(schedule.LevelIndexOffset, schedule.LevelCount);
+        GetQuotesForOccurrence(schedule.LevelIndexOffset, schedule.LevelCount);
 
         SetProgress(schedule);
     }
 
-    void GetQuotesForOccurance(int IndexOfset, int levelCount)
+    void GetQuotesForOccurrence(int indexOffset, int levelCount)
     {
-        for (int i = (IndexOfset + 1); i < (IndexOfset + 1 + levelCount); ++i)
+        for (int i = (indexOffset + 1); i < (indexOffset + 1 + levelCount); ++i)
         {
             long quote = EpisodeManager.Instance.GetQuoteForLevelIndex(i);
             if (quote == 0)
@@ -106,6 +106,6 @@ public class EpisodeArchive
 
     public override string ToString()
     {
-        return "Event " + EventId + " - Last ran on " + EpisodeManager.GetDateFromDay(LastOccurance.StartDay).ToString("d") + " for " + LastOccurance.Duration +" days.\n";
+        return "Event " + EventId + " - Last ran on " + EpisodeManager.GetDateFromDay(LastOccurrence.StartDay).ToString("d") + " for " + LastOccurrence.Duration +" days.\n";
     }
 }

@@ -12,7 +12,7 @@ public partial class EpisodeManager
 	private int mPlayIndex;
 
 	/// The next event on the calendar once none runs; null when none is planned.
-	public Episode Upcomming { get; private set; }
+	public Episode Upcoming { get; private set; }
 
 	/// The alert of the event on the map HUD, while it shows.
 	public EpisodeAlert Alert { get; set; }
@@ -39,7 +39,7 @@ public partial class EpisodeManager
 				Current = null;
 		}
 
-		Upcomming = null;
+		Upcoming = null;
 		if (Current != null || Data == null || Data.Calendar == null)
 			return;
 		EpisodeSchedule next = null;
@@ -47,7 +47,7 @@ public partial class EpisodeManager
 			if (schedule.StartDay > today && (next == null || schedule.StartDay < next.StartDay))
 				next = schedule;
 		if (next != null)
-			Upcomming = new Episode(next, Data.GetLatestEpisodeVersion(next.EventID));
+			Upcoming = new Episode(next, Data.GetLatestEpisodeVersion(next.EventID));
 	}
 
 	/// Leaves the map for the event's map.
@@ -90,7 +90,7 @@ public partial class EpisodeManager
 	/// The event's reward is due: every level is complete and the reward was not given yet.
 	public bool CheckEpisodeObjectives()
 	{
-		return Current != null && !Current.RewardRecieved && Current.AllLevelsComplete;
+		return Current != null && !Current.RewardReceived && Current.AllLevelsComplete;
 	}
 
 	/// A level of the event was lost or given up: in a marathon the run starts over.

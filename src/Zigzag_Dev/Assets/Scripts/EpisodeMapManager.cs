@@ -156,8 +156,8 @@ public class EpisodeMapManager : MonoBehaviour
         {
             if (EpisodeManager.Instance.Current.Data.Type == EpisodeType.Marathon && marker != GetMarkerForPlayer())
             {
-                DialogManager.Instance.Show<MarathonLevelCompleteController>("MarathonLevelCompleteDialog", a => {
-                   a.SetUp(EpisodeManager.Instance.Current.GetLevelDataAtIndex(marker.Index));
+                DialogManager.Instance.Show<MarathonLevelCompleteController>("MarathonLevelCompleteDialog", dialog => {
+                   dialog.SetUp(EpisodeManager.Instance.Current.GetLevelDataAtIndex(marker.Index));
                 });
             }else
                 EpisodeManager.Instance.PlayLevel(marker.Index, sequence);
@@ -168,7 +168,7 @@ public class EpisodeMapManager : MonoBehaviour
     {
         EpisodeMessageController dialog = (EpisodeMessageController)DialogManager.Instance.Show("EpisodeMessageDialog");
 
-        if(EpisodeManager.Instance.Current.RewardRecieved)
+        if(EpisodeManager.Instance.Current.RewardReceived)
         {//has been claimed
             dialog.SetData("You have already collected this reward!");
         }else if (EpisodeManager.Instance.MarathonActive)
@@ -219,7 +219,7 @@ public class EpisodeMapManager : MonoBehaviour
 
     void CheckAward()
     {
-        if(EpisodeManager.Instance.Current.RewardRecieved)
+        if(EpisodeManager.Instance.Current.RewardReceived)
         {
             Logger.Log("EPISODE REWARD COMPLETE!", LogLevel.DEBUG, LogTag.Episodes);
         }else if(EpisodeManager.Instance.CheckEpisodeObjectives())

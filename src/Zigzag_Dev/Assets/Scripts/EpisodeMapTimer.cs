@@ -57,8 +57,7 @@ public class EpisodeMapTimer : MonoBehaviour {
     public static float GetWidth(TextMesh mesh)
     {
         float length = 0f;
-        string stringToMesure = mesh.text;
-        foreach (char c in stringToMesure)
+        foreach (char c in mesh.text)
         {
             CharacterInfo info;
             if (mesh.font.GetCharacterInfo(c, out info, mesh.fontSize, mesh.fontStyle))
