@@ -51,9 +51,7 @@ public class ParallaxObjectController : MonoBehaviour
 		
 		float invFocus = 1.0f / camFocalDepth;
 		float fogLog = -1.0f * Mathf.Log(this.Distance * invFocus);
-		float final = fogLog * camPerspectiveFactor;
-		
-		mPositionFactor = final;
+		mPositionFactor = fogLog * camPerspectiveFactor;
 	}
 	
 	private float CalcPos(float cameraPos, float cameraFocalDist)
@@ -64,8 +62,6 @@ public class ParallaxObjectController : MonoBehaviour
 		float invFocus = 1.0f / cameraFocalDist;
 		float fogLog = -1.0f * Mathf.Log(this.Distance * invFocus);
 		float final = fogLog * 1.0f;
-		float output = cameraPos * final;
-		
-		return output;
+		return cameraPos * final;
 	}
 }

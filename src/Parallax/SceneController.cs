@@ -51,7 +51,7 @@ public class SceneController : MonoBehaviour
 		}
 		else if(this.IsMapBackground)
 		{
-			MapManager mapManager = this.gameObject.GetComponentInChildren<MapManager>() as MapManager;
+			MapManager mapManager = this.gameObject.GetComponentInChildren<MapManager>();
 			
 			if (mapManager == null)
 			{
@@ -63,7 +63,7 @@ public class SceneController : MonoBehaviour
 		}
 		else if(this.IsEpisode)
 		{
-			EpisodeMapManager episodeMapManager = this.gameObject.GetComponentInChildren<EpisodeMapManager> () as EpisodeMapManager;
+			EpisodeMapManager episodeMapManager = this.gameObject.GetComponentInChildren<EpisodeMapManager> ();
 			
 			if (episodeMapManager == null)
 			{
@@ -146,7 +146,7 @@ public class SceneController : MonoBehaviour
 		{
 			//load up the main scene
 			GameObject go = Resources.Load("Game/Objects/Main") as GameObject;
-			GameObject instance = UnityEngine.Object.Instantiate (go) as GameObject;
+			GameObject instance = UnityEngine.Object.Instantiate (go);
 			instance.name = "Main";
 		}
 	}

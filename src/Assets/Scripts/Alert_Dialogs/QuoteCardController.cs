@@ -61,8 +61,7 @@ public class QuoteCardController : DialogController
 
     public void SetUp(long levelId)
     {
-        PhraseController phraseController = QuoteManager.Instance.GetQuoteForLevelId( levelId );
-    	mPhrase = phraseController.Data;
+        mPhrase = QuoteManager.Instance.GetQuoteForLevelId( levelId ).Data;
 
     	if( Game.Instance.CurrentLevel.Source != LevelSource.Episode && Game.Instance.GetUltimateLevelOrder( levelId ) <= 5 )
     	{
@@ -139,13 +138,11 @@ public class QuoteCardController : DialogController
 	    	normalLines.Add( normalLine );
     	}
 
-    	RectTransform quoteRect = DefaultQuoteContainer.GetComponent<RectTransform>();
-		quoteRect.anchoredPosition = new Vector2( 0.0f, -240.0f + pos * 0.5f );
+    	DefaultQuoteContainer.GetComponent<RectTransform>().anchoredPosition = new Vector2( 0.0f, -240.0f + pos * 0.5f );
 
 		DefaultSource.text = "- " + mPhrase.Source;
 
-    	RectTransform sourceRect = DefaultSourceContainer.GetComponent<RectTransform>();
-		sourceRect.anchoredPosition = new Vector2( 0.0f, -260.0f - pos * 0.5f );
+    	DefaultSourceContainer.GetComponent<RectTransform>().anchoredPosition = new Vector2( 0.0f, -260.0f - pos * 0.5f );
     }
 
     public void ShareQuote()
@@ -160,7 +157,7 @@ public class QuoteCardController : DialogController
 		float cardX = QuoteCardTransform.localPosition.x;
 		float moveX = quoteX - cardX;
 		
-		Wait.For( 1.25f, QuoteJournalRecieve );
+		Wait.For( 1.25f, QuoteJournalReceive );
 		mEndAction = endAction;
 		
 		TweenComp card = Tween.CreateComp( "CollectQuoteCard" );
@@ -193,7 +190,7 @@ public class QuoteCardController : DialogController
 		card.Play();
 	}
 
-    public void QuoteJournalRecieve()
+    public void QuoteJournalReceive()
     {
     	MapHudController hud = (MapHudController)DialogManager.Instance.GetActiveDialog( "MapHUD" );
     	if( hud == null )

@@ -53,8 +53,7 @@ public class QuotePictureController : DialogController
     public void SharePicture()
     {
     	System.Uri uri = new System.Uri( Globals.URL + Globals.ServerQuoteFolder + "/QuoteCard_" + mQuoteID + ".jpg" );
-    	FacebookDelegate<IShareResult> aCallback = new FacebookDelegate<IShareResult>( ShareCallback );
-    	FB.FeedShare( string.Empty, null, string.Empty, "I feel so inspired!", string.Empty, uri, string.Empty, aCallback );
+    	FB.FeedShare( string.Empty, null, string.Empty, "I feel so inspired!", string.Empty, uri, string.Empty, new FacebookDelegate<IShareResult>( ShareCallback ) );
     }
 
     public void ShareCallback(IShareResult result)

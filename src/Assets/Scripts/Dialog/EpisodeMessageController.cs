@@ -61,8 +61,7 @@ public class EpisodeMessageController : DialogController
         mGradient = Panel.GetComponent<Image>();
         mGradient.material = ColorUtils.LargeDialogThemedGradient(LifeFocusType.Event);
 
-        Image d = Darken.GetComponent<Image>();
-        d.color = new Color(0, 0, 0, 0);
+        Darken.GetComponent<Image>().color = new Color(0, 0, 0, 0);
         FadeIn(0);
 
         return true;

@@ -238,7 +238,7 @@ public class MapQuoteModuleController : DialogController
 					continue;
 				}
 
-				GameObject newLetter = GameObject.Instantiate(TileTemplate) as GameObject;
+				GameObject newLetter = GameObject.Instantiate(TileTemplate);
 				newLetter.transform.SetParent(TilesParent.transform, false);
 				RectTransform newLetterTransform = newLetter.GetComponent<RectTransform>();
 				var posX = (char_i * 43) - ((lines[line_i].Length-1) * (43/2.0f));
@@ -262,12 +262,10 @@ public class MapQuoteModuleController : DialogController
 		int yOffset = 0;
 
 		for(int i = 0; i < lines.Length; i++) {
-			GameObject newLine = GameObject.Instantiate(SimpleQuoteLine) as GameObject;
+			GameObject newLine = GameObject.Instantiate(SimpleQuoteLine);
 			newLine.transform.SetParent(QuoteContainer.transform, false);
-			Text newLetterText = newLine.GetComponent<Text>();
-			newLetterText.text = lines[i];
-			RectTransform newLetterTransform = newLine.GetComponent<RectTransform>();
-			newLetterTransform.anchoredPosition = new Vector2(0, -yOffset);
+			newLine.GetComponent<Text>().text = lines[i];
+			newLine.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -yOffset);
 
 			yOffset += 32;
 

@@ -235,8 +235,7 @@ public class MarathonLevelCompleteController : DialogController
 		LeftTassle.material = ColorUtils.ScoreBannerLeftGradient(mTheme);
 		RightTassle.material = ColorUtils.ScoreBannerRightGradient(mTheme);
 
-		Image mainImage = MainContainer.GetComponent<Image>();
-		mainImage.material = ColorUtils.LargeDialogThemedGradient(mTheme);
+		MainContainer.GetComponent<Image>().material = ColorUtils.LargeDialogThemedGradient(mTheme);
 		ScoreBox.color = ColorUtils.PreGameScoreCardColor(mTheme);
 	}
 

@@ -171,7 +171,7 @@ public class PreGameController : DialogController
 		int index = Game.Instance.GetLevelIndexFromUnorderedList(levelId);
 		mLevelIndex = index;
 		mData = Game.Instance.GetLevelDataFromUnorderedList(index);
-		mLevelSeq = (int)Game.Instance.GetUltimateLevelOrder(levelId);
+		mLevelSeq = Game.Instance.GetUltimateLevelOrder(levelId);
 
 		LevelTitle.text = Translator.Instance.GetCopy("ui_level").ToUpper() + " " + Game.Instance.GetUltimateLevelOrder(mData.ID);
 		EventTitle.gameObject.SetActive(false);

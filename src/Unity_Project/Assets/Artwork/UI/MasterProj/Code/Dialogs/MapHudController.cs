@@ -103,10 +103,10 @@ public class MapHudController : DialogController
 		}
 		
 		if ( EpisodeManager.Instance.Current == null
-			&& EpisodeManager.Instance.Upcomming != null
+			&& EpisodeManager.Instance.Upcoming != null
 		)
 		{
-			if ( EpisodeManager.Instance.Upcomming.TimeUntilStart.CompareTo( System.TimeSpan.Zero ) < 0 )
+			if ( EpisodeManager.Instance.Upcoming.TimeUntilStart.CompareTo( System.TimeSpan.Zero ) < 0 )
 			{
 				EpisodeManager.Instance.ParseCurrentAndUpcoming();
 			}
@@ -272,7 +272,7 @@ public class MapHudController : DialogController
 			return;
 		}
 		
-		GameObject newEvent = (GameObject)Instantiate( eventAlert , Vector3.zero , Quaternion.identity );
+		GameObject newEvent = Instantiate( eventAlert , Vector3.zero , Quaternion.identity );
 		newEvent.transform.SetParent( EpisodeAlertContainer.transform );
 		
 		Alert = newEvent.GetComponent< EpisodeAlert >();
