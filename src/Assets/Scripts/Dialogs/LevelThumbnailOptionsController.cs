@@ -74,7 +74,7 @@ public class LevelThumbnailOptionsController : DialogController
 		mLevel = level;
 		Id = level.Data.ID;
 		mChapterEditor = (ChapterEditorController)DialogManager.Instance.GetActiveDialog("ChapterEditorDialog");
-		LevelsPackData backupDataPack = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack, "BACKUP", 0, AccessLevel.PDPOnly);
+		LevelsPackData backupDataPack = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack, Globals.BackupTag, 0, AccessLevel.PDPOnly);
         buttons.Clear();
 		if (mChapterEditor.LevelSelected)
 		{
@@ -86,7 +86,7 @@ public class LevelThumbnailOptionsController : DialogController
                 buttons.Add(new LevelOption("Copy", CopyLevel));
                 if (backupDataPack != null && backupDataPack.GetIndexByID(Id) >= 0)
                 {
-                    buttons.Add(new LevelOption("Restore", PlaceHolder));
+                    buttons.Add(new LevelOption("Restore", RestoreLevel));
                 }
                 if (!mChapterEditor.IsUnassigned(mLevel.Data.ID))
                 {
@@ -111,7 +111,7 @@ public class LevelThumbnailOptionsController : DialogController
 			}
             if(backupDataPack != null && backupDataPack.GetIndexByID(Id) >= 0)
             {
-                buttons.Add(new LevelOption("Restore", PlaceHolder));
+                buttons.Add(new LevelOption("Restore", RestoreLevel));
             }
 			if(!mChapterEditor.IsUnassigned(mLevel.Data.ID))
 			{
@@ -236,7 +236,7 @@ public class LevelThumbnailOptionsController : DialogController
 		mChapterEditor.DuplicateLevelToUnassigned(mLevel.Data);
 	}
 
-    public void PlaceHolder()
+    public void RestoreLevel()
     {
         mChapterEditor.RestoreFromBackup(mLevel);
         CloseWindow();

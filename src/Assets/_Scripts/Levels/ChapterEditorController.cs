@@ -389,17 +389,17 @@ public class ChapterEditorController : DialogController
 		
 		if(current == other && thumbnailIndex < otherIndex)
 		{
-			int tmp = other.RemoveLevelAt(otherIndex, CurrentSelectedLevel.Data.ID);
-			int temp = current.RemoveLevelAt(thumbnailIndex, level.Data.ID);
-			current.InsertLevelAt(CurrentSelectedLevel, thumbnailIndex, temp);
-			other.InsertLevelAt(level, otherIndex, tmp);
+			int selectedListIndex = other.RemoveLevelAt(otherIndex, CurrentSelectedLevel.Data.ID);
+			int levelListIndex = current.RemoveLevelAt(thumbnailIndex, level.Data.ID);
+			current.InsertLevelAt(CurrentSelectedLevel, thumbnailIndex, levelListIndex);
+			other.InsertLevelAt(level, otherIndex, selectedListIndex);
 		}
 		else
 		{
-			int temp = current.RemoveLevelAt(thumbnailIndex, level.Data.ID);
-			int tmp = other.RemoveLevelAt(otherIndex, CurrentSelectedLevel.Data.ID);
-			other.InsertLevelAt(level,otherIndex, tmp);
-			current.InsertLevelAt(CurrentSelectedLevel,thumbnailIndex, temp);
+			int levelListIndex = current.RemoveLevelAt(thumbnailIndex, level.Data.ID);
+			int selectedListIndex = other.RemoveLevelAt(otherIndex, CurrentSelectedLevel.Data.ID);
+			other.InsertLevelAt(level,otherIndex, selectedListIndex);
+			current.InsertLevelAt(CurrentSelectedLevel,thumbnailIndex, levelListIndex);
 		}
 
 		LevelEditor.Instance.MarkPackForDirty(current.PackTag);
@@ -428,8 +428,7 @@ public class ChapterEditorController : DialogController
 			List<long> newMarkers = new List<long>();
 			for(int j = 0; j < mAreas[i].MarkerThumbnails.Count; j++)
 			{
-				LevelThumbnailController tmp = mAreas[i].MarkerThumbnails[j];
-				if(tmp.MarkerType == MarkerType.Level)
+				if(mAreas[i].MarkerThumbnails[j].MarkerType == MarkerType.Level)
 				{
 					newMarkers.Add(mAreas[i].MarkerThumbnails[j].Id);
 				}
@@ -556,7 +555,7 @@ public class ChapterEditorController : DialogController
 	{
 		//Save to Backup before pasting
 		long id = thumb.Data.ID;
-		LevelsPackData levels = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack,"BACKUP",0, AccessLevel.PDPOnly);
+		LevelsPackData levels = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack,Globals.BackupTag,0, AccessLevel.PDPOnly);
 
 		if(levels == null)
 		{
@@ -571,7 +570,7 @@ public class ChapterEditorController : DialogController
 			levels.LevelsList.Add(Utils.CopySerializableObject<LevelData>(thumb.Data));
 		}
 
-		DataManager.Instance.SaveUnversionedInstanceData(DataType.LevelsPack, "BACKUP", levels);
+		DataManager.Instance.SaveUnversionedInstanceData(DataType.LevelsPack, Globals.BackupTag, levels);
 
 		
 		thumb.Data = Utils.CopySerializableObject<LevelData>(mLevelClipboard);
@@ -601,7 +600,7 @@ public class ChapterEditorController : DialogController
 	}
 	public void RestoreFromBackup(LevelThumbnailController thumb)
 	{
-		LevelsPackData levels = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack,"BACKUP",0, AccessLevel.PDPOnly);
+		LevelsPackData levels = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack,Globals.BackupTag,0, AccessLevel.PDPOnly);
 
 		if(levels == null)
 		{
@@ -620,7 +619,7 @@ public class ChapterEditorController : DialogController
 
 		//Redraw the level
 		thumb.Redraw();
-		DataManager.Instance.SaveUnversionedInstanceData(DataType.LevelsPack, "BACKUP", levels);
+		DataManager.Instance.SaveUnversionedInstanceData(DataType.LevelsPack, Globals.BackupTag, levels);
 
 		if(Utils.IsThisAnInt(thumb.PackName))
 		{
@@ -838,7 +837,7 @@ public class ChapterEditorController : DialogController
 					dirtyData.DirtyLevelPacks.Add(pack);
 				}
 				LevelsPackData data = LevelEditor.Instance.PacksInMemory[pack];
-				data.LevelsVersion = 1;
+				data.LevelsVersion = Globals.LevelsVersion;
 				int packVersion = ++Game.Instance.FullLevelsData.PackInfo[pack].Version;
 				Game.Instance.FullLevelsData.PackInfo[pack].LevelCount = LevelEditor.Instance.PacksInMemory[pack].LevelsList.Count;
 				DataManager.Instance.SerializeAndSaveInstance(DataType.LevelsPack, data, pack, packVersion, false);

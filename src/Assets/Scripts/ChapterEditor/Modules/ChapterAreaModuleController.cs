@@ -67,7 +67,7 @@ public class ChapterAreaModuleController : DialogController
 
         // Cache a backup of the data from the DataManager.  We only need this for
         // the dropPoints -- only the PDP version has those.
-        mBackup = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack, "BACKUP", 0, AccessLevel.PDPOnly);
+        mBackup = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack, Globals.BackupTag, 0, AccessLevel.PDPOnly);
         for (int i = 0; i < chapter.Markers.Count; ++i)
         {
             AddMarker(chapter.Markers[i]);
@@ -99,7 +99,7 @@ public class ChapterAreaModuleController : DialogController
 
         // Cache a backup of the data from the DataManager.  We only need this for
         // the dropPoints -- only the PDP version has those.
-        mBackup = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack, "BACKUP", 0, AccessLevel.PDPOnly);
+        mBackup = DataManager.Instance.GetInstanceData<LevelsPackData>(DataType.LevelsPack, Globals.BackupTag, 0, AccessLevel.PDPOnly);
         for (int i = 0; i < pack.LevelsList.Count; ++i)
         {
             AddLevelData(pack.LevelsList[i]);
