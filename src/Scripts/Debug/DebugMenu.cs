@@ -32,7 +32,7 @@ public class DebugMainController : DialogController
 
 	public bool ShowLevelSelect
 	{
-		get { return Game.Instance.CurrentLevel == null || Game.Instance.CurrentLevel.LevelState == "Stopped"; }
+		get { return Game.Instance.CurrentLevel == null || Game.Instance.CurrentLevel.LevelState == Level.kStopped; }
 	}
 	#endregion Properties
 	#region Overrides
@@ -86,10 +86,10 @@ public class DebugMainController : DialogController
 	#endregion Overrides
 	#region Touch
 
-	public void TouchKey(bool b)
+	public void TouchKey(bool holding)
 	{
-		Logger.Log(b ? "Touched" : "Released");
-		HoldingKey = b;
+		Logger.Log(holding ? "Touched" : "Released");
+		HoldingKey = holding;
 	}
 	private string mMusicString { get { return "Music Theme #" + (Game.Instance.MusicTheme + 1); } }
 	public void SetGameMusic()
@@ -184,7 +184,7 @@ public class DebugMainController : DialogController
 		{
 			type = DebugType.Map;
 		}
-		else if (Game.Instance.CurrentLevel.LevelState == "Playing")
+		else if (Game.Instance.CurrentLevel.LevelState == Level.kPlaying)
 		{
 			type = DebugType.Game;
 		}

@@ -10,10 +10,10 @@ public class DropDownEnumListController : DropDownListController
 	private void Start()
 	{
 		Items.Clear();
-		string[] l = Utils.GetEnumStringValues(EnumName);
-		for (int i = 0; i < l.Length; i++)
+		string[] values = Utils.GetEnumStringValues(EnumName);
+		for (int i = 0; i < values.Length; i++)
 		{
-			Items.Add(l[i]);
+			Items.Add(values[i]);
 		}
 	}
 }

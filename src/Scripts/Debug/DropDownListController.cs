@@ -51,7 +51,7 @@ public class DropDownListController : MonoBehaviour
 		for (int i = 0; i < Items.Count; i++)
 		{
 			string item = Items[i];
-			GameObject button = (GameObject)Instantiate(ItemTemplate, ListPanel.transform);
+			GameObject button = Instantiate(ItemTemplate, ListPanel.transform);
 			button.name = item;
 			button.SetActive(true);
 			button.GetComponentInChildren<Text>().text = item;

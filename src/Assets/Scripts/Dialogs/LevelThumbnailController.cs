@@ -483,11 +483,10 @@ public class LevelThumbnailController : DialogController
 		if (row > height) Logger.Log("Something went wrong building the level.", 2, LogTag.Default);
         Vector3 origin = new Vector3(col * 8, -row * 8, 0f);
         Vector3 actualOrigin = origin - mMinPosition;
-        Vector3 neighborOrigin = actualOrigin;
 
         int uvIndex = GetTypeIndex(tile);
 
-        CreateQuad(neighborOrigin, uvIndex, verts, uvs, indices);
+        CreateQuad(actualOrigin, uvIndex, verts, uvs, indices);
     }
 
     private void CreateQuad(Vector3 origin, int uvIndex, List<Vector3> verts, List<Vector2> uvs, List<int> indices)

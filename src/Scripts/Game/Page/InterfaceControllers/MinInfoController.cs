@@ -95,26 +95,26 @@ public class MinInfoController : DialogController
 
     void SetLeftBottom()
     {
-        StringBuilder builder3 = new StringBuilder();
-        builder3.AppendLine("  -  V " + 1 + "." + 19);
-        builder3.Append("LD: " + Game.Instance.FullLevelsData.Version.ToString());
-        LeftLabel.text = builder3.ToString();
-        LeftShadow.text = builder3.ToString();
+        StringBuilder builder = new StringBuilder();
+        builder.AppendLine("  -  V " + Globals.MainVersion + "." + Globals.DataVersion);
+        builder.Append("LD: " + Game.Instance.FullLevelsData.Version.ToString());
+        LeftLabel.text = builder.ToString();
+        LeftShadow.text = builder.ToString();
     }
 
     void SetRightBottom()
     {
-        StringBuilder builder4 = new StringBuilder();
-        builder4.AppendLine("FBID: " + Facebook.Unity.FacebookSettings.AppIds[Facebook.Unity.FacebookSettings.SelectedAppIndex].ToString());
-        builder4.AppendLine("Version: " + GameUtils.VersionString());
-        builder4.AppendLine("ID: " + GameUtils.AccountString() + (Globals.BadDeviceAccountFlag?" !BAD!":string.Empty));
+        StringBuilder builder = new StringBuilder();
+        builder.AppendLine("FBID: " + Facebook.Unity.FacebookSettings.AppIds[Facebook.Unity.FacebookSettings.SelectedAppIndex].ToString());
+        builder.AppendLine("Version: " + GameUtils.VersionString());
+        builder.AppendLine("ID: " + GameUtils.AccountString() + (Globals.BadDeviceAccountFlag?" !BAD!":string.Empty));
         if (Globals.BadDeviceAccountFlag) {
             RightLabel.color = Color.red;
         } else {
             RightLabel.color = Color.white;
         }
-        RightLabel.text = builder4.ToString();
-        RightShadow.text = builder4.ToString();
+        RightLabel.text = builder.ToString();
+        RightShadow.text = builder.ToString();
 
         if (Globals.RefreshDataOnLogin)
         {
@@ -128,31 +128,31 @@ public class MinInfoController : DialogController
 
     void SetLeftTop()
     {
-        var builder5 = new System.Text.StringBuilder();
-        builder5.AppendLine("UTC Time: " + TimeKeeper.SafeUtcTime.ToString("G"));
-        builder5.AppendLine("Local Time: " + TimeKeeper.SafeLocalTime.ToString("G"));
+        var builder = new System.Text.StringBuilder();
+        builder.AppendLine("UTC Time: " + TimeKeeper.SafeUtcTime.ToString("G"));
+        builder.AppendLine("Local Time: " + TimeKeeper.SafeLocalTime.ToString("G"));
         if (TimeKeeper.IsTimeOffset) {
             var timeDebug = string.Format("{0:D} : {1:D} : {2:D}", TimeKeeper.DebugOffset.Days, TimeKeeper.DebugOffset.Hours, TimeKeeper.DebugOffset.Minutes);
-            builder5.AppendLine("Debug Offset = " + timeDebug);
+            builder.AppendLine("Debug Offset = " + timeDebug);
         }
-        builder5.Append("OfflineOffset: " + TimeKeeper.OfflineOffset.ToString());
+        builder.Append("OfflineOffset: " + TimeKeeper.OfflineOffset.ToString());
 
         if (!TimeKeeper.AreYouSure) {
             TopLeftLabel.color = Color.red;
         } else {
             TopLeftLabel.color = Color.white;
         }
-        TopLeftLabel.text = builder5.ToString();
-        TopLeftShadow.text = builder5.ToString();
+        TopLeftLabel.text = builder.ToString();
+        TopLeftShadow.text = builder.ToString();
     }
 
     void SetRightTop()
     {
-        var builder6 = new System.Text.StringBuilder();
-        builder6.AppendLine("Last Login: " + TimeKeeper.LastLogin.ToString("G") + " - Day: " + TimeKeeper.LastLoginDay);
-        builder6.AppendLine("Session: " + TimeKeeper.SessionSeconds.ToString("N1") + " - Game: " + TimeKeeper.GameSeconds.ToString("N1") + " - Total: " + TimeKeeper.TotalTime.ToString());
-        TopRightLabel.text = builder6.ToString();
-        TopRightShadow.text = builder6.ToString();
+        var builder = new System.Text.StringBuilder();
+        builder.AppendLine("Last Login: " + TimeKeeper.LastLogin.ToString("G") + " - Day: " + TimeKeeper.LastLoginDay);
+        builder.AppendLine("Session: " + TimeKeeper.SessionSeconds.ToString("N1") + " - Game: " + TimeKeeper.GameSeconds.ToString("N1") + " - Total: " + TimeKeeper.TotalTime.ToString());
+        TopRightLabel.text = builder.ToString();
+        TopRightShadow.text = builder.ToString();
 
     }
 

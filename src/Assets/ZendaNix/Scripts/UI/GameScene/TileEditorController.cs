@@ -308,11 +308,10 @@ public class TileEditorController : DialogController {
         go.transform.GetChild(2).gameObject.GetComponent<Image>().enabled = !rest;
     }
 
-    public void TogleSpawner(GameObject go) {
+    public void ToggleSpawner(GameObject go) {
         int cell = Utils.StringToInt(go.name, 0);
         if(spawners.Count > cell - 1) {
-            bool spawner = spawners[cell - 1];
-            spawners[cell - 1] = !spawner;
+            spawners[cell - 1] = !spawners[cell - 1];
         }
     }
 
