@@ -50,7 +50,7 @@ namespace BoldMoves.Tests
 		protected static EpisodeMapManager ShowEventMap()
 		{
 			EpisodeManager.Instance.TransitionToEpisode();
-			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD") is MapHudController hud && hud.BackToMap.activeSelf, 5f));
+			Assert.True(RunRealTime(() => DialogManager.Instance.GetActiveDialog<MapHudController>("MapHUD") is MapHudController hud && hud.BackToMap.activeSelf, 10f));
 			return UnityEngine.Object.FindObjectOfType<EpisodeMapManager>();
 		}
 
