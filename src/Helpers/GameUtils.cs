@@ -134,8 +134,7 @@ public static class GameUtils
     {
         var versionString = new System.Text.StringBuilder();
 
-        versionString.Append(Globals.MainVersion.ToString() + ".");
-        versionString.Append(Globals.DataVersion.ToString() + ".");
+        versionString.Append(GetManifestGameVersion() + ".");
         
         if (Game.Instance.FullLevelsData != null)
             versionString.Append(Game.Instance.FullLevelsData.Version.ToString() + ".");

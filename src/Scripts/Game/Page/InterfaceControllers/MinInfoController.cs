@@ -96,7 +96,7 @@ public class MinInfoController : DialogController
     void SetLeftBottom()
     {
         StringBuilder builder = new StringBuilder();
-        builder.AppendLine("  -  V " + Globals.MainVersion + "." + Globals.DataVersion);
+        builder.AppendLine("  -  V " + GameUtils.GetManifestGameVersion());
         builder.Append("LD: " + Game.Instance.FullLevelsData.Version.ToString());
         LeftLabel.text = builder.ToString();
         LeftShadow.text = builder.ToString();
